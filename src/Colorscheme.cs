@@ -105,4 +105,38 @@ namespace RalsaTec
             return sb.ToString();
         }
     }
+
+    // Other names of the COLOR_* keys above, as the callers use them.
+    public enum Colors
+    {
+        LINE_NAME_COLOR = Colorscheme.COLOR_NORMAL_TEXT,
+        NAME_COLOR = Colorscheme.COLOR_NORMAL_HILIGHT,
+        FLAG_VALUE_COLOR = Colorscheme.COLOR_NORMAL_HILIGHT,
+        NUM_MESSAGES = Colorscheme.COLOR_LIST_CONF_1,
+        DATE_CREATED = Colorscheme.COLOR_LIST_CONF_2,
+        CONFERENCE_NAME = Colorscheme.COLOR_LIST_CONF_3,
+        CONFERENCE_MARKERS = Colorscheme.COLOR_LIST_CONF_4,
+        ATTRIBUTES = Colorscheme.COLOR_LIST_CONF_5
+    }
+
+    public class Color
+    {
+        public const int TEXT = Colorscheme.COLOR_DOCUMENT_NORMAL;
+        public const int FOOTER = Colorscheme.COLOR_DOCUMENT_HILIGHT;
+    }
+
+    public class ColorType
+    {
+        public const int PROMPT_COLOR = Colorscheme.COLOR_PROMPT_NORMAL;
+        public const int PROMPT_EXTRA_COLOR = Colorscheme.COLOR_PROMPT_HILIGHT;
+    }
+
+    public class UserColors
+    {
+        public const int YELL = Colorscheme.COLOR_MESSAGE_NORMAL;
+        public const int TELL = Colorscheme.COLOR_MESSAGE_PRIVATE;
+        public const int USERINFO = Colorscheme.COLOR_MESSAGE_PRESENCE;
+        public const int ANONYMOUS = Colorscheme.COLOR_MESSAGE_ANONYMOUS;
+        public const int SERVER = Colorscheme.COLOR_MESSAGE_SYSTEM;
+    }
 }

@@ -5,6 +5,9 @@ namespace RalsaTec
 {
 	public class Conference
 	{
+		// What Document.AddReceiver answers.
+		public enum Recipient { ok = 0, mottagarelistan_fylld = 1, errors = 2 }
+
 		public DateTime created;
 		public DateTime updated;
 		public DateTime expireDate;
@@ -34,5 +37,35 @@ namespace RalsaTec
 			children = new ArrayList();
 			docs = new int[0];
 		}
+	}
+
+	// Permission bits: a conference's default permission and a user's rights in it.
+	public enum ConferenceAccess
+	{
+		STATUS_PERMISSION = 1,
+		READ_PERMISSION = 3,
+		WRITE_PERMISSION = 5,
+		ADMIN_PERMISSION = 9
+	}
+
+	public class ConferencePermissions
+	{
+		public const int r = 7;
+		public const int a = 15;
+	}
+
+	public class PermissionType
+	{
+		public const int EDITCONFINFO = ConferencePermissions.a;
+	}
+
+	public class Membership
+	{
+		public const int PERMISSION_READ_WRITE_REPLY = ConferencePermissions.r;
+	}
+
+	public enum ConfTypeMasks
+	{
+		AllowAnonymous = ConferencePermissions.r
 	}
 }

@@ -201,7 +201,7 @@ namespace RalsaTec
         private Uri uri;
 
         public EKWebProxy(string uri)
-            : base()
+            : base(uri)
         {
             this.uri = new System.Uri(uri);
         }

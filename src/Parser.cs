@@ -36,6 +36,8 @@ namespace RalsaTec
 		public const int MATCH_MEMBERS	=				32;
 		public const int MATCH_NONMEMBERS =				64;
 		public const int MATCH_HEADER =					128;
+		public const string PN_ALTERNATIVE_NOMATCH = "nomatch";
+		public const string PN_ALTERNATIVE_AMBIGOUS = "ambigous";
 		public const int MAX_MATCHES =					20;
 
 

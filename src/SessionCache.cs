@@ -523,6 +523,8 @@ namespace RalsaTec {
     }
 
     public struct Permission {
+        public const int WRITE = (int)ConferenceAccess.WRITE_PERMISSION;
+        public const int RESPOND = ConferencePermissions.a;
         public String ezid;
         public int permission;
     }
@@ -536,10 +538,19 @@ namespace RalsaTec {
     /// smtp chooses how id is read: a name or ezid when false, an e-mail address when true.
     /// </summary>
     public struct Receiver {
+        public enum Type { Copy = 0, Recipient = 1, Forward = 2, PresentedTo = 3, Faq = 5 }
+        public const int CC = (int)Type.Copy;
+        public const int RECEIVER = (int)Type.Recipient;
+        public const int FWD = (int)Type.Forward;
+        public const int PRESENTED_TIL = (int)Type.PresentedTo;
+        public const int FAQ = (int)Type.Faq;
+        // ParseName flags for the receivers a text can be moved to, and for its own receivers.
+        public const int MOVE = Parser.MATCH_BOTH;
+        public const int ANY = Parser.MATCH_HEADER;
         public String id;   // Namn eller ezid.
         public bool received;
         public bool smtp;   // false=namn eller ezid, true=e-mail address
-        public int tagType; // 0=antal svar, 1=svarat den här datumet
+        public int tagType; // Länktyp: CC, RECEIVER, FWD, PRESENTED_TIL eller FAQ
         public String tagCreator;
         public DateTime tagTime;
     }

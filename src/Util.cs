@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 
-using Header = RalsaTec.Soap.DocumentHeader;
+using Header = RalsaTec.Header;
 
 namespace RalsaTec
 {
@@ -44,6 +44,11 @@ namespace RalsaTec
         public static bool getPrompt(SessionData sessiondata, string prompt, string positive, string negative, bool def)
         {
             return getPrompt(sessiondata, prompt, positive, negative, def, true);
+        }
+
+        public static bool getPrompt(SessionData sessiondata, string prompt, string positive, string negative)
+        {
+            return getPrompt(sessiondata, prompt, positive, negative, false, true);
         }
 
         public static string calcPercentage(long val1, long val2)
@@ -876,7 +881,7 @@ namespace RalsaTec
 
                         // Anything more than a week before today's midnight gets a full date
                         // instead of a relative word.
-                        if (isoNow.Ticks - date.Ticks > DateTime.TicksPerDay * 7)
+                        if (isoNow.Ticks - date.Ticks > TimeSpan.TicksPerDay * 7)
                         {
                             string str = String.Format("{0}-{1}-{2} {3}:{4}:{5}",
                                 date.ToString("yyy"), date.ToString("MM"), date.ToString("dd"),

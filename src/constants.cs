@@ -79,4 +79,39 @@ namespace RalsaTec
 		public const int SHUTDOWN_NORMAL = 0;
 		public const int SHUTDOWN_IDLE = 1;
 	}
+
+	// The GetLine status, by the names TelnetUserIO uses; numbered as GETLINE_STATUS_*.
+	public enum ReadStrErr
+	{
+		OK = Constants.GETLINE_STATUS_OK,
+		USER_EXIT_ALT_F2 = Constants.GETLINE_STATUS_SAVE,
+		ENTER_USER_BREAK = Constants.GETLINE_STATUS_USERBREAK,
+		USER_EXIT_ALT_F4 = Constants.GETLINE_STATUS_ABORT,
+		USER_EXIT_BACKSPACE = Constants.GETLINE_STATUS_PREVIOUS_LINE,
+		USER_EXIT_ALT_LEFT = Constants.GETLINE_STATUS_REDRAW_LINE,
+		USER_EXIT_LINE_FULL = Constants.GETLINE_STATUS_WORDWRAP,
+		USER_EXIT_ALT_RIGHT = Constants.GETLINE_STATUS_READ_TEXT,
+		SESSION_INTERRUPTED = Constants.GETLINE_STATUS_LOST_CONNECTION
+	}
+
+	// Object types of the backend.
+	public class DbTypes
+	{
+		public const int USER = 1;
+		public const int CONFERENCE = 4;
+	}
+
+	// Formats of Util.NiceWriteDate.
+	public enum ConvertStyle
+	{
+		DateTimeSeconds = Util.DATE_FMT_LONG,
+		DateTime = Util.DATE_FMT_LONG_WITHOUT_SECONDS
+	}
+
+	// Flags to Parser.ParseName.
+	public enum ParseFlag
+	{
+		do_all = Parser.MATCH_BOTH,
+		e_o_i_n = Parser.MATCH_SMTPNAME
+	}
 }

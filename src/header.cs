@@ -9,6 +9,7 @@ namespace RalsaTec
     /// </summary>
     public class Header
     {
+        public const int SIZE_SUBJECT = 71;
         public static int instances = 0;
         public string author;
         public DateTime created;

@@ -7,6 +7,16 @@ namespace RalsaTec
 	{
 		public static int	instances;
 
+		// The editor's names of the GetLine status.
+		public const int CTRL_NORMAL = Constants.GETLINE_STATUS_OK;
+		public const int CTRL_CR = Constants.GETLINE_STATUS_SAVE;
+		public const int CTRL_ABORT = Constants.GETLINE_STATUS_ABORT;
+		public const int CTRL_BACKSPACE = Constants.GETLINE_STATUS_PREVIOUS_LINE;
+		public const int CTRL_ESCAPED_WITH_TEXT = Constants.GETLINE_STATUS_REDRAW_LINE;
+		public const int CTRL_ESCAPED_WITHOUT_TEXT_USED = Constants.GETLINE_STATUS_WORDWRAP;
+		public const int CTRL_READ = Constants.GETLINE_STATUS_READ_TEXT;
+		public const int CTRL_ESCAPED_WITHOUT_TEXT = Constants.GETLINE_STATUS_LOST_CONNECTION;
+
 		// Sessionsspecifik information
 		public string		sessionId;
 		public string		parameters;

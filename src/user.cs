@@ -64,6 +64,35 @@ namespace RalsaTec
 		public const int f_show_timestamp_on_idle_messages=35;
 		public const int f_editor_show_hard_cr=36;
 
+		// Other names of the f_ indices above.
+		public const int FLAG_HIDE_TEXT_FOOTER = f_document_footers;
+		public const int FLAG_FEEDBACK = f_document_feedback;
+		public const int FLAG_REVIEW_REPLY = f_detailed_feedback;
+		public const int FLAG_RESPOND = f_show_parenthesis_on_reply;
+		public const int FLAG_VISIBLE = f_show_conference_name;
+		public const int FLAG_USE_BULLET = f_editor_show_hard_cr;
+		public const int FLAG_NO_MEMBERS = f_expert;
+		public const int FLAG_ARCHIVE = f_nerd;
+
+		public const int SIZE_ANSWER = 64;
+
+		// state is the spare slot after the named flags: set while the user is online.
+		public enum boolFlags
+		{
+			see_dynamic = f_show_yell,
+			cluster_logout = f_nerd,
+			no_help = f_expert,
+			state = MAX_FLAGS,
+			extra_status = f_activity_updates,
+			apu_fixed = f_automatic_prompt_update,
+			see_finger = f_anonymous_messages
+		}
+
+		public class uinteger
+		{
+			public const int preamble_color = Colorscheme.COLOR_NORMAL_TEXT;
+		}
+
 		public const int MAX_FLAG_CATEGORIES = 7;
 		public const int FLAG_CATEGORY_MISC = 1;
 		public const int FLAG_CATEGORY_PRIVACY = 2;
@@ -201,8 +230,7 @@ namespace RalsaTec
 			negFeedbackString = "";
 			idleTimeout = 120;
 			idleFilter = 120;
-			// Sized MAX_FLAGS+1, but the checks below allow indices up to MAX_FLAGS-1 only, so the
-			// last slot is never reached.
+			// Sized MAX_FLAGS+1: the last slot is boolFlags.state.
 			flags = new bool[MAX_FLAGS+1];
 			flags[f_notify_logons] = true;
 			flags[f_show_yell] = true;
@@ -228,7 +256,7 @@ namespace RalsaTec
 		public bool TestFlag(int n)
 		{
 			// Out-of-range numbers log and read as false rather than throw.
-			if (n < 0 || n >= MAX_FLAGS)
+			if (n < 0 || n > MAX_FLAGS)
 			{
 				Console.WriteLine("User.testFlag: Illegal flag number.");
 				return false;
@@ -238,7 +266,7 @@ namespace RalsaTec
 
 		public void SetFlag(int n)
 		{
-			if (n < 0 || n >= MAX_FLAGS)
+			if (n < 0 || n > MAX_FLAGS)
 			{
 				Console.WriteLine("User.setFlag: Illegal flag number.");
 				return;
@@ -246,9 +274,19 @@ namespace RalsaTec
 			flags[n] = true;
 		}
 
+		public bool Flag(boolFlags f)
+		{
+			return TestFlag((int)f);
+		}
+
+		public void SetFlag(boolFlags f)
+		{
+			SetFlag((int)f);
+		}
+
 		public void ClearFlag(int n)
 		{
-			if (n < 0 || n >= MAX_FLAGS)
+			if (n < 0 || n > MAX_FLAGS)
 			{
 				Console.WriteLine("User.clearFlag: Illegal flag number.");
 				return;
@@ -353,5 +391,35 @@ namespace RalsaTec
 			tty = 1,
 			vt100 = 2
 		};
+	}
+
+	// Other names of the User.f_* flag indices.
+	public class UserFlags
+	{
+		public const int LOGIN_NOTICE = User.f_notify_logons;
+		public const int SEE_YELLS = User.f_show_yell;
+		public const int BEEP = User.f_sound_bell;
+		public const int fElisp = User.f_nerd;
+		public const int STUMMAD_PROMPT = User.f_expert;
+		public const int CONTROL_W = User.f_newline_msgatprompt;
+		public const int SEE_TELLS = User.f_accept_private_messages;
+		public const int SEE_UNKNOWN_MESSAGE_TYPES = User.f_debug;
+		public const int fBlink = User.f_debug;
+		public const int fVisaListamottagare = User.f_show_note;
+		public const int SKIVA_UT_TAL_SOM_TEXT = User.f_numbers_written_as_text;
+		public const int AVISERING_I_PROMPTEN = User.f_show_unread_at_prompt;
+		public const int SEE_ANONYMOUS = User.f_anonymous_messages;
+		public const int LOKALTID = User.f_show_timestamp_on_idle_messages;
+	}
+
+	public class FlagTypes
+	{
+		public const int UF_AlwaysReview = User.f_review_is_default;
+		public const int UF_LangEnglish = User.f_nerd;
+	}
+
+	public enum MiscFlags
+	{
+		SECONDS_TIMESTAMP = User.f_smart_date
 	}
 }
