@@ -236,6 +236,7 @@ namespace RalsaTec
 				return;
 			}
 			this.key = key;
+			killUpdaterThread = false;
 		}
 	
 		/// <summary>

@@ -110,7 +110,7 @@ namespace RalsaTec {
 				bool easyLogon = false;
 				if (user == "§") {
 					// #### EasyLogon
-					if (userio.clientIp == "console" || userio.clientIp == "127.0.0.1") {
+					if (userio.clientIp == "console" || userio.clientIp == "127.0.0.1" || userio.clientIp == "localhost") {
 						realname = Config.EasyLogonUsername;
 						password = Config.EasyLogonPassword;
 						easyLogon = true;
@@ -123,43 +123,8 @@ namespace RalsaTec {
 
 					if (realname.ToLower() == "ny") {
 						// Kontoskapande
-
-						userio.NewLine();
-						userio.WriteLine("Ange användaruppgifter för den användare som ska läggas upp.");
-						userio.NewLine();
-
-						string loginnamn = userio.GetLine("pl","Inloggningsnamn: ",64);
-						if (loginnamn == "") {
-							continue;
-						}
-
-						if (loginnamn.IndexOf('@')>=0) {
-							sessiondata.userio.WriteLine("Du kan inte använda tecknet @ i namn.");
-							continue;
-						}
-
-						realname = userio.GetLine("pl","Riktigt namn (förnamn + efternamn): ",64);
-						if (realname == "") {
-							continue;
-						}
-
-						password = userio.GetLine("pl*","Lösenord: ",64);
-						string password2 = userio.GetLine("pl*","Lösenordet igen: ",64);
-
-						if (password != password2) {
-							userio.WriteLine("Lösenorden stämmer inte överens.");
-							continue;
-						} else {
-							userio.NewLine();
-							
-							if (Db.CreateUser(realname, loginnamn, password)) {
-								userio.WriteLine("Användaren '{0}' skapad, det är bara att logga in!",realname);
-								continue;
-							} else {
-								userio.WriteLine("Kunde inte skapa användaren.");
-								continue;
-							}
-						}
+						Dispatcher.createUser(userio);
+						continue;
 					} else {
 						// Kolla om användaren är blockerad
 						if (GlobalData.blockedUserCache.isBlocked(realname)) {
@@ -269,7 +234,7 @@ namespace RalsaTec {
 				// ##### Lägg till aktivitylistan
 				sessiondata.activitylist                 = new ActivityList();
 				sessiondata.activitylist.Add(sessiondata.sessionId,sessiondata.user.ezid);
-				sessiondata.activitylist.SetFilter(!sessiondata.user.Flag(User.boolFlags.state),
+				sessiondata.activitylist.SetFilter(!sessiondata.user.Flag(User.f_accept_private_messages),
 					!sessiondata.user.Flag(User.boolFlags.see_dynamic),
 					!sessiondata.user.Flag(User.boolFlags.see_finger));
 

@@ -869,13 +869,6 @@ namespace RalsaTec {
 			}
 			sessiondata.parameters = docnum.ToString();
 			cmdRead(sessiondata);
-			// The current text and the history entry are recorded after cmdRead runs, using the
-			// conference that is current at that point.
-			sessiondata.senastdoc = docnum;
-			HistoryRec h = new HistoryRec();
-			h.confid = sessiondata.currentconf;
-			h.docnum = docnum;
-			sessiondata.history.Add(h);
 		}
 
 		/// <summary>
@@ -890,11 +883,6 @@ namespace RalsaTec {
 			int i = (int)sessiondata.replystack.Pop();
 			sessiondata.parameters = i.ToString();
 			cmdRead(sessiondata);
-			sessiondata.senastdoc = i;
-			HistoryRec h = new HistoryRec();
-			h.confid = sessiondata.currentconf;
-			h.docnum = i;
-			sessiondata.history.Add(h);
 		} //cmdNextReply
 
 		/// <summary>

@@ -43,6 +43,15 @@ namespace RalsaTec
 					return;
 			}
 
+			// "text,mottagare" names the text; without a comma it is the last read text.
+			int docnum = sessiondata.lastdoc;
+			int pos = param.IndexOf(",");
+			if (pos != -1)
+			{
+				docnum = Util.StringToInt(param.Substring(0, pos));
+				param = param.Substring(pos + 1).Trim();
+			}
+
 			Parser p = sessiondata.parser;
 			string retstr = p.ParseName(param, 5);
 			switch (retstr)
@@ -73,10 +82,10 @@ namespace RalsaTec
 
 			// Type 1 adds a normal receiver; -1 is reported as failure, and the message points to
 			// text ownership as the likely reason.
-			if (Db.AddReceiver(sessiondata, sessiondata.lastdoc, confid, 1) == -1)
+			if (Db.AddReceiver(sessiondata, docnum, confid, 1) == -1)
 				sessiondata.userio.WriteLine("Misslyckades med att lägga till mottagare, är du skapare av texten?");
 			else
-				sessiondata.userio.WriteLine("Adderade mottagare {0} till text {1}.", Db.NameFromId(sessiondata, confid), sessiondata.lastdoc);
+				sessiondata.userio.WriteLine("Adderade mottagare {0} till text {1}.", Db.NameFromId(sessiondata, confid), docnum);
 		}
 
 		public static void cmdAddReceiverCopy(SessionData sessiondata)
@@ -244,6 +253,7 @@ namespace RalsaTec
 				sessiondata.userio.WriteLine("\"Alias <ord> <text att byta ord mot>\" ger ett fritext-alias");
 				sessiondata.userio.WriteLine("\"Alias ^<ord> <text att byta ord mot>\" gäller bara först på raden");
 				sessiondata.userio.WriteLine("\"Alias &<ord> <kommando>\" skapar ett alias till ett kommando");
+				sessiondata.userio.WriteLine("\"Alias %<ord> <text med %1..%8 och %*>\" gäller först på raden och tar argument");
 				sessiondata.userio.WriteLine("\"Alias <ord>\" för att ta bort ett alias");
 				sessiondata.userio.NewLine();
 				sessiondata.userio.WriteLine("OBS!!! <ord> som innehåller '_' kommer automatiskt att expanderas till ' '");
@@ -287,10 +297,14 @@ namespace RalsaTec
 					sessiondata.userio.WriteLine("Du kan inte göra ett alias som krockar med '&alias'.");
 					return;
 				}
+				if("%alias".IndexOf(a.Trim().ToLower()) >= 0)
+				{
+					sessiondata.userio.WriteLine("Du kan inte göra ett alias som krockar med '%alias'.");
+					return;
+				}
 				for(int x = 0; x < sessiondata.user.aliases.Length; x ++)
 				{
-					// Names are compared as typed here, but removal below lowercases the name
-					// first, so an alias with upper-case letters cannot be matched for removal.
+					// Names are compared as typed, as the Parser applies them.
 					if (sessiondata.user.aliases[x].name == a)
 					{
 						// Update alias
@@ -323,7 +337,7 @@ namespace RalsaTec
 			}
 
 			// Remove alias
-			string text = cmd.Trim().ToLower();
+			string text = cmd.Trim();
 			if (text.IndexOf('_') > 0)
 				text = text.Replace('_', ' ');
 

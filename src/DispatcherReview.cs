@@ -7,7 +7,7 @@ namespace RalsaTec {
 		/// Gets and displays private messages
 		/// </summary>
 		/// <param name="sessiondata">A SessionData object for the current session</param>
-		public static void cmdReviewPrivateMessagesOld(SessionData sessiondata) {
+		public static void cmdReviewPrivateMessages(SessionData sessiondata) {
 
 			MessageHistoryEntry[] messages = null;
 			string argument = sessiondata.parameters;
@@ -167,9 +167,9 @@ namespace RalsaTec {
 					messages = sessiondata.activitylist.GetPublicMessages(nmessage, ident);
 				} else { //Invalid parameters sent!
 					sessiondata.userio.WriteLine("Felaktig parameter. Exepel på parametrar:");
-					sessiondata.userio.WriteLine("  återse skrik 10          visar 10 senaste sägarna");
-					sessiondata.userio.WriteLine("  återse skrik Bertil      visar senaste sägarna från bertil");
-					sessiondata.userio.WriteLine("  återse skrik 5,lösenord  visar 5 senaste sägarna som innehåller 'lösenord'");
+					sessiondata.userio.WriteLine("  återse skrik 10          visar 10 senaste skriken");
+					sessiondata.userio.WriteLine("  återse skrik Bertil      visar senaste skriken från bertil");
+					sessiondata.userio.WriteLine("  återse skrik 5,lösenord  visar 5 senaste skriken som innehåller 'lösenord'");
 					return;
 				}
 			} else {

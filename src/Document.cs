@@ -765,7 +765,7 @@ namespace RalsaTec
 			range.min = 1;
 			range.max = header.nLines;
 
-			if (data.Length == 3) {
+			if (data.Length == 3 && data[2].Trim() != "") {
 				try {
 					range = Range.Check(data[2], 1, header.nLines);
 				} catch (Exception e) {
@@ -802,6 +802,38 @@ namespace RalsaTec
 					sessiondata.userio.WriteLine("Bytte ut '{0}' på {1} rader.", from, changed);
 					break;
 			}
+		}
+
+		/// <summary>
+		/// Wraps the text again from the paragraph holding line fromIndex to the end, the way a
+		/// loaded text is wrapped. A paragraph ends at a line ending in '\n'; soft-wrapped lines keep
+		/// their trailing space, so the lines of a paragraph are joined as they are.
+		/// </summary>
+		private void reflow(int fromIndex, int maxLength)
+		{
+			int start = fromIndex;
+			while (start > 0 && !lines[start - 1].EndsWith("\n"))
+				start--;
+
+			ArrayList paragraphs = new ArrayList();
+			string paragraph = "";
+			for (int i = start; i < header.nLines; i++) {
+				paragraph += lines[i];
+				if (paragraph.EndsWith("\n")) {
+					paragraphs.Add(paragraph);
+					paragraph = "";
+				}
+			}
+			if (paragraph != "")
+				paragraphs.Add(paragraph);
+
+			// The old lines go and the paragraphs are wrapped onto the end of the text again.
+			while (header.nLines > start)
+				DeleteLine(header.nLines - 1);
+			foreach (string p in paragraphs)
+				_cvtParagraphToLines(p, maxLength);
+
+			header.currentLine = header.nLines;
 		}
 
 		private void cmdReformat_DO_NOT_USE(string arg)
@@ -984,16 +1016,9 @@ namespace RalsaTec
 						return;
 					}
 
-					int lastdocnum = header.replyTo;
-					for (int i = 0; i < docnum; i++) {
-						Document d = Db.GetDocument(sessiondata, lastdocnum);
-						if (d == null) {
-							userio.WriteLine("Texten finns inte.");
-							return;
-						}
-						lastdocnum = d.header.replyTo;
-					}
-					docnum = lastdocnum;
+					docnum = FollowReplyTo(sessiondata, header.replyTo, docnum);
+					if (docnum < 0)
+						return;
 				}
 			} else {
 
@@ -1017,6 +1042,24 @@ namespace RalsaTec
 				return;
 			}
 			d1.Display(true, true, true);
+		}
+
+		/// <summary>
+		/// Follows the comment chain steps steps up from the text replyTo. Returns -1, after
+		/// saying so, when a text on the way does not exist.
+		/// </summary>
+		public static int FollowReplyTo(SessionData sessiondata, int replyTo, int steps)
+		{
+			int lastdocnum = replyTo;
+			for (int i = 0; i < steps; i++) {
+				Document d = Db.GetDocument(sessiondata, lastdocnum);
+				if (d == null) {
+					sessiondata.userio.WriteLine("Texten finns inte.");
+					return -1;
+				}
+				lastdocnum = d.header.replyTo;
+			}
+			return lastdocnum;
 		}
 
 		private void cmdDeleteRows(string arg)
@@ -1043,6 +1086,26 @@ namespace RalsaTec
 			}
 
 			userio.WriteLine("{0}", Util.NiceWrite(sessiondata, nRows, "ingen rad raderad", "rad raderad", "rader raderade"));
+		}
+
+		/// <summary>
+		/// Removes the line at index; the lines below it move up one. The reverse of
+		/// AddLine(ADDLINE_INSERT). currentLine keeps pointing at the same line, or at the end.
+		/// </summary>
+		private void DeleteLine(int index)
+		{
+			if (index < 0 || index >= header.nLines)
+				return;
+
+			for (int i = index; i < header.nLines - 1; i++)
+				lines[i] = lines[i + 1];
+			header.nLines--;
+			lines[header.nLines] = null;
+
+			if (header.currentLine > index)
+				header.currentLine--;
+			if (header.currentLine > header.nLines)
+				header.currentLine = header.nLines;
 		}
 
 		private void cmdInsertRow(string arg)
@@ -1279,7 +1342,7 @@ namespace RalsaTec
 			Db.SaveDocument(sessiondata, this, true);
 		}
 
-		private void cmdPersonal(string arg)
+		internal void cmdPersonal(string arg)
 		{
 			if (header.replyTo == 0) {
 				sessiondata.userio.WriteLine("Texten är inte en kommentar.");
@@ -1455,7 +1518,7 @@ namespace RalsaTec
 		/// Expects "x:n". If the string is too short or has no colon, the result is -1, which every
 		/// caller then rejects.
 		/// </summary>
-		private void parsesingleval(string s, out int val)
+		private static void parsesingleval(string s, out int val)
 		{
 			if (s.Length < 3 || s[1] != ':') {
 				val = -1;
@@ -1469,7 +1532,7 @@ namespace RalsaTec
 		/// <summary>
 		/// Expects "x:n:m" or "x:n-m". For example, "i:1-10" gives 1 and 10.
 		/// </summary>
-		private void parsedualval(string s, out int val1, out int val2)
+		private static void parsedualval(string s, out int val1, out int val2)
 		{
 			if (s.Length < 5 || s[1] != ':') {
 				val1 = val2 = -1;
@@ -1492,7 +1555,7 @@ namespace RalsaTec
 		/// </summary>
 		/// <param name="s"></param>
 		/// <returns></returns>
-		private bool isQuestion(string s)
+		internal static bool isQuestion(string s)
 		{
 			// Poll question lines look like "## t", "## n", "## s:n", "## m:n" or "## i:n:m". The
 			// s limit here (99) is stricter than the one questionToString accepts.
@@ -1536,7 +1599,7 @@ namespace RalsaTec
 			}
 		}
 
-		private string questionToString(string s)
+		internal static string questionToString(string s)
 		{
 			if (!s.StartsWith("## ") || s.Length < 4)
 				return "<Ogiltig frågetyp>";
@@ -2518,7 +2581,9 @@ namespace RalsaTec
 
 			for (int l = 0; l < s.Length; l++) {
 
-				if (count >= maxline) { // if row is full
+				// A '\n' still fits on a full row (buff has room for it), so it ends the row there
+				// instead of being carried into the next one.
+				if (count >= maxline && s[l] != '\n') { // if row is full
 
 					int breakcount = count;
 					for (; breakcount > 0; breakcount--) {
@@ -2552,7 +2617,7 @@ namespace RalsaTec
 					count = count - breakcount;
 					buff[count++] = s[l];
 
-				} else if (count < maxline) { // if the row is not fully written to
+				} else if (count < maxline || s[l] == '\n') { // if the row is not fully written to
 
 					// Control characters other than '\n', and code 155, are dropped.
 					if ((s[l] >= ' ' && s[l] != 155) || s[l] == '\n') { // if the char is legal

@@ -275,7 +275,7 @@ namespace RalsaTec
 			commands.Add(new ParseCommand("Visa kommentarsstacken", "visa kommentarsstacken", null,  new parseFuncDelegate(Dispatcher.cmdShowReplystack)));
 			commands.Add(new ParseCommand("Google", "google", null,  new parseFuncDelegate(Dispatcher.cmdGoogle)));
 			commands.Add(new ParseCommand("(Ändra) från (-rad)", "från", null,  new parseFuncDelegate(Dispatcher.cmdFrom)));
-			commands.Add(new ParseCommand("Återse text", "återse text", null,  new parseFuncDelegate(Dispatcher.cmdRead)));
+			commands.Add(new ParseCommand("Återse text", "återse text", null,  new parseFuncDelegate(Dispatcher.cmdReviewText)));
 			commands.Add(new ParseCommand("Ändra tangentbordsdefinitioner", "ändra tangentbordsdefinitioner", null,  new parseFuncDelegate(Dispatcher.cmdUpdateKeyboardDefinitions)));
 			commands.Add(new ParseCommand("Ändra rättigheter", "ändra rättigheter", null,  new parseFuncDelegate(Dispatcher.cmdUpdateRights)));
 			commands.Add(new ParseCommand("history", "history", null,  new parseFuncDelegate(Dispatcher.cmdHistory)));

@@ -319,7 +319,7 @@ namespace RalsaTec
 		Linecount   = 0;
 		DetectedEndOfLineCharacter = 0;
 		// Terminal size
-		height      = t.terminalWidth;
+		height      = t.terminalHeight;
 		width       = t.terminalWidth;
 		TerminalType = 1;
 		SetCharset(1, true);
@@ -396,7 +396,7 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) charset = 0;
+				if (!setOnly) this.charset = 0;
 				break;
 
 			case 2: // IBM PC
@@ -427,7 +427,7 @@ namespace RalsaTec
 				inTab[144] = 201;
 				inTab[130] = 233;
 				inTab[160] = 225;
-				if (!setOnly) charset = 2;
+				if (!setOnly) this.charset = 2;
 				break;
 
 			case 3: // Macintosh
@@ -444,7 +444,7 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) charset = 3;
+				if (!setOnly) this.charset = 3;
 				break;
 
 			case 4: // IBM PC, also accepting 7 bit and Macintosh input
@@ -499,7 +499,7 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) charset = 4;
+				if (!setOnly) this.charset = 4;
 				break;
 
 			case 5: // ISO 8859-1, also accepting 7 bit, IBM PC and Macintosh input
@@ -527,7 +527,7 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) charset = 5;
+				if (!setOnly) this.charset = 5;
 				break;
 
 			case 6:	// Danish/Norwegian letters read as Swedish
@@ -535,12 +535,12 @@ namespace RalsaTec
 				inTab[248] = 246;
 				inTab[198] = 196;
 				inTab[230] = 228;
-				if (!setOnly) charset = 6;
+				if (!setOnly) this.charset = 6;
 				break;
 
 			case 1: // ISO 8859-1, no translation
 			default:
-				if (!setOnly) charset = 1;
+				if (!setOnly) this.charset = 1;
 				break;
 		}
 	}

@@ -1,0 +1,109 @@
+using Xunit;
+
+namespace RalsaTec.Tests
+{
+	[Collection("server")]
+	public class SessionTests
+	{
+		readonly ServerFixture server;
+
+		public SessionTests(ServerFixture server)
+		{
+			this.server = server;
+		}
+
+		[Fact]
+		public void ConsoleListsLoggedInUsersAndStatus()
+		{
+			using (TelnetSession s = server.LoginNewUser())
+			{
+				Assert.Contains("Test " + s.Name, server.Console("ps"));
+				Assert.Contains("Sessions in SessionCache", server.Console("status"));
+				Assert.Contains("Available commands", server.Console("help"));
+			}
+		}
+
+		[Fact]
+		public void NewUserLogsInAndSettingsSurviveLogout()
+		{
+			TelnetSession s = server.LoginNewUser();
+			string name = s.Name, password = s.Password;
+			Assert.Contains("Du befinner dig i", s.Command("var"));
+			s.Command("alias xyz var");
+			s.Send("logga ut\r");
+			s.ReadUntil("Välkommen åter!");
+			s.Dispose();
+			using (TelnetSession again = server.Login(name, password))
+				Assert.Contains("xyz", again.Command("alias"));
+		}
+
+		[Fact]
+		public void AccountCreationRefusesMismatchedPasswordsAndAt()
+		{
+			using (TelnetSession s = server.Connect())
+			{
+				s.ReadUntil("Namn: ");
+				s.Send("ny\r");
+				s.ReadUntil("Inloggningsnamn: ");
+				s.Send("a@b\r");
+				s.ReadUntil("Du kan inte använda tecknet @ i namn.");
+				s.Send("ny\r");
+				s.ReadUntil("Inloggningsnamn: ");
+				s.Send("olika\r");
+				s.ReadUntil(": ");
+				s.Send("Olika Namn\r");
+				s.ReadUntil("Lösenord: ");
+				s.Send("ett\r");
+				s.ReadUntil("igen: ");
+				s.Send("två\r");
+				s.ReadUntil("Lösenorden stämmer inte överens.");
+			}
+		}
+
+		[Fact]
+		public void WrongPasswordIsRefusedAndFiveBlockTheAccount()
+		{
+			string name;
+			using (TelnetSession s = server.LoginNewUser())
+				name = s.Name;
+			using (TelnetSession s = server.Connect())
+			{
+				for (int i = 0; i < 5; i++)
+				{
+					s.ReadUntil("Namn: ");
+					s.Send(name + "\r");
+					s.ReadUntil("Lösenord: ");
+					s.Send("fel\r");
+					s.ReadUntil("Ogiltigt lösenord.");
+				}
+				s.ReadUntil("För många felaktiga inloggningsförsök.");
+			}
+			using (TelnetSession s = server.Connect())
+			{
+				s.ReadUntil("Namn: ");
+				s.Send(name + "\r");
+				s.ReadUntil("Kontot temporärt avstängt");
+			}
+		}
+
+		[Fact]
+		public void SecondLoginIsToldAndEasyLogonWorks()
+		{
+			using (TelnetSession first = server.LoginNewUser())
+			using (TelnetSession second = server.Connect())
+			{
+				second.ReadUntil("Namn: ");
+				second.Send(first.Name + "\r");
+				second.ReadUntil("Lösenord: ");
+				second.Send(first.Password + "\r");
+				second.ReadUntil("Du är redan inloggad en gång.");
+			}
+			using (TelnetSession sysop = server.Connect())
+			{
+				sysop.ReadUntil("Namn: ");
+				Assert.Contains("-> ", sysop.Command("§"));
+				Assert.Contains("Online: ", sysop.Command("active"));
+			}
+		}
+	}
+}
