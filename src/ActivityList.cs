@@ -799,6 +799,7 @@ namespace RalsaTec
 							sessiondata.user.colors.get(UserColors.SERVER), displaynextsay);
 						continue;
 					case "$11": // user login
+						forceReload = true; // the who-list Db.GetOnlineUsers caches is out of date
 						if(sessiondata.user.Flag(UserFlags.LOGIN_NOTICE) && ! isFilteredMessage(ud.text))
 						{
 							prefix = string.Format("{0} har loggat in.", Db.NameFromId(sessiondata, ud.text));
@@ -808,6 +809,7 @@ namespace RalsaTec
 						}
 						continue;
 					case "$12": // user logout
+						forceReload = true; // the who-list Db.GetOnlineUsers caches is out of date
 						if(sessiondata.user.Flag(UserFlags.LOGIN_NOTICE) && ! isFilteredMessage(ud.text))
 						{
 							prefix = string.Format("{0} har loggat ut.", Db.NameFromId(sessiondata, ud.text));
