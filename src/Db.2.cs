@@ -311,6 +311,13 @@ namespace RalsaTec
 		/// </summary>
 		public static int DePrioritiseConference(SessionData sessiondata, string userEzid, string conf)
 		{
+			return StoreMemberOrder(sessiondata, userEzid, "DePrioritiseConference");
+		}
+
+		// Stores user.members, in the order the caller has left it, as the member links of the
+		// user; where names the caller in a fault report. 0 on success, -1 on failure.
+		private static int StoreMemberOrder(SessionData sessiondata, string userEzid, string where)
+		{
 			try
 			{
 				new ObjectProxy().setChildLinkList(sessiondata.sessionId, userEzid, sessiondata.user.members, USERLINK_MEMBER, 0);
@@ -318,7 +325,7 @@ namespace RalsaTec
 			}
 			catch (Exception ex)
 			{
-				ReportFault("DePrioritiseConference", ex, sessiondata);
+				ReportFault(where, ex, sessiondata);
 			}
 			return -1;
 		}
@@ -446,6 +453,123 @@ namespace RalsaTec
 				ReportFault("SetFilter", ex, sessiondata);
 			}
 			return -1;
+		}
+
+		// Conference administration.
+
+		/// <summary>
+		/// Creates a conference under parent. Returns its ezid, or null.
+		/// </summary>
+		public static string CreateConference(SessionData sessiondata, string name, string parent, int permission)
+		{
+			try
+			{
+				string ezid = new ObjectProxy().create(sessiondata.sessionId, (short)DbTypes.CONFERENCE,
+					name, "", "", (short)permission, parent);
+				ClearConfnameCache(sessiondata);
+				sessiondata.conftree = null;
+				return ezid;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("CreateConference", ex, sessiondata);
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// Returns 0 when the conference was deleted.
+		/// </summary>
+		public static int DeleteConference(SessionData sessiondata, string conf)
+		{
+			try
+			{
+				new ObjectProxy().drop(sessiondata.sessionId, conf);
+				ClearConferenceCache(sessiondata, conf);
+				ClearConfnameCache(sessiondata);
+				ClearPermissionCache(sessiondata, conf);
+				sessiondata.conftree = null;
+				return 0;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("DeleteConference", ex, sessiondata);
+				return -1;
+			}
+		}
+
+		/// <summary>
+		/// Returns 0 when the conference was renamed.
+		/// </summary>
+		public static int SetConferenceName(SessionData sessiondata, string conf, string name)
+		{
+			try
+			{
+				new ObjectProxy().setName(sessiondata.sessionId, conf, name);
+				ClearConferenceCache(sessiondata, conf);
+				ClearConfnameCache(sessiondata);
+				sessiondata.conftree = null;
+				return 0;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("SetConferenceName", ex, sessiondata);
+				return -1;
+			}
+		}
+
+		/// <summary>
+		/// Sets the conference's default permission (its type). Returns 0 on success.
+		/// </summary>
+		public static int SetConferencePermission(SessionData sessiondata, string conf, int permission)
+		{
+			try
+			{
+				new ObjectProxy().setPermission(sessiondata.sessionId, conf, (short)permission);
+				ClearConferenceCache(sessiondata, conf);
+				ClearPermissionCache(sessiondata, conf);
+				return 0;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("SetConferencePermission", ex, sessiondata);
+				return -1;
+			}
+		}
+
+		/// <summary>
+		/// Stores the member list the caller has already reordered. Returns 0, or -1.
+		/// </summary>
+		public static int PrioritiseConference(SessionData sessiondata, string userEzid, string conf)
+		{
+			return StoreMemberOrder(sessiondata, userEzid, "PrioritiseConference");
+		}
+
+		/// <summary>
+		/// The users with rights of their own in the conference; null on failure.
+		/// </summary>
+		public static Permission[] GetConferenceRights(SessionData sessiondata, string conf)
+		{
+			try
+			{
+				ObjectLinkData[] links = new ObjectProxy().getChildLinkList(sessiondata.sessionId, conf, USERLINK_RIGHTS);
+				if (links == null)
+				{
+					return new Permission[0];
+				}
+				Permission[] rights = new Permission[links.Length];
+				for (int i = 0; i < links.Length; i++)
+				{
+					rights[i].ezid = links[i].ezid;
+					rights[i].permission = links[i].permission;
+				}
+				return rights;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("GetConferenceRights", ex, sessiondata);
+				return null;
+			}
 		}
 
 		#endregion
@@ -717,6 +841,76 @@ namespace RalsaTec
 			catch (Exception ex)
 			{
 				ReportFault("Only", ex, sessiondata);
+			}
+			return -1;
+		}
+
+		// Marking read without showing; the filters kept by the server.
+
+		/// <summary>
+		/// Marks a text read for the user without showing it. False on failure.
+		/// </summary>
+		public static bool MarkAsRead(SessionData sessiondata, int docnum)
+		{
+			try
+			{
+				new DocumentProxy().getAsRead(sessiondata.sessionId, docnum);
+				return true;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("MarkAsRead", ex, sessiondata);
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// The user's filters kept by the server (made by "filtrera"). Empty on failure.
+		/// </summary>
+		public static FilterDataRec[] GetFilterList(SessionData sessiondata)
+		{
+			try
+			{
+				FilterData[] fd = new ObjectProxy().getObjectFilterList(sessiondata.sessionId, sessiondata.user.ezid);
+				if (fd == null)
+				{
+					return new FilterDataRec[0];
+				}
+				FilterDataRec[] list = new FilterDataRec[fd.Length];
+				for (int i = 0; i < fd.Length; i++)
+				{
+					list[i].id = fd[i].id;
+					list[i].ezid = fd[i].ezid;
+					list[i].type = fd[i].type;
+					list[i].object1 = fd[i].object1;
+					list[i].subject = fd[i].subject;
+					list[i].thread = fd[i].thread;
+					list[i].creator = fd[i].creator;
+					list[i].parentcreator = fd[i].parentcreator;
+					list[i].created = fd[i].created;
+				}
+				return list;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("GetFilterList", ex, sessiondata);
+			}
+			return new FilterDataRec[0];
+		}
+
+		/// <summary>
+		/// Removes one of the user's filters kept by the server. 0 on success, -1 on failure.
+		/// </summary>
+		public static int RemoveFilter(SessionData sessiondata, int id)
+		{
+			try
+			{
+				new ObjectProxy().removeFilter(sessiondata.sessionId, sessiondata.user.ezid, id);
+				return 0;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("RemoveFilter", ex, sessiondata);
 			}
 			return -1;
 		}
@@ -1179,6 +1373,13 @@ namespace RalsaTec
 		/// </summary>
 		public static bool MarkDocument(SessionData sessiondata, int docnum)
 		{
+			return StoreMarks(sessiondata, "MarkDocument");
+		}
+
+		// Stores user.marks as it is now, as the "marks" property of the user; where names the
+		// caller in a fault report. False on failure.
+		private static bool StoreMarks(SessionData sessiondata, string where)
+		{
 			try
 			{
 				new ObjectProxy().setProperty(sessiondata.sessionId, sessiondata.user.ezid, "marks",
@@ -1187,7 +1388,7 @@ namespace RalsaTec
 			}
 			catch (Exception ex)
 			{
-				ReportFault("MarkDocument", ex, sessiondata);
+				ReportFault(where, ex, sessiondata);
 			}
 			return false;
 		}
@@ -1260,6 +1461,84 @@ namespace RalsaTec
 			catch (Exception ex)
 			{
 				ReportFault("fetchData", ex, sessiondata);
+			}
+			return null;
+		}
+
+		// Deleting texts, receivers and marks.
+
+		/// <summary>
+		/// Deletes a text. Returns 0 on success, -1 on failure.
+		/// </summary>
+		public static int DeleteDocument(SessionData sessiondata, int docnum)
+		{
+			try
+			{
+				new DocumentProxy().drop(sessiondata.sessionId, docnum);
+				return 0;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("DeleteDocument", ex, sessiondata);
+				return -1;
+			}
+		}
+
+		/// <summary>
+		/// Removes a receiver link of the given type from a text; the reverse of AddReceiver.
+		/// Returns 0 on success, -1 on failure.
+		/// </summary>
+		public static int RemoveReceiver(SessionData sessiondata, int docnum, string ezid, int type)
+		{
+			try
+			{
+				new DocumentProxy().unlink(sessiondata.sessionId, docnum, new string[] { ezid }, (short)type, 0);
+				return 0;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("RemoveReceiver", ex, sessiondata);
+				return -1;
+			}
+		}
+
+		/// <summary>
+		/// The caller has already taken the number off user.marks; the list is stored as it is
+		/// now.
+		/// </summary>
+		public static bool UnmarkDocument(SessionData sessiondata, int docnum)
+		{
+			return StoreMarks(sessiondata, "UnmarkDocument");
+		}
+
+		// The user's EARLs.
+
+		/// <summary>
+		/// The user's EARLs, oldest first; null on failure.
+		/// </summary>
+		public static EarlDataRec[] GetURLList(SessionData sessiondata)
+		{
+			try
+			{
+				EarlData[] list = new EarlProxy().list(sessiondata.sessionId);
+				if (list == null)
+				{
+					return new EarlDataRec[0];
+				}
+				EarlDataRec[] result = new EarlDataRec[list.Length];
+				for (int i = 0; i < list.Length; i++)
+				{
+					result[i].accessed = list[i].accessed;
+					result[i].accesses = list[i].accesses;
+					result[i].created = list[i].created;
+					result[i].earl = list[i].earl;
+					result[i].url = list[i].url;
+				}
+				return result;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("GetURLList", ex, sessiondata);
 			}
 			return null;
 		}
@@ -1393,6 +1672,34 @@ namespace RalsaTec
 				ReportFault("HasVoted", ex, sessiondata);
 			}
 			return true;
+		}
+
+		// Poll results.
+
+		/// <summary>
+		/// The answers to a poll, one array per voter; null on failure.
+		/// </summary>
+		public static string[][] GetVoteLists(SessionData sessiondata, int docnum)
+		{
+			try
+			{
+				StringArray[] lists = new DocumentProxy().getVoteLists(sessiondata.sessionId, docnum);
+				if (lists == null)
+				{
+					return new string[0][];
+				}
+				string[][] result = new string[lists.Length][];
+				for (int i = 0; i < lists.Length; i++)
+				{
+					result[i] = (lists[i].strings == null) ? new string[0] : lists[i].strings;
+				}
+				return result;
+			}
+			catch (Exception ex)
+			{
+				ReportFault("GetVoteLists", ex, sessiondata);
+			}
+			return null;
 		}
 
 		#endregion

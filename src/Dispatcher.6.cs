@@ -79,46 +79,7 @@ namespace RalsaTec {
 				sessiondata.userio.WriteLine("Hittade inga texter som matchade."); 
 				return;
 			}
-			int loadevery = 0,
-				hit = 0;
-			Header[] headers = null;
-			RalsaTec.Soap.DocumentData[] ddatas = null;
-			string loading = "-LOADING SUBJECTS-";
-
-			status += 4;
-			// Each pass fetches one screenful, height - 1 rows. On the first pass the header lines
-			// are subtracted: with height 25 and both headings shown, status is 8, so 16 rows are
-			// fetched first and 24 rows after that.
-			do {
-				loadevery = sessiondata.userio.height - 1;
-				if (hit == 0) {
-					loadevery -= status;
-				}
-
-				// With fBlink set, the loading text is shown while the fetch runs and is erased
-				// afterwards with one backspace-space-backspace per character, so the cursor ends
-				// where it started.
-				if (sessiondata.user.Flag(UserFlags.fBlink)) {
-					sessiondata.userio.Write(loading);
-				}
-				ddatas = Db.fetchData(sessiondata, loadevery);
-				if (sessiondata.user.Flag(UserFlags.fBlink)) {
-					for (int h = 0; h < loading.Length; ++h) {
-						sessiondata.userio.Write("\b \b");
-					}
-				}
-				if ((ddatas == null) || (ddatas.Length == 0)) break;
-				else {
-					headers = Util.convertDocumentDataToHeader(ddatas);
-					foreach (Header header in headers) {
-						// The third argument is true only for the first header printed across all
-						// batches.
-						PrintSubject(sessiondata, header, (hit++ == 0));
-						if (sessiondata.userio.userbreak)
-							break;
-					}
-				}
-			} while (headers.Length >= loadevery && !sessiondata.userio.userbreak);
+			int hit = PrintQueryHits(sessiondata, status);
 			if (hit == 0) {
 				if ((namearg != null) && (!"".Equals(namearg))) {
 					sessiondata.userio.WriteLine("Hittade inga texter som matchade.");
@@ -614,15 +575,7 @@ namespace RalsaTec {
 			}
 			// Moving is allowed for the author, or for a user with administrator permission in any
 			// conference the text is addressed to.
-			bool recipientIsAdmin = false;
-			if (doc.header.receivers != null) {
-				foreach (Receiver recpnt in doc.header.receivers) {
-					if (Db.HasPermission(sessiondata, recpnt.id, ConferencePermissions.a)) {
-						recipientIsAdmin = true;
-						break;
-					}
-				}
-			}
+			bool recipientIsAdmin = isReceiverAdmin(sessiondata, doc.header);
 			
 			if (doc.header.author != sessiondata.user.ezid && !recipientIsAdmin) {
 				sessiondata.userio.

@@ -931,28 +931,7 @@ namespace RalsaTec
         /// </summary>
         public static void cmdFooter(SessionData sessiondata) 
         {
-            int textno;
-            string str = sessiondata.parameters;
-
-            if (str == "") 
-            {
-                str = sessiondata.lastdoc.ToString();
-            }
-
-            // str is never empty here, so these prefix checks only catch words like "m" or "sen".
-            // They only apply when a marked or latest text exists; otherwise the word fails
-            // conversion and is rejected below.
-            if ("märket".StartsWith(str) && sessiondata.markeddoc > 0)
-            {
-                str = sessiondata.markeddoc.ToString();
-            }
-
-            if ("senaste".StartsWith(str) && sessiondata.senastdoc > 0)
-            {
-                str = sessiondata.senastdoc.ToString();
-            }
-            
-            textno = Util.StringToInt(str);
+            int textno = footerTextArgument(sessiondata);
             
             if (textno <= 0) 
             {

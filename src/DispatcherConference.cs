@@ -9,6 +9,26 @@ namespace RalsaTec
 		private static readonly int[] conferenceTypes = { 0, 1, 3, 5, 7, 15 };
 
 		/// <summary>
+		/// The ezid of the conference that name matches; null, after telling why, when it
+		/// matches none or several.
+		/// </summary>
+		private static string parseConferenceName(SessionData sessiondata, string name)
+		{
+			string confid = sessiondata.parser.ParseName(name, Parser.MATCH_CONFERENCENAME);
+			if (confid == "nomatch")
+			{
+				sessiondata.userio.WriteLine("Okänt mötesnamn.");
+				return null;
+			}
+			if (confid == "ambigous")
+			{
+				sessiondata.userio.WriteLine("Flertydigt mötesnamn.");
+				return null;
+			}
+			return confid;
+		}
+
+		/// <summary>
 		/// Lets the user pick a conference type; -1 when the answer is empty.
 		/// </summary>
 		private static int askConferenceType(SessionData sessiondata, int current)
@@ -74,17 +94,9 @@ namespace RalsaTec
 			string parent = sessiondata.rootobject.ezid;
 			if (parentname != "")
 			{
-				parent = sessiondata.parser.ParseName(parentname, Parser.MATCH_CONFERENCENAME);
-				if (parent == "nomatch")
-				{
-					io.WriteLine("Okänt mötesnamn.");
+				parent = parseConferenceName(sessiondata, parentname);
+				if (parent == null)
 					return;
-				}
-				if (parent == "ambigous")
-				{
-					io.WriteLine("Flertydigt mötesnamn.");
-					return;
-				}
 			}
 
 			int type = askConferenceType(sessiondata, ConferencePermissions.r);
@@ -124,17 +136,9 @@ namespace RalsaTec
 			if (param == "")
 				return;
 
-			string confid = sessiondata.parser.ParseName(param, Parser.MATCH_CONFERENCENAME);
-			if (confid == "nomatch")
-			{
-				io.WriteLine("Okänt mötesnamn.");
+			string confid = parseConferenceName(sessiondata, param);
+			if (confid == null)
 				return;
-			}
-			if (confid == "ambigous")
-			{
-				io.WriteLine("Flertydigt mötesnamn.");
-				return;
-			}
 			if (Db.IsUserEzid(sessiondata, confid))
 			{
 				io.WriteLine("Du kan inte radera din brevlåda");
@@ -192,23 +196,14 @@ namespace RalsaTec
 		public static void cmdUpdateConference(SessionData sessiondata)
 		{
 			IUserIO io = sessiondata.userio;
-			Parser parser = sessiondata.parser;
 			string confid = sessiondata.currentconf;
 			string line;
 
 			if (sessiondata.parameters != "")
 			{
-				confid = parser.ParseName(sessiondata.parameters, Parser.MATCH_CONFERENCENAME);
-				if (confid == "nomatch")
-				{
-					io.WriteLine("Okänt mötesnamn.");
+				confid = parseConferenceName(sessiondata, sessiondata.parameters);
+				if (confid == null)
 					return;
-				}
-				if (confid == "ambigous")
-				{
-					io.WriteLine("Flertydigt mötesnamn.");
-					return;
-				}
 			}
 			if (Db.IsUserEzid(sessiondata, confid))
 			{
@@ -298,17 +293,9 @@ namespace RalsaTec
 						}
 						else
 						{
-							string reply = parser.ParseName(line, Parser.MATCH_CONFERENCENAME);
-							if (reply == "nomatch")
-							{
-								io.WriteLine("Okänt mötesnamn.");
+							string reply = parseConferenceName(sessiondata, line);
+							if (reply == null)
 								break;
-							}
-							if (reply == "ambigous")
-							{
-								io.WriteLine("Flertydigt mötesnamn.");
-								break;
-							}
 							conf.replyConf = reply;
 						}
 						Db.SetConferenceProperties(sessiondata, conf);
@@ -358,16 +345,9 @@ namespace RalsaTec
 			if (input == "")
 				return;
 
-			string ezid = sessiondata.parser.ParseName(input, Parser.MATCH_CONFERENCENAME);
-			switch (ezid)
-			{
-				case "ambigous":
-					io.WriteLine("Flertydigt mötesnamn.");
-					return;
-				case "nomatch":
-					io.WriteLine("Okänt mötesnamn.");
-					return;
-			}
+			string ezid = parseConferenceName(sessiondata, input);
+			if (ezid == null)
+				return;
 
 			if (sessiondata.user.ezid == ezid)
 			{
@@ -405,17 +385,9 @@ namespace RalsaTec
 
 			if (sessiondata.parameters != "")
 			{
-				confid = sessiondata.parser.ParseName(sessiondata.parameters, Parser.MATCH_CONFERENCENAME);
-				if (confid == "nomatch")
-				{
-					io.WriteLine("Okänt mötesnamn.");
+				confid = parseConferenceName(sessiondata, sessiondata.parameters);
+				if (confid == null)
 					return;
-				}
-				if (confid == "ambigous")
-				{
-					io.WriteLine("Flertydigt mötesnamn.");
-					return;
-				}
 			}
 
 			Conference conf = Db.GetConference(sessiondata, confid);
@@ -539,132 +511,6 @@ namespace RalsaTec
 				io.WriteLine("Rättigheter ändrade för {0} i {1}.", name, confname);
 			else
 				io.WriteLine("Kunde inte ändra rättigheter för {0} i {1}.", name, confname);
-		}
-	}
-
-	public static partial class Db
-	{
-		/// <summary>
-		/// Creates a conference under parent. Returns its ezid, or null.
-		/// </summary>
-		public static string CreateConference(SessionData sessiondata, string name, string parent, int permission)
-		{
-			try
-			{
-				string ezid = new RalsaTec.Soap.ObjectProxy().create(sessiondata.sessionId, (short)DbTypes.CONFERENCE,
-					name, "", "", (short)permission, parent);
-				ClearConfnameCache(sessiondata);
-				sessiondata.conftree = null;
-				return ezid;
-			}
-			catch (Exception ex)
-			{
-				ReportFault("CreateConference", ex, sessiondata);
-				return null;
-			}
-		}
-
-		/// <summary>
-		/// Returns 0 when the conference was deleted.
-		/// </summary>
-		public static int DeleteConference(SessionData sessiondata, string conf)
-		{
-			try
-			{
-				new RalsaTec.Soap.ObjectProxy().drop(sessiondata.sessionId, conf);
-				ClearConferenceCache(sessiondata, conf);
-				ClearConfnameCache(sessiondata);
-				ClearPermissionCache(sessiondata, conf);
-				sessiondata.conftree = null;
-				return 0;
-			}
-			catch (Exception ex)
-			{
-				ReportFault("DeleteConference", ex, sessiondata);
-				return -1;
-			}
-		}
-
-		/// <summary>
-		/// Returns 0 when the conference was renamed.
-		/// </summary>
-		public static int SetConferenceName(SessionData sessiondata, string conf, string name)
-		{
-			try
-			{
-				new RalsaTec.Soap.ObjectProxy().setName(sessiondata.sessionId, conf, name);
-				ClearConferenceCache(sessiondata, conf);
-				ClearConfnameCache(sessiondata);
-				sessiondata.conftree = null;
-				return 0;
-			}
-			catch (Exception ex)
-			{
-				ReportFault("SetConferenceName", ex, sessiondata);
-				return -1;
-			}
-		}
-
-		/// <summary>
-		/// Sets the conference's default permission (its type). Returns 0 on success.
-		/// </summary>
-		public static int SetConferencePermission(SessionData sessiondata, string conf, int permission)
-		{
-			try
-			{
-				new RalsaTec.Soap.ObjectProxy().setPermission(sessiondata.sessionId, conf, (short)permission);
-				ClearConferenceCache(sessiondata, conf);
-				ClearPermissionCache(sessiondata, conf);
-				return 0;
-			}
-			catch (Exception ex)
-			{
-				ReportFault("SetConferencePermission", ex, sessiondata);
-				return -1;
-			}
-		}
-
-		/// <summary>
-		/// Stores the member list the caller has already reordered. Returns 0, or -1.
-		/// </summary>
-		public static int PrioritiseConference(SessionData sessiondata, string userEzid, string conf)
-		{
-			try
-			{
-				new RalsaTec.Soap.ObjectProxy().setChildLinkList(sessiondata.sessionId, userEzid,
-					sessiondata.user.members, USERLINK_MEMBER, 0);
-				return 0;
-			}
-			catch (Exception ex)
-			{
-				ReportFault("PrioritiseConference", ex, sessiondata);
-				return -1;
-			}
-		}
-
-		/// <summary>
-		/// The users with rights of their own in the conference; null on failure.
-		/// </summary>
-		public static Permission[] GetConferenceRights(SessionData sessiondata, string conf)
-		{
-			try
-			{
-				RalsaTec.Soap.ObjectLinkData[] links = new RalsaTec.Soap.ObjectProxy().getChildLinkList(sessiondata.sessionId, conf, USERLINK_RIGHTS);
-				if (links == null)
-					return new Permission[0];
-				Permission[] rights = new Permission[links.Length];
-				for (int i = 0; i < links.Length; i++)
-				{
-					rights[i].ezid = links[i].ezid;
-					rights[i].permission = links[i].permission;
-				}
-				return rights;
-			}
-			catch (Exception ex)
-			{
-				ReportFault("GetConferenceRights", ex, sessiondata);
-				return null;
-			}
 		}
 	}
 }

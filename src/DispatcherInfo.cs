@@ -258,8 +258,8 @@ namespace RalsaTec {
 
 		/// <summary>
 		/// Pages through the hits of the session's last query a screenful at a time, one
-		/// PrintSubject row each, as cmdListTexts does. status is the number of lines printed
-		/// above the first batch. Returns the number of rows listed.
+		/// PrintSubject row each (cmdListTexts, cmdListSubjects, cmdSearchGlobal). status is the
+		/// number of lines printed above the first batch. Returns the number of rows listed.
 		/// </summary>
 		private static int PrintQueryHits(SessionData sessiondata, int status) {
 			int loadevery = 0,
@@ -269,11 +269,17 @@ namespace RalsaTec {
 			string loading = "-LOADING SUBJECTS-";
 
 			status += 4;
+			// Each pass fetches one screenful, height - 1 rows. On the first pass the header lines
+			// are subtracted: with height 25 and both headings shown, status is 8, so 16 rows are
+			// fetched first and 24 rows after that.
 			do {
 				loadevery = sessiondata.userio.height - 1;
 				if (hit == 0) {
 					loadevery -= status;
 				}
+				// With fBlink set, the loading text is shown while the fetch runs and is erased
+				// afterwards with one backspace-space-backspace per character, so the cursor ends
+				// where it started.
 				if (sessiondata.user.Flag(UserFlags.fBlink)) {
 					sessiondata.userio.Write(loading);
 				}
@@ -287,6 +293,8 @@ namespace RalsaTec {
 					break;
 				headers = Util.convertDocumentDataToHeader(ddatas);
 				foreach (Header header in headers) {
+					// The third argument is true only for the first header printed across all
+					// batches.
 					PrintSubject(sessiondata, header, (hit++ == 0));
 					if (sessiondata.userio.userbreak)
 						break;
@@ -337,17 +345,14 @@ namespace RalsaTec {
 
 		/// <summary>
 		/// "Sök <ord>": texts whose contents hold the words, in all conferences when flag 32 is
-		/// set, else in the current one; "/a" searches all conferences and "/m" the current one.
+		/// set, else in the current one; "/m" searches the current one.
 		/// </summary>
 		public static void cmdSearchGlobal(SessionData sessiondata) {
 			IUserIO io = sessiondata.userio;
 			string words = sessiondata.parameters.Trim();
 			bool global = sessiondata.user.Flag(User.f_global_searches);
 
-			if (words.StartsWith("/a")) {
-				global = true;
-				words = words.Substring(2).Trim();
-			} else if (words.StartsWith("/m")) {
+			if (words.StartsWith("/m")) {
 				global = false;
 				words = words.Substring(2).Trim();
 			}
@@ -542,57 +547,6 @@ namespace RalsaTec {
 			}
 			io.NewLine();
 			io.WriteLine("Antal svar: {0}", votes.Length);
-		}
-	}
-
-	public static partial class Db {
-		/// <summary>
-		/// The user's EARLs, oldest first; null on failure.
-		/// </summary>
-		public static EarlDataRec[] GetURLList(SessionData sessiondata) {
-			try {
-				RalsaTec.Soap.EarlData[] list = new RalsaTec.Soap.EarlProxy().list(sessiondata.sessionId);
-				if (list == null)
-					return new EarlDataRec[0];
-				EarlDataRec[] result = new EarlDataRec[list.Length];
-				for (int i = 0; i < list.Length; i++) {
-					result[i].accessed = list[i].accessed;
-					result[i].accesses = list[i].accesses;
-					result[i].created = list[i].created;
-					result[i].earl = list[i].earl;
-					result[i].url = list[i].url;
-				}
-				return result;
-			} catch (System.Web.Services.Protocols.SoapException ex) {
-				Db.SoapException("GetURLList", ex, sessiondata);
-			} catch (System.Net.WebException ex) {
-				Db.WebException("GetURLList", ex, sessiondata);
-			} catch (Exception ex) {
-				Db.GeneralException("GetURLList", ex, sessiondata);
-			}
-			return null;
-		}
-
-		/// <summary>
-		/// The answers to a poll, one array per voter; null on failure.
-		/// </summary>
-		public static string[][] GetVoteLists(SessionData sessiondata, int docnum) {
-			try {
-				RalsaTec.Soap.StringArray[] lists = new RalsaTec.Soap.DocumentProxy().getVoteLists(sessiondata.sessionId, docnum);
-				if (lists == null)
-					return new string[0][];
-				string[][] result = new string[lists.Length][];
-				for (int i = 0; i < lists.Length; i++)
-					result[i] = (lists[i].strings == null) ? new string[0] : lists[i].strings;
-				return result;
-			} catch (System.Web.Services.Protocols.SoapException ex) {
-				Db.SoapException("GetVoteLists", ex, sessiondata);
-			} catch (System.Net.WebException ex) {
-				Db.WebException("GetVoteLists", ex, sessiondata);
-			} catch (Exception ex) {
-				Db.GeneralException("GetVoteLists", ex, sessiondata);
-			}
-			return null;
 		}
 	}
 }

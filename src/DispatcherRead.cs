@@ -140,11 +140,10 @@ namespace RalsaTec {
 		}
 
 		/// <summary>
-		/// Reviews the first text of the comment tree that the given text (default the last read
-		/// one) belongs to.
+		/// The text number in the parameters, by default the last read text; 0 when there is
+		/// none, after telling why.
 		/// </summary>
-		public static void cmdReviewFirstDocumentInTree(SessionData sessiondata) {
-			IUserIO io = sessiondata.userio;
+		private static int textArgument(SessionData sessiondata) {
 			string param = sessiondata.parameters.Trim();
 			int docnum = sessiondata.lastdoc;
 
@@ -152,11 +151,23 @@ namespace RalsaTec {
 				docnum = Util.StringToInt(param);
 			if (docnum <= 0) {
 				if (param == "")
-					io.WriteLine("Du har inte läst någon text ännu.");
+					sessiondata.userio.WriteLine("Du har inte läst någon text ännu.");
 				else
-					io.WriteLine("Felaktigt textnummer.");
-				return;
+					sessiondata.userio.WriteLine("Felaktigt textnummer.");
+				return 0;
 			}
+			return docnum;
+		}
+
+		/// <summary>
+		/// Reviews the first text of the comment tree that the given text (default the last read
+		/// one) belongs to.
+		/// </summary>
+		public static void cmdReviewFirstDocumentInTree(SessionData sessiondata) {
+			IUserIO io = sessiondata.userio;
+			int docnum = textArgument(sessiondata);
+			if (docnum <= 0)
+				return;
 
 			int root = Db.GetDocumentTreeRoot(sessiondata, docnum);
 			if (root <= 0) {
@@ -204,18 +215,9 @@ namespace RalsaTec {
 		/// </summary>
 		public static void cmdShowDocumentTree(SessionData sessiondata) {
 			IUserIO io = sessiondata.userio;
-			string param = sessiondata.parameters.Trim();
-			int docnum = sessiondata.lastdoc;
-
-			if (param != "")
-				docnum = Util.StringToInt(param);
-			if (docnum <= 0) {
-				if (param == "")
-					io.WriteLine("Du har inte läst någon text ännu.");
-				else
-					io.WriteLine("Felaktigt textnummer.");
+			int docnum = textArgument(sessiondata);
+			if (docnum <= 0)
 				return;
-			}
 
 			int root = Db.GetDocumentTreeRoot(sessiondata, docnum);
 			Document doc = (root > 0) ? Db.GetHeader(sessiondata, root) : null;

@@ -163,6 +163,20 @@ namespace RalsaTec {
 		}
 
 		/// <summary>
+		/// True when the user administers one of the text's receivers; such a user may move or
+		/// delete the text as its author may.
+		/// </summary>
+		private static bool isReceiverAdmin(SessionData sessiondata, Header header) {
+			if (header.receivers != null) {
+				foreach (Receiver recpnt in header.receivers) {
+					if (Db.HasPermission(sessiondata, recpnt.id, ConferencePermissions.a))
+						return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
 		/// Deletes a text, by default the last read one. The author may, and so may an
 		/// administrator of one of its receivers.
 		/// </summary>
@@ -185,15 +199,7 @@ namespace RalsaTec {
 				return;
 			}
 
-			bool recipientIsAdmin = false;
-			if (doc.header.receivers != null) {
-				foreach (Receiver recpnt in doc.header.receivers) {
-					if (Db.HasPermission(sessiondata, recpnt.id, ConferencePermissions.a)) {
-						recipientIsAdmin = true;
-						break;
-					}
-				}
-			}
+			bool recipientIsAdmin = isReceiverAdmin(sessiondata, doc.header);
 
 			if (doc.header.author != sessiondata.user.ezid && !recipientIsAdmin) {
 				io.WriteLine("Du har inga rättigheter att radera texten.");
@@ -304,22 +310,34 @@ namespace RalsaTec {
 		}
 
 		/// <summary>
-		/// Clears the footnote of one of the user's own texts, by default the last read one.
+		/// The text a footnote command (cmdFooter, cmdDeleteFooter) is about: the number in the
+		/// parameters, "märket" or "senaste", by default the last read text. 0 or less when the
+		/// parameters name no text.
 		/// </summary>
-		public static void cmdDeleteFooter(SessionData sessiondata) {
-			IUserIO io = sessiondata.userio;
+		private static int footerTextArgument(SessionData sessiondata) {
 			string str = sessiondata.parameters;
 
 			if (str == "")
 				str = sessiondata.lastdoc.ToString();
 
+			// str is never empty here, so these prefix checks only catch words like "m" or "sen".
+			// They only apply when a marked or latest text exists; otherwise the word fails
+			// conversion and is rejected by the caller.
 			if ("märket".StartsWith(str) && sessiondata.markeddoc > 0)
 				str = sessiondata.markeddoc.ToString();
 
 			if ("senaste".StartsWith(str) && sessiondata.senastdoc > 0)
 				str = sessiondata.senastdoc.ToString();
 
-			int textno = Util.StringToInt(str);
+			return Util.StringToInt(str);
+		}
+
+		/// <summary>
+		/// Clears the footnote of one of the user's own texts, by default the last read one.
+		/// </summary>
+		public static void cmdDeleteFooter(SessionData sessiondata) {
+			IUserIO io = sessiondata.userio;
+			int textno = footerTextArgument(sessiondata);
 			if (textno <= 0) {
 				io.WriteLine("Felaktigt textnummer.");
 				return;
@@ -424,49 +442,6 @@ namespace RalsaTec {
 				}
 			}
 			io.WriteLine("Raderade {0} hemlösa texter.", deleted);
-		}
-	}
-
-	public static partial class Db {
-		/// <summary>
-		/// Deletes a text. Returns 0 on success, -1 on failure.
-		/// </summary>
-		public static int DeleteDocument(SessionData sessiondata, int docnum) {
-			try {
-				new RalsaTec.Soap.DocumentProxy().drop(sessiondata.sessionId, docnum);
-				return 0;
-			} catch (Exception ex) {
-				ReportFault("DeleteDocument", ex, sessiondata);
-				return -1;
-			}
-		}
-
-		/// <summary>
-		/// Removes a receiver link of the given type from a text; the reverse of AddReceiver.
-		/// Returns 0 on success, -1 on failure.
-		/// </summary>
-		public static int RemoveReceiver(SessionData sessiondata, int docnum, string ezid, int type) {
-			try {
-				new RalsaTec.Soap.DocumentProxy().unlink(sessiondata.sessionId, docnum, new string[] { ezid }, (short)type, 0);
-				return 0;
-			} catch (Exception ex) {
-				ReportFault("RemoveReceiver", ex, sessiondata);
-				return -1;
-			}
-		}
-
-		/// <summary>
-		/// The caller has already taken the number off user.marks; the list is stored as it is
-		/// now.
-		/// </summary>
-		public static bool UnmarkDocument(SessionData sessiondata, int docnum) {
-			try {
-				new RalsaTec.Soap.ObjectProxy().setProperty(sessiondata.sessionId, sessiondata.user.ezid, "marks", Util.ArrayListToCommaSeparatedString(sessiondata.user.marks));
-				return true;
-			} catch (Exception ex) {
-				ReportFault("UnmarkDocument", ex, sessiondata);
-				return false;
-			}
 		}
 	}
 }

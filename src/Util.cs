@@ -1496,7 +1496,7 @@ namespace RalsaTec
                     res = "öppet";
                     break;
                 case (int)ConferenceAccess.ADMIN_PERMISSION | (int)ConferenceAccess.READ_PERMISSION | (int)ConferenceAccess.WRITE_PERMISSION | (int)ConferenceAccess.STATUS_PERMISSION:
-                    res = "anarki";
+                    res = "vidöppet";
                     break;
                 default:
                     res = "okänt (" + permission + ")";

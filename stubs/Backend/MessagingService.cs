@@ -130,9 +130,10 @@ namespace Backend
 			return accepted.ToArray();
 		}
 
-		/// <summary>The messages of these keys newer than committed. The client keeps one
-		/// committed (the highest updated seen) for all its keys, so the messages up to it are
-		/// delivered and dropped here.</summary>
+		/// <summary>The messages of these keys that were not returned before or are newer than
+		/// committed. The client keeps one committed (the highest updated it has seen) for all its
+		/// keys, so returned messages up to it are dropped here; a message that waited for a key
+		/// the client did not poll yet is returned however old.</summary>
 		public MessageKeyData[] pollListReliably(string[] keyList, long committed)
 		{
 			List<MessageKeyData> list = new List<MessageKeyData>();
@@ -142,8 +143,12 @@ namespace Backend
 					Listener l;
 					if (key == null || !Store.Listeners.TryGetValue(key, out l))
 						continue;
-					l.Queue.RemoveAll(delegate(MessageKeyData m) { return m.updated <= committed; });
+					int done = 0;
+					while (done < l.Sent && l.Queue[done].updated <= committed)
+						done++;
+					l.Queue.RemoveRange(0, done);
 					list.AddRange(l.Queue);
+					l.Sent = l.Queue.Count;
 				}
 			list.Sort(delegate(MessageKeyData a, MessageKeyData b) { return a.updated.CompareTo(b.updated); });
 			return list.ToArray();

@@ -32,6 +32,7 @@ namespace Backend
 			SoapDispatcher.Register(typeof(EarlProxy), new EarlService());
 			SoapDispatcher.Register(typeof(MessagingProxy), new MessagingService());
 			SoapDispatcher.Register(typeof(GoogleSearchService), new SearchService());
+			SoapDispatcher.Build();
 
 			// A plain TCP listener rather than HttpListener: the search requests come through the
 			// ini's httpproxy with the search API's absolute URI and Host, which Mono's HttpListener

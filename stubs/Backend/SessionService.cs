@@ -22,12 +22,12 @@ namespace Backend
 			return s.Key;
 		}
 
-		/// <summary>The open sessions of a user.</summary>
+		/// <summary>The open sessions of a user; null for a bad login (nothing to report).</summary>
 		public SessionKeyData[] query(string sysname, string password)
 		{
 			Obj user = Store.FindUser(sysname, password);
 			if (user == null)
-				throw new Fault("BADPASSWORD");
+				return null;
 			List<SessionKeyData> list = new List<SessionKeyData>();
 			foreach (Session s in Store.Sessions.Values)
 				if (s.User == user.Ezid)

@@ -23,6 +23,7 @@ namespace Backend
 		public XmlSerializer Response;
 		public object Service;
 		public MethodInfo Impl;		// null: not implemented by the stand-in
+		public string[] Keys;		// request namespace + " " + wrapper element name(s)
 	}
 
 	public static class SoapDispatcher
@@ -32,16 +33,16 @@ namespace Backend
 
 		/// <summary>Operations by request namespace + " " + wrapper element name.</summary>
 		static Dictionary<string, List<SoapOperation>> operations = new Dictionary<string, List<SoapOperation>>();
-		static int mappingKey = 0;
+		// One importer and one FromMappings for all proxies: much faster to start under Mono.
+		static SoapReflectionImporter importer = new SoapReflectionImporter();
+		static List<SoapOperation> ops = new List<SoapOperation>();
+		static List<XmlMapping> mappings = new List<XmlMapping>();
 
-		/// <summary>Answers the SOAP methods of a client proxy type with the methods of service.</summary>
+		/// <summary>Answers the SOAP methods of a client proxy type with the methods of service
+		/// (once Build has run).</summary>
 		public static void Register(Type proxy, object service)
 		{
-			SoapReflectionImporter importer = new SoapReflectionImporter();
 			importer.IncludeTypes(proxy);
-			List<SoapOperation> ops = new List<SoapOperation>();
-			List<XmlMapping> mappings = new List<XmlMapping>();
-			List<string[]> keys = new List<string[]>();
 			foreach (MethodInfo m in proxy.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 			{
 				SoapRpcMethodAttribute rpc = (SoapRpcMethodAttribute)Attribute.GetCustomAttribute(m, typeof(SoapRpcMethodAttribute));
@@ -76,29 +77,32 @@ namespace Backend
 				}
 				XmlMembersMapping inMap = importer.ImportMembersMapping(m.Name, rpc.RequestNamespace, inMembers, true, true);
 				XmlMembersMapping outMap = importer.ImportMembersMapping(m.Name + "Response", rpc.ResponseNamespace, outMembers, true, true);
-				inMap.SetKey("in" + (++mappingKey));
-				outMap.SetKey("out" + mappingKey);
+				inMap.SetKey("in" + ops.Count);
+				outMap.SetKey("out" + ops.Count);
 				mappings.Add(inMap);
 				mappings.Add(outMap);
 
 				op.Service = service;
 				op.Impl = service.GetType().GetMethod(m.Name, types);
-				ops.Add(op);
-
 				// Overloads are told apart by MessageName inside the proxy; answer that name too.
 				WebMethodAttribute wm = (WebMethodAttribute)Attribute.GetCustomAttribute(m, typeof(WebMethodAttribute));
 				if (wm != null && wm.MessageName != "")
-					keys.Add(new string[] { rpc.RequestNamespace + " " + m.Name, rpc.RequestNamespace + " " + wm.MessageName });
+					op.Keys = new string[] { rpc.RequestNamespace + " " + m.Name, rpc.RequestNamespace + " " + wm.MessageName };
 				else
-					keys.Add(new string[] { rpc.RequestNamespace + " " + m.Name });
+					op.Keys = new string[] { rpc.RequestNamespace + " " + m.Name };
+				ops.Add(op);
 			}
+		}
 
+		/// <summary>Makes the serializers of all registered operations.</summary>
+		public static void Build()
+		{
 			XmlSerializer[] serializers = XmlSerializer.FromMappings(mappings.ToArray());
 			for (int i = 0; i < ops.Count; i++)
 			{
 				ops[i].Request = serializers[2 * i];
 				ops[i].Response = serializers[2 * i + 1];
-				foreach (string key in keys[i])
+				foreach (string key in ops[i].Keys)
 				{
 					if (!operations.ContainsKey(key))
 						operations[key] = new List<SoapOperation>();

@@ -78,7 +78,8 @@ namespace Backend
 		public bool AllowPrivate = true;
 		public bool AllowPublic = true;
 		public bool AllowAnonymous = true;
-		public List<MessageKeyData> Queue = new List<MessageKeyData>();
+		public List<MessageKeyData> Queue = new List<MessageKeyData>();	// in order of updated
+		public int Sent;	// how many of Queue (from its start) a poll has returned
 	}
 
 	public class Earl

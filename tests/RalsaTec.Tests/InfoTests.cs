@@ -9,11 +9,6 @@ namespace RalsaTec.Tests
 		ServerFixture server;
 		public InfoTests(ServerFixture server) { this.server = server; }
 
-		static int Write(TelnetSession s, string input)
-		{
-			return int.Parse(Regex.Match(s.Command(input + "\r!spara"), @"Text (\d+) \S+ nu sparad").Groups[1].Value);
-		}
-
 		[Fact]
 		public void TidenVilkaAnvandareSenasteVersionHjalp()
 		{
@@ -41,7 +36,7 @@ namespace RalsaTec.Tests
 			{
 				Assert.Contains("Inloggningar    : 1", s.Command("status Test " + s.Name));
 				Assert.Contains("Status för Möteslappar", s.Command("status möteslappar"));
-				int n = Write(s, "skriv\rRubrik\rRad.");
+				int n = s.WriteText("skriv\rRubrik\rRad.");
 				Assert.Contains("Antal kommentarer: 0", s.Command("status " + n));
 				Assert.Contains("Okänt namn.", s.Command("status zzqqx"));
 				Assert.Contains("Text 99999 existerar inte.", s.Command("status 99999"));
@@ -54,7 +49,7 @@ namespace RalsaTec.Tests
 			using (TelnetSession s = server.LoginNewUser())
 			{
 				Assert.Contains("Du har inga markerade texter.", s.Command("lista markerade"));
-				int n = Write(s, "skriv\rOm " + s.Name + "\rEn kanelbulle.");
+				int n = s.WriteText("skriv\rOm " + s.Name + "\rEn kanelbulle.");
 				Assert.Matches(" " + n + " .*Om " + s.Name + "\n\n1 ärenden listade.", s.Command("lista ärenden"));
 				Assert.Matches(" " + n + " .*\n\n1 texter hittade.", s.Command("sök kanelbulle"));
 				Assert.Contains("Hittade inga texter som matchade.", s.Command("sök zzqqx"));
@@ -68,7 +63,7 @@ namespace RalsaTec.Tests
 		{
 			using (TelnetSession s = server.LoginNewUser())
 			{
-				int n = Write(s, "skriv mötesl\rHem" + s.Name + "\rRad.");
+				int n = s.WriteText("skriv mötesl\rHem" + s.Name + "\rRad.");
 				s.Command("subtrahera mottagare " + n + ",möteslappar");
 				Assert.Contains("1 ärenden listade.", s.Command("lista hemlösa Hem" + s.Name));
 			}
@@ -100,7 +95,7 @@ namespace RalsaTec.Tests
 				Assert.Contains("Fråga 1 (Envalsfråga, 1-3):\n  2: 1 (100%)", o);
 				Assert.Contains("Antal svar: 1", o);
 				Assert.Contains("Enkäten redovisas", b.Command("resultat " + n));
-				Assert.Contains("Texten är ingen enkät.", a.Command("resultat " + Write(a, "skriv\rVanlig\rRad.")));
+				Assert.Contains("Texten är ingen enkät.", a.Command("resultat " + a.WriteText("skriv\rVanlig\rRad.")));
 			}
 		}
 
@@ -112,8 +107,8 @@ namespace RalsaTec.Tests
 			using (TelnetSession b = server.LoginNewUser())
 			using (TelnetSession c = server.LoginNewUser())
 			{
-				int n1 = Write(a, "skriv mötesl\rBra " + a.Name + "\rRad.");
-				int n2 = Write(a, "skriv mötesl\rDålig " + a.Name + "\rRad.");
+				int n1 = a.WriteText("skriv mötesl\rBra " + a.Name + "\rRad.");
+				int n2 = a.WriteText("skriv mötesl\rDålig " + a.Name + "\rRad.");
 				b.Command("pucka " + n1 + ",");
 				c.Command("dissa " + n1 + ",\rja");
 				b.Command("dissa " + n2 + ",\rja");

@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace RalsaTec.Tests
@@ -9,18 +8,12 @@ namespace RalsaTec.Tests
 		ServerFixture server;
 		public ReadTests(ServerFixture server) { this.server = server; }
 
-		// Types a command and the editor lines after it, then !spara; returns the new number.
-		static int Write(TelnetSession s, string input)
-		{
-			return int.Parse(Regex.Match(s.Command(input + "\r!spara"), @"Text (\d+) \S+ nu sparad").Groups[1].Value);
-		}
-
 		[Fact]
 		public void Las()
 		{
 			using (TelnetSession s = server.LoginNewUser())
 			{
-				int n = Write(s, "skriv\rRubrik\rRad ett.");
+				int n = s.WriteText("skriv\rRubrik\rRad ett.");
 				string o = s.Command("l\u00e4s " + n);
 				Assert.Contains("Text " + n + " skriven av Test " + s.Name, o);
 				Assert.Contains("Rad ett.", o);
@@ -37,8 +30,8 @@ namespace RalsaTec.Tests
 		{
 			using (TelnetSession s = server.LoginNewUser())
 			{
-				int n = Write(s, "skriv\rEtt\rRad ett.");
-				Write(s, "skriv\rTva\rRad tva.");
+				int n = s.WriteText("skriv\rEtt\rRad ett.");
+				s.WriteText("skriv\rTva\rRad tva.");
 				s.Command("l\u00e4s " + n);
 				Assert.Contains("Rad tva.", s.Command("senaste"));
 				Assert.Contains("Rad ett.", s.Command("%" + n));
@@ -52,8 +45,8 @@ namespace RalsaTec.Tests
 		{
 			using (TelnetSession s = server.LoginNewUser())
 			{
-				int n = Write(s, "skriv\rRubrik\rRad ett.");
-				int c = Write(s, "kommentera " + n + "\rEn kommentar.");
+				int n = s.WriteText("skriv\rRubrik\rRad ett.");
+				int c = s.WriteText("kommentera " + n + "\rEn kommentar.");
 				Assert.Matches("\n " + n + " Test \\S+: Rubrik\n  \\*" + c + " Test ", s.Command("visa tr\u00e4d"));
 				Assert.Contains("Rad ett.", s.Command("-"));
 				Assert.Contains("ingen kommentar.", s.Command("-"));
@@ -69,8 +62,8 @@ namespace RalsaTec.Tests
 			using (TelnetSession a = server.LoginNewUser())
 			using (TelnetSession b = server.LoginNewUser())
 			{
-				int n = Write(a, "brev Test " + b.Name + "\rTill dig\rHej.");
-				int c = Write(a, "kommentera " + n + "\rSvar.");
+				int n = a.WriteText("brev Test " + b.Name + "\rTill dig\rHej.");
+				int c = a.WriteText("kommentera " + n + "\rSvar.");
 				Assert.Contains("Kommentar i text " + c, b.Command("\u00e5terse text " + n));
 				Assert.Contains("r tom.", b.Command("visa kommentarsstacken"));
 				b.Command("l\u00e4s " + n);

@@ -267,6 +267,12 @@ namespace RalsaTec.Tests
 			return s;
 		}
 
+		/// <summary>Types a command and the editor lines after it, then !spara; returns the new text's number.</summary>
+		public int WriteText(string input)
+		{
+			return int.Parse(Regex.Match(Command(input + "\r!spara"), @"Text (\d+) \S+ nu sparad").Groups[1].Value);
+		}
+
 		public void Dispose()
 		{
 			client.Close();

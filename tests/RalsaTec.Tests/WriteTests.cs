@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace RalsaTec.Tests
@@ -11,18 +10,12 @@ namespace RalsaTec.Tests
 
 		const string Saved = @"Text (\d+) \S+ nu sparad";
 
-		// Types a command and the editor lines after it, then !spara; returns the new number.
-		static int Write(TelnetSession s, string input)
-		{
-			return int.Parse(Regex.Match(s.Command(input + "\r!spara"), Saved).Groups[1].Value);
-		}
-
 		[Fact]
 		public void Kommentera()
 		{
 			using (TelnetSession s = server.LoginNewUser())
 			{
-				int n = Write(s, "skriv\rRubrik\rRad ett.");
+				int n = s.WriteText("skriv\rRubrik\rRad ett.");
 				string o = s.Command("kommentera " + n + "\rEn kommentar.\r!spara");
 				Assert.Contains("Kommentar till text " + n, o);
 				Assert.Contains("Mottagare: Test " + s.Name, o);
@@ -39,7 +32,7 @@ namespace RalsaTec.Tests
 			using (TelnetSession a = server.LoginNewUser())
 			using (TelnetSession b = server.LoginNewUser())
 			{
-				int n = Write(a, "skriv m\u00f6tesl\rLapp\rRad ett.");
+				int n = a.WriteText("skriv m\u00f6tesl\rLapp\rRad ett.");
 				string o = b.Command("personlig " + n + "\rBara till dig.\r!spara");
 				Assert.Contains("personlig kommentar till Test " + a.Name, o);
 				Assert.DoesNotContain("teslappar", o);
@@ -67,7 +60,7 @@ namespace RalsaTec.Tests
 		{
 			using (TelnetSession s = server.LoginNewUser())
 			{
-				int n = Write(s, "skriv\rBort\rRad.");
+				int n = s.WriteText("skriv\rBort\rRad.");
 				Assert.Contains("Text " + n + " raderad.", s.Command("radera text " + n + "\rja"));
 				Assert.Contains("Text " + n + " existerar inte.", s.Command("radera text " + n));
 			}
@@ -78,7 +71,7 @@ namespace RalsaTec.Tests
 		{
 			using (TelnetSession s = server.LoginNewUser())
 			{
-				int n = Write(s, "skriv\rMottagare\rRad.");
+				int n = s.WriteText("skriv\rMottagare\rRad.");
 				string me = n + ",test " + s.Name;
 				Assert.Contains("Subtraherade mottagare Test " + s.Name, s.Command("subtrahera mottagare " + me));
 				Assert.Contains("inte mottagare till text " + n, s.Command("subtrahera mottagare " + me));
@@ -91,7 +84,7 @@ namespace RalsaTec.Tests
 		{
 			using (TelnetSession s = server.LoginNewUser())
 			{
-				int n = Write(s, "skriv\rHeml\rRad.");
+				int n = s.WriteText("skriv\rHeml\rRad.");
 				s.Command("subtrahera mottagare " + n + ",test " + s.Name);
 				Assert.Contains("Raderade 1 heml", s.Command("radera heml\rja"));
 				Assert.Contains("Hittade inga heml", s.Command("radera heml"));
@@ -103,7 +96,7 @@ namespace RalsaTec.Tests
 		{
 			using (TelnetSession s = server.LoginNewUser())
 			{
-				int n = Write(s, "skriv\rNot\rRad.");
+				int n = s.WriteText("skriv\rNot\rRad.");
 				s.Command("fotnot " + n + "\rEn fotnot");
 				Assert.Contains("Fotnoten raderad.", s.Command("radera fotnot " + n + "\rja"));
 				Assert.Contains("Texten har ingen fotnot.", s.Command("radera fotnot " + n));
@@ -115,7 +108,7 @@ namespace RalsaTec.Tests
 		{
 			using (TelnetSession s = server.LoginNewUser())
 			{
-				int n = Write(s, "skriv\rMark\rRad.");
+				int n = s.WriteText("skriv\rMark\rRad.");
 				s.Command("markera " + n);
 				Assert.Contains("Text " + n + " avmarkerad.", s.Command("avmarkera " + n));
 				Assert.Contains("inte markerad", s.Command("avmarkera " + n));
