@@ -16,6 +16,7 @@ namespace RalsaTec.Tests
 			using (TelnetSession a = server.LoginNewUser())
 			using (TelnetSession b = server.LoginNewUser())
 			{
+				a.ReadUntil(Full(b) + " har loggat in.");
 				Assert.Contains("Meddelandet sänt.", a.Command("säg " + Full(b) + ",hej du"));
 				b.ReadUntil(Full(a) + ": hej du");
 				Assert.Contains("Meddelandet sänt.", b.Command("svara tack"));
@@ -118,6 +119,8 @@ namespace RalsaTec.Tests
 				Assert.Contains("Välkommen", a.Command(a.Password));
 				using (TelnetSession b = server.LoginNewUser())
 				{
+					// Once a has seen b log in, the who-list that b's "säg" looks a up in is fresh.
+					a.ReadUntil(Full(b) + " har loggat in.");
 					b.Command("säg " + Full(a) + ",igen");
 					a.ReadUntil(Full(b) + ": igen");
 				}

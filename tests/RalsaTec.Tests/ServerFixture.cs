@@ -253,13 +253,27 @@ namespace RalsaTec.Tests
 		public string Command(string line)
 		{
 			Send(line + "\r");
+			return Prompt(line.Split('\r')[0]);
+		}
+
+		/// <summary>The output until the prompt is back after the echo of what was typed (its last
+		/// run of printable characters, or as many '*' for a password), so a notice that reprints
+		/// the prompt does not end the wait.</summary>
+		string Prompt(string echo)
+		{
 			DateTime end = DateTime.Now.AddSeconds(15);
+			echo = Regex.Replace(echo, "^.*[\\x00-\\x1f]", "");
 			while (true)
 			{
-				if (seen.ToString().EndsWith("-> ") && seen.Length > read && !Fill(300))
+				string text = seen.ToString();
+				int after = text.IndexOf(echo, read);
+				if (after < 0)
+					after = text.IndexOf(new string('*', echo.Length), read);
+				if (after >= 0 && text.EndsWith("-> ") && text.Length - 3 >= after + echo.Length
+					&& text.Length > read && !Fill(300))
 					break;
 				if (DateTime.Now > end)
-					throw new Exception("No prompt after \"" + line + "\": " + seen.ToString(read, seen.Length - read));
+					throw new Exception("No prompt after \"" + echo + "\": " + seen.ToString(read, seen.Length - read));
 				Fill(500);
 			}
 			string s = seen.ToString(read, seen.Length - read);
