@@ -529,19 +529,22 @@ namespace RalsaTec
 					docnums[i] = templist[index + i].id;
 				}
 				Header[] headerlist = Db.GetHeaderList(sessiondata, docnums, 0, docnums.Length);
+				if (headerlist.Length == 0)
+					continue;
 
 				// Insert headers in a hash table
 				System.Collections.Hashtable hashlist = new System.Collections.Hashtable(headerlist.Length);
 				for (int i=0; i<headerlist.Length; i++)
 					hashlist.Add(headerlist[i].docnum, headerlist[i]);
 
-				// Run through them again and write the comments; a text whose header could not
-				// be fetched is printed without it.
-				for (int listindex=0; listindex < docnums.Length && !sessiondata.userio.userbreak; listindex++)
+				// Run through them again and write the comments
+				for (int listindex=0; listindex < headerlist.Length && !sessiondata.userio.userbreak; listindex++)
 				{
+					// Headers are indexed by the list position, assuming GetHeaderList returns
+					// them in request order; a missing entry is printed without its header.
 					if (hashlist.ContainsKey(templist[index+listindex].id))
 					{
-						PrintSubjectFeedbackData(sessiondata, (Header) hashlist[templist[index+listindex].id],
+						PrintSubjectFeedbackData(sessiondata, headerlist[listindex],
 								templist[index + listindex], (index+listindex==0));
 					}
 					else
@@ -552,8 +555,9 @@ namespace RalsaTec
 								(index+listindex==0));
 					}
 				} // End for each header in the list
-				// Together with the loop's index++, this advances past this screenful.
-				index += docnums.Length - 1;
+				// Together with the loop's index++, this advances by the number of headers
+				// returned.
+				index += headerlist.Length - 1;
 			} // End for each block in the complete result list
 		}
 
@@ -666,19 +670,20 @@ namespace RalsaTec
 					docnums[i] = templist[index + i].id;
 				}
 				Header[] headerlist = Db.GetHeaderList(sessiondata, docnums, 0, docnums.Length);
+				if (headerlist.Length == 0)
+					continue;
 
 				// Insert headers in a hash table
 				System.Collections.Hashtable hashlist = new System.Collections.Hashtable(headerlist.Length);
 				for (int i=0; i<headerlist.Length; i++)
 					hashlist.Add(headerlist[i].docnum, headerlist[i]);
 
-				// Run through them again and write the comments; a text whose header could not
-				// be fetched is printed without it.
-				for (int listindex=0; listindex < docnums.Length && !sessiondata.userio.userbreak; listindex++)
+				// Run through them again and write the comments
+				for (int listindex=0; listindex < headerlist.Length && !sessiondata.userio.userbreak; listindex++)
 				{
 					if (hashlist.ContainsKey(templist[index+listindex].id))
 					{
-						PrintSubjectFeedbackData(sessiondata, (Header) hashlist[templist[index+listindex].id],
+						PrintSubjectFeedbackData(sessiondata, headerlist[listindex],
 								templist[index + listindex], (index+listindex==0));
 					}
 					else
@@ -689,7 +694,7 @@ namespace RalsaTec
 								(index+listindex==0));
 					}
 				} // End for each header in the list
-				index += docnums.Length - 1;
+				index += headerlist.Length - 1;
 			} // End for each block in the complete result list
 		}
 

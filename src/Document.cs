@@ -2581,9 +2581,7 @@ namespace RalsaTec
 
 			for (int l = 0; l < s.Length; l++) {
 
-				// A '\n' still fits on a full row (buff has room for it), so it ends the row there
-				// instead of being carried into the next one.
-				if (count >= maxline && s[l] != '\n') { // if row is full
+				if (count >= maxline) { // if row is full
 
 					int breakcount = count;
 					for (; breakcount > 0; breakcount--) {
@@ -2617,7 +2615,7 @@ namespace RalsaTec
 					count = count - breakcount;
 					buff[count++] = s[l];
 
-				} else if (count < maxline || s[l] == '\n') { // if the row is not fully written to
+				} else if (count < maxline) { // if the row is not fully written to
 
 					// Control characters other than '\n', and code 155, are dropped.
 					if ((s[l] >= ' ' && s[l] != 155) || s[l] == '\n') { // if the char is legal
