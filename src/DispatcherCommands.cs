@@ -253,7 +253,6 @@ namespace RalsaTec
 				sessiondata.userio.WriteLine("\"Alias <ord> <text att byta ord mot>\" ger ett fritext-alias");
 				sessiondata.userio.WriteLine("\"Alias ^<ord> <text att byta ord mot>\" gäller bara först på raden");
 				sessiondata.userio.WriteLine("\"Alias &<ord> <kommando>\" skapar ett alias till ett kommando");
-				sessiondata.userio.WriteLine("\"Alias %<ord> <text med %1..%8 och %*>\" gäller först på raden och tar argument");
 				sessiondata.userio.WriteLine("\"Alias <ord>\" för att ta bort ett alias");
 				sessiondata.userio.NewLine();
 				sessiondata.userio.WriteLine("OBS!!! <ord> som innehåller '_' kommer automatiskt att expanderas till ' '");
@@ -295,11 +294,6 @@ namespace RalsaTec
 				if("&alias".IndexOf(a.Trim().ToLower()) >= 0)
 				{
 					sessiondata.userio.WriteLine("Du kan inte göra ett alias som krockar med '&alias'.");
-					return;
-				}
-				if("%alias".IndexOf(a.Trim().ToLower()) >= 0)
-				{
-					sessiondata.userio.WriteLine("Du kan inte göra ett alias som krockar med '%alias'.");
 					return;
 				}
 				for(int x = 0; x < sessiondata.user.aliases.Length; x ++)

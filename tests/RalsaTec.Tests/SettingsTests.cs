@@ -78,7 +78,7 @@ namespace RalsaTec.Tests
 			TelnetSession s = server.LoginNewUser();
 			Assert.Contains("Alias '^Lf' skapat.", s.Command("alias ^Lf lista flaggor"));
 			Assert.Contains("Diverse", s.Command("Lf"));
-			Assert.Contains("krockar med '%alias'", s.Command("alias %al läs"));
+			Assert.Contains("krockar med '&alias'", s.Command("alias &al läs"));
 			Assert.Contains("Alias '^Lf' borttaget.", s.Command("alias ^Lf"));
 			s.Dispose();
 		}
