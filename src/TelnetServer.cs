@@ -252,7 +252,34 @@ namespace RalsaTec
 
 							case 0x04: /* kill */
 								Console.WriteLine("");
-								Console.WriteLine("Not implemented");
+								// The argument is a login name, as ps lists it.
+								RalsaTec.SessionData victim = null;
+								ArrayList active = RalsaTec.SessionCache.GetSessionList();
+								if (active != null)
+								{
+									lock (typeof(RalsaTec.SessionCache))
+									{
+										foreach (RalsaTec.SessionData sd in active)
+										{
+											if (sd.userio.username.ToLower() == command.Trim().ToLower())
+											{
+												victim = sd;
+												break;
+											}
+										}
+									}
+								}
+								if (victim == null)
+								{
+									Console.WriteLine("No session for '{0}'.", command.Trim());
+								}
+								else
+								{
+									victim.SaveUserData();
+									RalsaTec.SessionCache.Remove(victim);
+									RalsaTec.SessionCache.terminateSession(victim);
+									Console.WriteLine("Session for {0} killed.", victim.user.name);
+								}
 								i = anycase.Length;
 								break;
 

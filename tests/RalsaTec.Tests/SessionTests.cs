@@ -24,6 +24,17 @@ namespace RalsaTec.Tests
 		}
 
 		[Fact]
+		public void ConsoleKillsASession()
+		{
+			using (TelnetSession s = server.LoginNewUser())
+			{
+				Assert.Contains("No session for 'ingen'.", server.Console("kill ingen"));
+				Assert.Contains("Session for Test " + s.Name + " killed.", server.Console("kill " + s.Name));
+				Assert.DoesNotContain("Test " + s.Name, server.Console("ps"));
+			}
+		}
+
+		[Fact]
 		public void NewUserLogsInAndSettingsSurviveLogout()
 		{
 			TelnetSession s = server.LoginNewUser();
