@@ -334,8 +334,14 @@ namespace RalsaTec
 		{
 			try
 			{
+				Conference old = GetConference(sessiondata, conf);
 				new ObjectProxy().setParent(sessiondata.sessionId, conf, newParent);
 				ClearConferenceCache(sessiondata, conf);
+				ClearConferenceCache(sessiondata, newParent);
+				if (old != null)
+				{
+					ClearConferenceCache(sessiondata, old.parent);
+				}
 				sessiondata.conftree = null;
 				return 0;
 			}
@@ -466,6 +472,7 @@ namespace RalsaTec
 			{
 				string ezid = new ObjectProxy().create(sessiondata.sessionId, (short)DbTypes.CONFERENCE,
 					name, "", "", (short)permission, parent);
+				ClearConferenceCache(sessiondata, parent);
 				ClearConfnameCache(sessiondata);
 				sessiondata.conftree = null;
 				return ezid;
@@ -484,8 +491,13 @@ namespace RalsaTec
 		{
 			try
 			{
+				Conference old = GetConference(sessiondata, conf);
 				new ObjectProxy().drop(sessiondata.sessionId, conf);
 				ClearConferenceCache(sessiondata, conf);
+				if (old != null)
+				{
+					ClearConferenceCache(sessiondata, old.parent);
+				}
 				ClearConfnameCache(sessiondata);
 				ClearPermissionCache(sessiondata, conf);
 				sessiondata.conftree = null;
@@ -643,13 +655,17 @@ namespace RalsaTec
 		}
 
 		/// <summary>
-		/// The current conference counts its unread list; other conferences are taken from
-		/// unreadcountlist, asking the backend once for a member conference not in it.
-		/// Non-members give 0.
+		/// The current conference counts its unread list, loading it when there is none; other
+		/// conferences are taken from unreadcountlist, asking the backend once for a member
+		/// conference not in it. Non-members give 0.
 		/// </summary>
 		public static int GetUnreadCount(SessionData sessiondata, string conf)
 		{
 			int[] unreadlist = sessiondata.unreadlist;
+			if (conf == sessiondata.currentconf && unreadlist == null)
+			{
+				unreadlist = GetUnreadList(sessiondata, conf);
+			}
 			if (conf == sessiondata.currentconf && unreadlist != null)
 			{
 				return unreadlist.Length;
@@ -1045,10 +1061,6 @@ namespace RalsaTec
 				{
 					return null;
 				}
-				if (markRead)
-				{
-					sessiondata.user.nRead++;
-				}
 				return BundleToDocument(sessiondata, b, width);
 			}
 			catch (Exception ex)
@@ -1216,10 +1228,6 @@ namespace RalsaTec
 				else
 				{
 					user.nWritten++;
-					if (doc.doctype == Document.DOCTYPE_POLL)
-					{
-						user.nQuestionaires++;
-					}
 				}
 				return docnum;
 			}

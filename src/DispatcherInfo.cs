@@ -213,7 +213,7 @@ namespace RalsaTec {
 
 		private static void StatusUser(SessionData sessiondata, string ezid) {
 			IUserIO io = sessiondata.userio;
-			User user = Db.GetUser(sessiondata, ezid, true);
+			User user = (ezid == sessiondata.user.ezid) ? sessiondata.user : Db.GetUser(sessiondata, ezid, true);
 			if (user == null) {
 				io.WriteLine("Kunde inte hämta användaren.");
 				return;

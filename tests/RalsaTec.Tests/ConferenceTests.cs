@@ -111,9 +111,12 @@ namespace RalsaTec.Tests
 
 				a.Command("gå " + child);
 				Assert.Contains("till sig sj", a.Command("flytta möte " + child));
+				Assert.Matches("Underm.ten +: 0", a.Command("status " + parent));
 				Assert.Contains("flyttat.", Confirm(a, "flytta möte " + parent));
 				Assert.Contains(child, a.Command("lista hierarki " + parent));
 				Assert.Contains("har underm", a.Command("radera möte " + parent));
+				Assert.Contains("raderat.", Confirm(a, "radera möte " + child));
+				Assert.Contains("raderat.", Confirm(a, "radera möte " + parent));
 			}
 		}
 	}

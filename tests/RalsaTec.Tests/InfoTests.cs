@@ -28,7 +28,8 @@ namespace RalsaTec.Tests
 			}
 		}
 
-		// A person, a conference, a text; an unknown name and text are refused.
+		// A person, a conference, a text; an unknown name and text are refused. Reading, writing
+		// and a poll count once each in one's own status at once.
 		[Fact]
 		public void Status()
 		{
@@ -38,6 +39,9 @@ namespace RalsaTec.Tests
 				Assert.Contains("Status för Möteslappar", s.Command("status möteslappar"));
 				int n = s.WriteText("skriv\rRubrik\rRad.");
 				Assert.Contains("Antal kommentarer: 0", s.Command("status " + n));
+				s.Command("skriv mötesl\rFrukt\rVilken?\r## s:3\r!enkät\r");
+				s.Command("läs " + n);
+				Assert.Matches("Lästa texter +: 1\n +Skrivna texter +: 2\n.*\n.*\n +Enkäter +: 1\n", s.Command("status Test " + s.Name));
 				Assert.Contains("Okänt namn.", s.Command("status zzqqx"));
 				Assert.Contains("Text 99999 existerar inte.", s.Command("status 99999"));
 			}

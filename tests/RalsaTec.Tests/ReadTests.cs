@@ -55,7 +55,8 @@ namespace RalsaTec.Tests
 			}
 		}
 
-		// Reading a text puts its unread comments on the reply stack; reviewing it does not.
+		// Reading a text puts its unread comments on the reply stack; reviewing it does not. Enter
+		// reads the comment, and then nothing unread is left.
 		[Fact]
 		public void ReplyStack()
 		{
@@ -68,7 +69,9 @@ namespace RalsaTec.Tests
 				Assert.Contains("r tom.", b.Command("visa kommentarsstacken"));
 				b.Command("l\u00e4s " + n);
 				Assert.Contains("\n" + c + "\n", b.Command("visa kommentarsstacken"));
-				Assert.Contains("Text " + c + " skriven", b.Command("n\u00e4sta kommentar"));
+				string o = b.Command("");
+				Assert.Contains("Text " + c + " skriven", o);
+				Assert.DoesNotContain("(L\u00e4s n\u00e4sta text)", o);
 				Assert.Contains("r tom.", b.Command("visa kommentarsstacken"));
 			}
 		}

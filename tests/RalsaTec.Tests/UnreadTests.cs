@@ -128,9 +128,11 @@ namespace RalsaTec.Tests
 				Assert.Contains("Hittade inget annat möte", b.Command("nästa möte"));
 				b.Command("gå " + k);
 				Assert.Contains("Skapade filter", b.Command("filtrera Test " + a.Name));
+				Assert.Contains("Du har inga olästa texter.", b.Command("var"));
 				Assert.Contains("inga olästa texter i detta möte", b.Command("lista olästa"));
 				Assert.Contains("Författare=Test " + a.Name, b.Command("lista filter"));
 				Assert.Contains("Filter 1 raderat.", b.Command("radera filter 1"));
+				Assert.Contains("Du har en oläst text.", b.Command("var"));
 				Assert.Contains("Listade en oläst text.", b.Command("lista olästa"));
 			}
 		}
