@@ -655,6 +655,23 @@ namespace RalsaTec
 		}
 
 		/// <summary>
+		/// The unread count of each conference another user is a member of, as the backend gives
+		/// it (only to the user and the sysop). Null when refused or on failure.
+		/// </summary>
+		public static ObjectUnreadData[] GetUnreadCountList(SessionData sessiondata, string user)
+		{
+			try
+			{
+				return new ObjectProxy().getObjectUnreadList(sessiondata.sessionId, user);
+			}
+			catch (Exception ex)
+			{
+				ReportFault("GetUnreadCountList", ex, sessiondata);
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// The current conference counts its unread list, loading it when there is none; other
 		/// conferences are taken from unreadcountlist, asking the backend once for a member
 		/// conference not in it. Non-members give 0.

@@ -377,19 +377,50 @@ namespace RalsaTec
 		}
 
 		/// <summary>
-		/// "Lista nyheter": the number of unread texts in each conference the user is a member of,
-		/// in priority order.
+		/// "Lista nyheter (<person>)": the number of unread texts in each conference the user (or
+		/// the person named) is a member of, in priority order.
 		/// </summary>
 		public static void cmdListNews(SessionData sessiondata)
 		{
 			IUserIO io = sessiondata.userio;
-			int confs = 0;
+			int confs = 0, total = 0;
+			string who = "Du";
+			RalsaTec.Soap.ObjectUnreadData[] counts = null;
+			string param = sessiondata.parameters.Trim();
 
-			foreach (string conf in sessiondata.user.members)
+			// "Lista nyheter <person>": the backend's counts for that user.
+			if (param != "")
+			{
+				string ezid = sessiondata.parser.ParseName(param, 1);
+				if (ezid == "nomatch")
+				{
+					io.WriteLine("Okänt namn");
+					return;
+				}
+				if (ezid == "ambigous")
+				{
+					io.WriteLine("Flertydigt namn");
+					return;
+				}
+				if (ezid != sessiondata.user.ezid)
+				{
+					who = Db.NameFromId(sessiondata, ezid);
+					counts = Db.GetUnreadCountList(sessiondata, ezid);
+					if (counts == null)
+					{
+						io.WriteLine("Du har inte rätt att lista nyheter för {0}.", who);
+						return;
+					}
+				}
+			}
+
+			int count = (counts == null) ? sessiondata.user.members.Length : counts.Length;
+			for (int i = 0; i < count; i++)
 			{
 				if (io.userbreak)
 					return;
-				int n = Db.GetUnreadCount(sessiondata, conf);
+				string conf = (counts == null) ? sessiondata.user.members[i] : counts[i].ezid;
+				int n = (counts == null) ? Db.GetUnreadCount(sessiondata, conf) : counts[i].count;
 				if (n <= 0)
 					continue;
 				if (confs == 0)
@@ -398,17 +429,18 @@ namespace RalsaTec
 					io.WriteLine(" ------  ----");
 				}
 				io.WriteLine("{0}  {1}{2}", n.ToString().PadLeft(7), Db.NameFromId(sessiondata, conf),
-					Util.isAwaitedConference(sessiondata, conf) ? " (avvaktas)" : "");
+					(counts == null && Util.isAwaitedConference(sessiondata, conf)) ? " (avvaktas)" : "");
 				confs++;
+				total += n;
 			}
 
 			if (confs == 0)
 			{
-				io.WriteLine("Du har inga olästa texter.");
+				io.WriteLine("{0} har inga olästa texter.", who);
 				return;
 			}
 			io.NewLine();
-			io.WriteLine("Du har {0} i {1}.", Util.NiceWrite(sessiondata, Util.getTotalUnreadDocuments(sessiondata), "inga olästa texter", "oläst text", "olästa texter"),
+			io.WriteLine("{0} har {1} i {2}.", who, Util.NiceWrite(sessiondata, total, "inga olästa texter", "oläst text", "olästa texter"),
 				confs == 1 ? "ett möte" : Util.NiceWrite(sessiondata, confs, "", "möte", "möten"));
 		}
 

@@ -1045,13 +1045,13 @@ namespace RalsaTec
 		}
 
 		/// <summary>
-		/// Follows the comment chain steps steps up from the text replyTo. Returns -1, after
-		/// saying so, when a text on the way does not exist.
+		/// Follows the comment chain steps steps up from the text replyTo. Returns 0 when the
+		/// chain ends before that, and -1, after saying so, when a text on the way does not exist.
 		/// </summary>
 		public static int FollowReplyTo(SessionData sessiondata, int replyTo, int steps)
 		{
 			int lastdocnum = replyTo;
-			for (int i = 0; i < steps; i++) {
+			for (int i = 0; i < steps && lastdocnum > 0; i++) {
 				Document d = Db.GetDocument(sessiondata, lastdocnum);
 				if (d == null) {
 					sessiondata.userio.WriteLine("Texten finns inte.");

@@ -293,7 +293,7 @@ namespace RalsaTec
 			commands.Add(new ParseCommand("Radera (alla) hemlösa", "radera hemlösa", null,  new parseFuncDelegate(Dispatcher.cmdDeleteOrphants)));
 			commands.Add(new ParseCommand("(Läsa) senaste (texten)", "senaste", null,  new parseFuncDelegate(Dispatcher.cmdReadLastDocument)));
 			commands.Add(new ParseCommand("Visa (text) träd", "visa träd", null,  new parseFuncDelegate(Dispatcher.cmdShowDocumentTree)));
-			commands.Add(new ParseCommand("Lista (alla) texter", "lista texter", null,  new parseFuncDelegate(Dispatcher.cmdNotImplemented)));
+			commands.Add(new ParseCommand("Lista (alla) texter", "lista texter", null,  new parseFuncDelegate(Dispatcher.cmdListTexts)));
 			commands.Add(new ParseCommand("Filtrera (användare)", "filtrera", null,  new parseFuncDelegate(Dispatcher.cmdFilter)));
 			commands.Add(new ParseCommand("(Skapa) url", "url", null,  new parseFuncDelegate(Dispatcher.cmdUrl)));
 			commands.Add(new ParseCommand("Lista (mina) urler", "lista urler", null,  new parseFuncDelegate(Dispatcher.cmdListUrls)));

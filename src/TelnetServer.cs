@@ -327,16 +327,18 @@ namespace RalsaTec
 								int totThreads = 0;
 
 								// Lists operating-system threads of the process, not only those
-								// this program started.
+								// this program started. Under Mono some entries are null: they are
+								// only counted.
 								foreach (System.Diagnostics.ProcessThread thread in threads)
 								{
+									totThreads++;
+									if (thread == null)
+										continue;
 									Console.WriteLine("Thread {0} {1} {2} {3}",
 										thread.Id.ToString().PadRight(7, ' '),
 										thread.ThreadState.ToString().PadRight(10, ' '),
 										thread.TotalProcessorTime.ToString().PadRight(20, ' '),
 										thread.UserProcessorTime.ToString().PadRight(20, ' '));
-
-									totThreads++;
 								}
 
 								Console.WriteLine("");

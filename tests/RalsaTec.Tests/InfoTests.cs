@@ -55,6 +55,9 @@ namespace RalsaTec.Tests
 				Assert.Contains("Du har inga markerade texter.", s.Command("lista markerade"));
 				int n = s.WriteText("skriv\rOm " + s.Name + "\rEn kanelbulle.");
 				Assert.Matches(" " + n + " .*Om " + s.Name + "\n\n1 ärenden listade.", s.Command("lista ärenden"));
+				Assert.Matches(" " + n + " .*Om " + s.Name + "\n", s.Command("lista texter"));
+				Assert.Matches(" " + n + " .*Om " + s.Name + "\n\n1 texter listade.", s.Command("lista texter av Test " + s.Name));
+				Assert.Contains("Okänt användarnamn.", s.Command("lista texter av zzqqx"));
 				Assert.Matches(" " + n + " .*\n\n1 texter hittade.", s.Command("sök kanelbulle"));
 				Assert.Contains("Hittade inga texter som matchade.", s.Command("sök zzqqx"));
 				s.Command("markera " + n);

@@ -48,6 +48,7 @@ namespace RalsaTec.Tests
 				int n = s.WriteText("skriv\rRubrik\rRad ett.");
 				int c = s.WriteText("kommentera " + n + "\rEn kommentar.");
 				Assert.Matches("\n " + n + " Test \\S+: Rubrik\n  \\*" + c + " Test ", s.Command("visa tr\u00e4d"));
+				Assert.Contains("Texten \u00e4r ingen kommentar.", s.Command("\u00e5terse kommenterade -5"));
 				Assert.Contains("Rad ett.", s.Command("-"));
 				Assert.Contains("ingen kommentar.", s.Command("-"));
 				Assert.Contains("Text " + n + " skriven", s.Command("\u00e5terse f\u00f6rsta " + c));

@@ -20,6 +20,8 @@ namespace RalsaTec.Tests
 				Assert.Contains("Test " + s.Name, server.Console("ps"));
 				Assert.Contains("Sessions in SessionCache", server.Console("status"));
 				Assert.Contains("Available commands", server.Console("help"));
+				Assert.Matches("Total [1-9][0-9]* threads", server.Console("top"));
+				Assert.Contains("Du befinner dig i", s.Command("var"));
 			}
 		}
 

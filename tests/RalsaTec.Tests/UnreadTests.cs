@@ -36,6 +36,10 @@ namespace RalsaTec.Tests
 					Write(a, "brev Test " + b.Name, "Hej");
 				Thread.Sleep(3000);
 				Assert.Contains("Du har tre olästa texter i ett möte.", b.Command("lista nyheter"));
+				Assert.Contains("Du har inte rätt att lista nyheter för Test " + b.Name + ".", a.Command("lista nyheter Test " + b.Name));
+				Assert.Contains("Okänt namn", a.Command("lista nyheter zzqqx"));
+				using (TelnetSession sysop = server.Login(server.SysopName, server.SysopPassword))
+					Assert.Contains("Test " + b.Name + " har tre olästa texter i ett möte.", sysop.Command("lista nyheter Test " + b.Name));
 				Assert.Contains("Du har nu en oläst text i Test " + b.Name, b.Command("endast 1"));
 				Assert.Contains("Listade en oläst text.", b.Command("lista olästa"));
 				Assert.Contains("Felaktigt antal.", b.Command("endast x"));
