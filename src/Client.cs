@@ -60,6 +60,7 @@ namespace RalsaTec {
 					while((line = f.ReadLine()) != null) {
 						userio.WriteLine(line);
 					}
+					f.Close();
 				}
 			} catch (Exception e) {
 				System.Console.WriteLine("{0} Fel vid läsning av {1}, avbrott: {2}",Util.LogDate(),filename,e.Message);
@@ -208,6 +209,7 @@ namespace RalsaTec {
 				sessiondata.user        = Db.GetUser(sessiondata,false);
 				if (sessiondata.user == null) {
 					userio.WriteLine("sessiondata.user == null. Ett s k fatal error.");
+					return false;
 				}
 				sessiondata.user.lastlogin = System.DateTime.Now;		// Senaste inslogg
 				sessiondata.logintime      = System.DateTime.Now;		// Aktuell inslogg
@@ -380,7 +382,9 @@ namespace RalsaTec {
 						defaultcommand = prompt.command;
 					}
 
-					if (commandline == "tree") {
+					// Dolda test- och felsökningskommandon är bara för Sysop
+					bool sysop = sessiondata.user.ezid == "sys:sysop";
+					if (sysop && commandline == "tree") {
 						ConferenceInfo[ ] clist = Db.GetConferenceList(sessiondata);
 						DateTime time = System.DateTime.Now;
 
@@ -411,7 +415,7 @@ namespace RalsaTec {
 						}
 
 						userio.WriteLine((System.DateTime.Now - time).ToString());
-					} else if (commandline == "tree2") {
+					} else if (sysop && commandline == "tree2") {
 						ConferenceInfo[ ] clist = Db.GetConferenceList(sessiondata);
 						Tree t = null;
 						DateTime time = System.DateTime.Now;
@@ -450,7 +454,7 @@ namespace RalsaTec {
 								name = (string)o;
 							}
 						}
-					} else if (commandline == "header") {
+					} else if (sysop && commandline == "header") {
 						Document doc = Db.GetHeader(sessiondata,sessiondata.lastdoc);
 
 						userio.WriteLine("Header data:");
@@ -461,10 +465,10 @@ namespace RalsaTec {
 						userio.WriteLine("ReplyTo: {0}",doc.header.replyTo);
 						userio.WriteLine("ReplyToCreator: {0}",Db.NameFromId(sessiondata,doc.header.replyCreator));
 						userio.WriteLine("Subject: {0}",doc.header.subject);
-					} else if (commandline == "moff") {
+					} else if (sysop && commandline == "moff") {
 						userio.WriteLine("Total confs: {0}",sessiondata.globalDbCache.conferences.Count);
 						userio.WriteLine("Expired confs: {0}",sessiondata.globalDbCache.getNumberOfConferencesExpired(sessiondata));
-					} else if (commandline == "cache") {
+					} else if (sysop && commandline == "cache") {
 						sessiondata.userio.WriteLine("Följande möten är cachade:");
 						foreach (Conference con in sessiondata.globalDbCache.conferences.Values) {
 							if (sessiondata.userio.userbreak) {
@@ -473,7 +477,7 @@ namespace RalsaTec {
 
 							sessiondata.userio.WriteLine("{0} {1}",con.name.PadRight(50),Util.NiceWriteDate(con.expireDate,3));
 						}
-					} else if (commandline == "debug") {
+					} else if (sysop && commandline == "debug") {
 						userio.NewLine();
 						userio.WriteLine("sist lästa text: {0}",sessiondata.lastdoc);
 						userio.WriteLine("senast lästa text: {0}",sessiondata.senastdoc);
@@ -496,11 +500,11 @@ namespace RalsaTec {
 						userio.WriteLine("WaitForConnection: {0}",WaitForConnection.instances);
 					} else if (commandline == "radera alla alias") {
 						sessiondata.user.aliases = new Alias[0];
-					} else if (commandline == "utf8") {
+					} else if (sysop && commandline == "utf8") {
 						char c1 = userio.GetChar();
 						char c2 = userio.GetChar();
 						userio.WriteLine("UTF8 sequence: {0:d}, {1:d} -> {2}{3}",(int)c1,(int)c2,c1,c2);
-					} else if (commandline == "unread") {
+					} else if (sysop && commandline == "unread") {
 						sessiondata.unreadlist = Db.GetUnreadList(sessiondata,sessiondata.currentconf);
 						if (sessiondata.unreadlist == null) {
 							userio.WriteLine("unreadlist == null");
@@ -515,7 +519,7 @@ namespace RalsaTec {
 
 							userio.WriteLine(unread);
 						}
-					} else if (commandline.StartsWith("debugstat")) {
+					} else if (sysop && commandline != null && commandline.StartsWith("debugstat")) {
 						userio.NewLine();
 						commandline = commandline.Replace("debugstat","").Trim();
 						string[ ] parm = commandline.Split(new char[1]{','});
@@ -549,27 +553,27 @@ namespace RalsaTec {
 							str += f[i].distinct.ToString().PadLeft(4,' ');
 							userio.WriteLine(str);
 						}
-					} else if (commandline == "statt") {
+					} else if (sysop && commandline == "statt") {
 						userio.WriteLine("login = " + sessiondata.user.nLogins);
 						userio.WriteLine("read  = " + sessiondata.user.nRead);
 						userio.WriteLine("writt = " + sessiondata.user.nWritten);
 						userio.WriteLine("sayli = " + sessiondata.user.nSayLines);
 						userio.WriteLine("yelll = " + sessiondata.user.nYellLines);
 						userio.WriteLine("quest = " + sessiondata.user.nQuestionaires);
-					} else if (commandline == "active") {
+					} else if (sysop && commandline == "active") {
 						ActivityEntry[] online = Db.GetOnlineUsers(sessiondata,false);
 						ActivityEntry[] actv = Db.GetActiveUsers(sessiondata,false);
 
 						sessiondata.userio.WriteLine("Online: "+online.Length);
 						sessiondata.userio.WriteLine("Active: "+actv.Length);
-					} else if (commandline == "bench") {
+					} else if (sysop && commandline == "bench") {
 						DateTime time = DateTime.Now;
 						for (int i=0;i<100;i++) {
 							sessiondata.parameters = ""+(800+i);
 							Dispatcher.cmdRead(sessiondata);
 						}
 						userio.WriteLine("Tid för att läsa 100 texter: "+(DateTime.Now-time));
-					} else if (commandline == "bench1") {
+					} else if (sysop && commandline == "bench1") {
 						// Profilering av eko.
 						while (true) {
 							DateTime time = DateTime.Now;
@@ -581,11 +585,11 @@ namespace RalsaTec {
 
 							userio.WriteLine("Tid för att läsa 100 texter: "+(DateTime.Now-time));
 						}
-					} else if (commandline == "bench2") {
+					} else if (sysop && commandline == "bench2") {
 
 						Db.Benchmark4(sessiondata,100,15);
 
-					} else if (commandline == "olästa") {
+					} else if (sysop && commandline == "olästa") {
 						userio.WriteLine("Olästa per möte:");
 
 						foreach (UnreadListRec rec in sessiondata.unreadcountlist) {
@@ -608,7 +612,7 @@ namespace RalsaTec {
 						} else {
 							userio.WriteLine("Inga olästa i detta möte");
 						}
-					} else if (commandline == "foobar") {
+					} else if (sysop && commandline == "foobar") {
 						userio.WriteLine("Entering secret mode");
 						int c;
 
@@ -616,7 +620,7 @@ namespace RalsaTec {
 							userio.Write("0x{0:X} ",c);
 						}
 						userio.WriteLine("Leaving secret mode");
-					} else if (commandline == "userstats") {
+					} else if (sysop && commandline == "userstats") {
 						ParseItem[ ] users = Db.GetUserNames(sessiondata);
 						int    MAX = users.Length;
 						int    aktiva = 0;
@@ -678,15 +682,15 @@ namespace RalsaTec {
 						}
 
 						userio.WriteLine("Aktiva användare: "+aktiva);
-					} else if (commandline == "garbagecollect") {
+					} else if (sysop && commandline == "garbagecollect") {
 						GC.Collect();
-					} else if (commandline == "readrandom") {
+					} else if (sysop && commandline == "readrandom") {
 						int oldheight = sessiondata.userio.height;
 						sessiondata.userio.height = 10000000; // MAX HÖJD
 
 						int sum = 0;
 						for (int i=0; i<sessiondata.user.ezid.Length; i++) {
-							sum += sessiondata.user.ezid[0];
+							sum += sessiondata.user.ezid[i];
 						}
 						Random r = new Random();
 						for (int i=0; i<(sum % 100); i++) {
@@ -711,7 +715,7 @@ namespace RalsaTec {
 							}
 							if (n == 20) {
 								// 0,1% chans att testa skrikfunktionen i klienterna
-								int done = 100*i/1000;
+								int done = (int)(100L*i/100000000);
 								sessiondata.parameters = "lasttestar skrikfunktionen (" + done.ToString() + "% klar)";
 								Dispatcher.cmdI(sessiondata);
 							}
@@ -793,7 +797,7 @@ namespace RalsaTec {
 						}
 
 						sessiondata.userio.height = oldheight;
-					} else if (commandline.Length > 6 && commandline.StartsWith("sleep")) {
+					} else if (sysop && commandline != null && commandline.Length > 6 && commandline.StartsWith("sleep")) {
 						int n = Util.StringToInt(commandline.Remove(0,6));
 						if (n > 0) {
 							System.Threading.Thread.Sleep(n);

@@ -110,6 +110,8 @@ namespace RalsaTec.Tests
 				second.ReadUntil("Lösenord: ");
 				second.Send(first.Password + "\r");
 				second.ReadUntil("Du är redan inloggad en gång.");
+				// The hidden debug commands are for the sysop only.
+				Assert.Contains("Okänt kommando", first.Command("active"));
 			}
 			using (TelnetSession sysop = server.Connect())
 			{
