@@ -56,6 +56,8 @@ public partial class Dispatcher
 			}
 
 			sessiondata.currentconf = conference.parent;
+			sessiondata.replystack.Clear();
+			sessiondata.unreadlist = Db.GetUnreadList(sessiondata, conference.parent);
 			userio.WriteLine("Du går till {0}.", 
 				Db.NameFromId(sessiondata, conference.parent));
 			return;
@@ -845,11 +847,12 @@ public partial class Dispatcher
 				tmp[n] = sessiondata.user.members[n+1];
 			}
 
+			// The local list is changed only after the database call has succeeded.
+			if(Db.LeaveConference(sessiondata, mname) == -1) {
+				sessiondata.userio.WriteLine("Kunde inte utträda ur {0}.", Db.NameFromId(sessiondata, mname));
+				continue;
+			}
 			sessiondata.user.members = tmp;
-		
-			// The local list is changed before the database call, and the return value is not
-			// checked, so a failing leave still counts in leavec.
-			Db.LeaveConference(sessiondata, mname);
 
 			leavec++;
 			if(!quiet || mlist.Count <= 1) {

@@ -138,6 +138,15 @@ namespace RalsaTec.Tests
 				Assert.Contains("Filter 1 raderat.", b.Command("radera filter 1"));
 				Assert.Contains("Du har en oläst text.", b.Command("var"));
 				Assert.Contains("Listade en oläst text.", b.Command("lista olästa"));
+				// "gå .." from a conference under k brings back k's unread list.
+				b.Send("skapa möte C" + k + "\r");
+				b.ReadUntil("Skapa mötet under: ");
+				b.Send("\r");
+				b.ReadUntil("Mötestyp: 7");
+				b.Command("");
+				b.Command("gå C" + k);
+				b.Command("gå ..");
+				Assert.Contains("Listade en oläst text.", b.Command("lista olästa"));
 			}
 		}
 	}
