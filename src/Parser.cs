@@ -312,9 +312,8 @@ namespace RalsaTec
 							ParseCommand otherCmd = (ParseCommand) commands[i];
 
 							string cmd = alias.name.Substring(1);
-							// This removes every occurrence of the command text, not just the
-							// leading one.
-							string args = alias.content.Replace(((ParseCommand) commands[i]).command, "").TrimStart(new char[] {});
+							// Only the leading command text is removed.
+							string args = alias.content.Substring(((ParseCommand) commands[i]).command.Length).TrimStart(new char[] {});
 
 							// A null value means "use what the user typed" in ParseCommand. A
 							// non-null value is run through SmartAlias with the typed rest.
@@ -863,10 +862,10 @@ namespace RalsaTec
 
 					sessiondata.userio.NewLine();
 
-					str = sessiondata.userio.GetLine("pl", "Ange nummer eller nytt kommando: ", MATCH_NONMEMBERS);
+					string answer = sessiondata.userio.GetLine("pl", "Ange nummer eller nytt kommando: ", MATCH_NONMEMBERS);
 					
 					// An empty answer cancels with not-found.
-					if(str == "")
+					if(answer == "")
 					{
 						throw new ParseCommandNotFoundException();
 					}
@@ -879,7 +878,7 @@ namespace RalsaTec
 						// Text that is not a number makes Convert throw. The empty catch then lets
 						// the loop parse the answer as a new command. An out-of-range number does
 						// the same.
-						res = Convert.ToInt32(str);
+						res = Convert.ToInt32(answer);
 
 						if(res >= 1 && res <= nMatches)
 						{
@@ -891,6 +890,10 @@ namespace RalsaTec
 					catch
 					{
 					}
+
+					// Anything but a picked number is parsed as a new command; a picked number
+					// keeps the typed line, and its parameters, in str.
+					str = answer;
 				}
 			}
 

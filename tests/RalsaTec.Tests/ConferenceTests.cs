@@ -35,6 +35,10 @@ namespace RalsaTec.Tests
 				string name = Create(a, "K" + a.Name, "7");
 				Assert.Contains(name, a.Command("lista möten"));
 				Assert.Contains(a.Name, a.Command("lista medlemmar " + name));
+				// A command picked by number from an ambiguous list keeps its parameters.
+				a.Send("li m " + name + "\r");
+				a.ReadUntil("nytt kommando: ");
+				Assert.Contains("Mötet " + name + " har", a.Command("3"));
 				Assert.Contains("raderat.", Confirm(a, "radera möte " + name));
 				Assert.DoesNotContain(name, a.Command("lista möten"));
 				// The stand-in allows five new conferences a day.
