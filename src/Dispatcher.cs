@@ -135,7 +135,7 @@ namespace RalsaTec
             if (parameters.IndexOf("/p") == 0) 
             {
                 pretty = true;
-                parameters = parameters.Remove(0, 2);
+                parameters = parameters.Remove(0, 2).TrimStart();
             }
 
             if (parameters.Length == 0) 

@@ -120,6 +120,8 @@ namespace RalsaTec.Tests
 			t.ReadUntil("Lösenord: ");
 			Assert.Contains("hej fran start", t.Command(s.Password));
 			s = t;
+			int n = s.WriteText("skriv\rKommandon\rvar");
+			Assert.Contains("Du befinner dig i", s.Command("exekvera /p " + n));
 			Assert.Contains("raderade", s.Command("radera uppstartskommandon\rja"));
 			s.Dispose();
 		}
