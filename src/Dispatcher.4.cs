@@ -110,7 +110,7 @@ namespace RalsaTec
 						break;
 					}
 				}
-				if (!found)
+				if (!found && !sessiondata.userio.userbreak)
 				{
 					sessiondata.userio.WriteLine("{0} har aldrig varit inloggad.",
 						ezname);

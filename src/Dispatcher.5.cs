@@ -593,8 +593,8 @@ namespace RalsaTec
 			}
 
 			Header[] headerlist = null;
-			// Advancing by headerlist.Length would loop forever on an empty header batch.
-			for (int index = 0; index < templist.Length && !sessiondata.userio.userbreak; index += headerlist.Length)
+			// An empty header batch advances by one, so the loop cannot stall on it.
+			for (int index = 0; index < templist.Length && !sessiondata.userio.userbreak; index += Math.Max(headerlist.Length, 1))
 			{
 				// Get headers for next screenful
 				int[] docnums = new int[Math.Min(sessiondata.userio.height, templist.Length - index)];

@@ -674,6 +674,10 @@ namespace RalsaTec {
 				}
 
 				RalsaTec.Soap.QueryData texts = Db.queryByObject(sessiondata, 1, "", doc.header.discussionId, "", "", sessiondata.currentconf, "",0,0,0,0,0);
+				if (texts == null) {
+					sessiondata.userio.WriteLine("Antal texter att flytta 0");
+					return;
+				}
 
 				sessiondata.userio.WriteLine("Antal texter att flytta {0}", texts.hitcount);
 				RalsaTec.Soap.DocumentData[] ddatas = null;

@@ -186,7 +186,12 @@ namespace RalsaTec
 
                 line = userio.GetLine("pil", ref tmpline, "Teckenuppsättning: ", userio.charset.ToString(), 3);
                 if (line == "")
+                {
+                    // The shown 0 is stored as 99 again.
+                    if (userio.charset == 0)
+                        userio.charset = 99;
                     break;
+                }
 
                 try
                 {

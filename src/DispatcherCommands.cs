@@ -498,6 +498,10 @@ namespace RalsaTec
 				if (sessiondata.userio.userbreak)
 				{
 					sessiondata.userio.WriteLine("Avbryter...");
+					// Only the texts walked so far are backed over.
+					if (x == 0)
+						return;
+					backcount = x;
 					break;
 				}
 				// Walks the history from the newest entry backwards; x = 0 is the last text read,
@@ -519,8 +523,7 @@ namespace RalsaTec
 			string confid=((HistoryRec)sessiondata.history[sessiondata.history.Count - backcount]).confid;
 			sessiondata.history.RemoveRange(sessiondata.history.Count - backcount, backcount);
 			// The collected text numbers are handed over only after the loop; on a Ctrl-C break,
-			// only the texts already walked are queued and the history is still cut by the full
-			// backcount.
+			// only the texts already walked are queued and cut from the history.
 			Db.ProcessUnreadQueue(sessiondata, markasread);
 			if (sessiondata.currentconf != confid)
 			{
