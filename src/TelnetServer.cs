@@ -493,26 +493,34 @@ namespace RalsaTec
 				while (true)
 				{
 					Socket clientSocket = listenSocket.Accept();
+					try
+					{
+						// On close, the socket waits up to 10 seconds for unsent data to be delivered.
+						// KeepAlive lets dead peers be detected on idle connections.
+						LingerOption lingerOption = new LingerOption(true, 10);
+						clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Linger, lingerOption);
+						clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, 1);
+						clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Debug, 1);
 
-					// On close, the socket waits up to 10 seconds for unsent data to be delivered.
-					// KeepAlive lets dead peers be detected on idle connections.
-					LingerOption lingerOption = new LingerOption(true, 10);
-					clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Linger, lingerOption);
-					clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, 1);
-					clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Debug, 1);
+						NumberOfConnections++;
+						Console.WriteLine("");
+						Console.WriteLine("{0} Incoming connection from {1}", RalsaTec.Util.LogDate(), clientSocket.RemoteEndPoint.ToString());
 
-					NumberOfConnections++;
-					Console.WriteLine("");
-					Console.WriteLine("{0} Incoming connection from {1}", RalsaTec.Util.LogDate(), clientSocket.RemoteEndPoint.ToString());
+						TelnetClient aTelnetClient = new TelnetClient(clientSocket);
 
-					TelnetClient aTelnetClient = new TelnetClient(clientSocket);
+						Thread telnetClientThread = new Thread(new ThreadStart(aTelnetClient.run));
+						// Each thread is named with the running connection count, which makes the
+						// names unique in the "top" output.
+						telnetClientThread.Name = "telnetClient " + NumberOfConnections;
 
-					Thread telnetClientThread = new Thread(new ThreadStart(aTelnetClient.run));
-					// Each thread is named with the running connection count, which makes the
-					// names unique in the "top" output.
-					telnetClientThread.Name = "telnetClient " + NumberOfConnections;
-
-					telnetClientThread.Start();
+						telnetClientThread.Start();
+					}
+					catch (Exception e)
+					{
+						// Only this client is dropped; the loop goes on accepting.
+						Console.WriteLine("WaitForConnection Exception: {0}", e.Message);
+						clientSocket.Close();
+					}
 				}
 			}
 			catch (Exception e)

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace RalsaTec.Tests
@@ -39,6 +41,11 @@ namespace RalsaTec.Tests
 		[Fact]
 		public void NewUserLogsInAndSettingsSurviveLogout()
 		{
+			// A client that resets at once leaves the server accepting the next.
+			Socket gone = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+			gone.LingerState = new LingerOption(true, 0);
+			gone.Connect(IPAddress.Loopback, server.TelnetPort);
+			gone.Close();
 			TelnetSession s = server.LoginNewUser();
 			string name = s.Name, password = s.Password;
 			Assert.Contains("Du befinner dig i", s.Command("var"));
