@@ -500,7 +500,14 @@ namespace RalsaTec
 						LingerOption lingerOption = new LingerOption(true, 10);
 						clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Linger, lingerOption);
 						clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, 1);
-						clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Debug, 1);
+						// Linux lets only a privileged process set the debug option; for others it stays off.
+						try
+						{
+							clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Debug, 1);
+						}
+						catch (SocketException)
+						{
+						}
 
 						NumberOfConnections++;
 						Console.WriteLine("");
