@@ -190,6 +190,7 @@ namespace RalsaTec
                 Console.WriteLine("");
                 Console.WriteLine("Exception reading ralsatec.ini: {0}", e.Message);
                 Console.WriteLine("Stacktrace: {0}", e.StackTrace);
+                System.Environment.Exit(2);
             }
             Console.WriteLine("Done.");
         }

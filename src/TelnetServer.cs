@@ -157,8 +157,15 @@ namespace RalsaTec
 
 				/* display command prompt */
 				Console.Write(">> ");
-				// The prompt repeats after every command. Only exit or quit ends the loop.
+				// The prompt repeats after every command. Only exit or quit ends the loop, or the end
+				// of standard input once the listener has stopped: the server serves on without a
+				// console.
 				line = Console.ReadLine();
+				if (line == null)
+				{
+					WaitForConnectionThread.Join();
+					break;
+				}
 
 				/* extract command args */
 				int i = line.IndexOf(" ");
@@ -378,8 +385,8 @@ namespace RalsaTec
 				}
 			} /* while */
 
-			// Runs after exit or quit. It stops the listener, disposes the session cache, and
-			// exits with code 0.
+			// Runs after exit or quit, or after the end of input once the listener has stopped. It
+			// stops the listener, disposes the session cache, and exits with code 0.
 			WaitForConnectionThread.Abort();
 			if (WaitForConnectionThread.IsAlive)
 			{

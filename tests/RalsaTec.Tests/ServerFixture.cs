@@ -81,7 +81,15 @@ namespace RalsaTec.Tests
 			return p;
 		}
 
-		static int FreePort()
+		/// <summary>Starts another program with the given settings, its console on stdin.</summary>
+		public Process StartProgram(string settings)
+		{
+			string ini = Path.Combine(WorkDir, Guid.NewGuid().ToString("N") + ".ini");
+			File.WriteAllText(ini, settings);
+			return Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RalsaTec.exe"), "\"" + ini + "\"", null);
+		}
+
+		public static int FreePort()
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();
@@ -90,7 +98,7 @@ namespace RalsaTec.Tests
 			return port;
 		}
 
-		static void WaitForPort(int port)
+		public static void WaitForPort(int port)
 		{
 			for (int i = 0; i < 300; i++)
 			{

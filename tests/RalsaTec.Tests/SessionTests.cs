@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using Xunit;
@@ -24,6 +25,25 @@ namespace RalsaTec.Tests
 				Assert.Contains("Available commands", server.Console("help"));
 				Assert.Matches("Total [1-9][0-9]* threads", server.Console("top"));
 				Assert.Contains("Du befinner dig i", s.Command("var"));
+			}
+			// Another program serves on when its console input ends; one whose setting is no
+			// number stops at start.
+			int port = ServerFixture.FreePort();
+			Process eof = server.StartProgram("Interface: 127.0.0.1\nTelnetPort: " + port + "\nBackendHostname: 127.0.0.1\nBackendPortNumber: 1\n");
+			Process bad = server.StartProgram("Interface: 127.0.0.1\nTelnetPort: " + ServerFixture.FreePort() + "\nSoapTimeout: trettio\nBackendHostname: 127.0.0.1\nBackendPortNumber: 1\n");
+			try
+			{
+				ServerFixture.WaitForPort(port);
+				eof.StandardInput.Close();
+				Assert.True(bad.WaitForExit(20000));
+				Assert.Equal(2, bad.ExitCode);
+				Assert.False(eof.HasExited);
+			}
+			finally
+			{
+				foreach (Process p in new Process[] { eof, bad })
+					if (!p.HasExited)
+						p.Kill();
 			}
 		}
 
