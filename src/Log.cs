@@ -7,8 +7,6 @@ namespace RalsaTec
 	/// </summary>
 	public class Log
 	{
-		private static Log instance = new Log();
-
 		private static Object syncRoot = new Object();
 
 		public static readonly int INFO = 0;
@@ -17,6 +15,9 @@ namespace RalsaTec
 
 		private static System.Collections.Hashtable loglevels = new
 		    System.Collections.Hashtable();
+
+		// Declared after the level table and constants, which the constructor uses.
+		private static Log instance = new Log();
 
 		private Log()
 		{
