@@ -937,8 +937,8 @@ public class TelnetClient : ITelnetNotification
 	}
 	
 	/// <summary>
-	/// The decoded bytes are read as UTF-16, two bytes per char. The return value is the raw byte
-	/// count before telnet commands were removed.
+	/// The decoded bytes are read as ISO-8859-1, one byte per char, without the zero slots left at
+	/// the end. The return value is the raw byte count before telnet commands were removed.
 	/// </summary>
 	public int receive(ref string s, int length)
 	{
@@ -952,7 +952,7 @@ public class TelnetClient : ITelnetNotification
 			if (received > 0)
 			{
 				buff = decodeTelnet(buff,received);
-				s = System.Text.Encoding.Unicode.GetString(buff);
+				s = System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(buff).TrimEnd('\0');
 			}
 			else
 			{

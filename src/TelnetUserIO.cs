@@ -1136,7 +1136,7 @@ namespace RalsaTec
 									for (int index=0; index<spaces; index++) 
 									{
 										input[pos] = (byte)' ';
-										sessionData.userio.Write(' ');
+										Write(' ');
 										pos++;
 										len++;
 									}

@@ -127,7 +127,7 @@ namespace RalsaTec
                 for(i=0; i<s.Length; i++) {
                     if(!doskip && s[i] == ESCAPECHAR) {
                         doskip = true;
-                    } else if(doskip && (s[i] != ESCAPECHAR)) {
+                    } else if(doskip) {
                         doskip = false;
                     } else {
                         // Normalt tecken...
