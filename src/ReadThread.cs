@@ -34,13 +34,13 @@ namespace RalsaTec
 
 		private ReadThread()
 		{
-			instances++;
+			Interlocked.Increment(ref instances);
 			init();
 		}
 
 		public ReadThread(TelnetClient tc)
 		{
-			instances++;
+			Interlocked.Increment(ref instances);
 			// A weak reference, so this reader does not keep the client alive. Target can become
 			// null once the client is collected.
 			telnetClient = new System.WeakReference(tc, false);
@@ -49,7 +49,7 @@ namespace RalsaTec
 
 		~ReadThread()
 		{
-			instances--;
+			Interlocked.Decrement(ref instances);
 		}
 
 		private void init()

@@ -173,20 +173,20 @@ public class TelnetClient : ITelnetNotification
 	
 	private TelnetClient()	// Only allow instances with a valid socket etc.
 	{
-		instances++;		// Increment our instance counter
+		Interlocked.Increment(ref instances);		// Increment our instance counter
 		clientSocket   = null;
 	}
 	
 	public TelnetClient(Socket s)	// Only allow instances with a valid socket etc.
 	{
-		instances++;		// Increment our instance counter
+		Interlocked.Increment(ref instances);		// Increment our instance counter
 		clientSocket = s;
 	}
 	
 	
 	~TelnetClient() // destructor
 	{
-		instances--;
+		Interlocked.Decrement(ref instances);
 	}
 	
 	public void	SetReadThreadObject(ReadThread r,Thread t)

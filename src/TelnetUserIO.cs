@@ -285,7 +285,7 @@ namespace RalsaTec
 	// This one used to create TelnetUserIO when user are logging in .
 	public TelnetUserIO()
 	{
-		instances++;
+		Interlocked.Increment(ref instances);
 
 		inTab       = new byte[256];
 		outTab      = new byte[256];
@@ -307,7 +307,7 @@ namespace RalsaTec
 	// session uses
 	public TelnetUserIO(TelnetClient t, ReadThread r)
 	{
-		instances++;
+		Interlocked.Increment(ref instances);
 
 		inTab       = new byte[256];
 		outTab      = new byte[256];
@@ -330,7 +330,7 @@ namespace RalsaTec
 
 	~TelnetUserIO()
 	{
-		instances--;
+		Interlocked.Decrement(ref instances);
 	}
 
 	public void Dispose()

@@ -91,7 +91,7 @@ namespace RalsaTec
 		/// </summary>
 		public SessionData()
 		{
-			++instances;
+			System.Threading.Interlocked.Increment(ref instances);
 			history = new ArrayList();
 			unreadqueue = new ArrayList();
 			unreadcountlist = new ArrayList();
@@ -117,7 +117,7 @@ namespace RalsaTec
 
 		~SessionData()
 		{
-			--instances;
+			System.Threading.Interlocked.Decrement(ref instances);
 		}
 
 		/// <summary>
