@@ -40,7 +40,7 @@ namespace RalsaTec
 			{
 				// Literal braces in format must be doubled, even when there are no args.
 				string s = String.Format(format, args);
-				Console.WriteLine(s);
+				Console.WriteLine("{0}: {1}", loglevels[level], s);
 			}
 		}
 

@@ -278,10 +278,8 @@ namespace RalsaTec {
                         sd.shutdown = true;
                         sd.Dispose();
                     }
+                    cache.Clear();
                 }
-            }
-            if (cache != null) {
-                cache.Clear();
             }
         }        
         

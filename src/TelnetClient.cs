@@ -255,6 +255,8 @@ public class TelnetClient : ITelnetNotification
 			}
 			catch (Exception)
 			{
+				// Shutdown throws once the peer has gone; the socket is still closed.
+				this.clientSocket.Close();
 			}
 
 	}
@@ -434,6 +436,13 @@ public class TelnetClient : ITelnetNotification
 						break;
 						
 					
+					// IAC IAC is the data byte 255.
+					case IAC:
+						a[aPos] = b[i];
+						aPos++;
+						gotIAC = false;
+						break;
+
 					// An unrecognised option is refused if a DO or WILL is pending.
 					default:
 						Console.WriteLine("\r\nTELNET: Unknown command: 0x{0:x} - {0:d}",b[i],b[i]);
@@ -448,8 +457,8 @@ public class TelnetClient : ITelnetNotification
 			else
 			{
 				// Inside SB every byte, IAC included, lands here before the IAC test below. So the
-				// IAC of the closing IAC SE is stored in sbBuff, and only the SE byte ends the
-				// block.
+				// IAC of the closing IAC SE is stored in sbBuff, and only an SE right after it ends
+				// the block.
 				if (gotSB == true)
 				{					
 					// The first byte after SB names the option. Only NAWS is kept; any other
@@ -479,6 +488,9 @@ public class TelnetClient : ITelnetNotification
 						switch (b[i])
 						{
 							case SE:
+								// Only IAC SE ends the block; a bare 240 is a parameter byte.
+								if ((sbPos == 0) || (sbBuff[sbPos-1] != IAC))
+									goto default;
 								switch (state)
 								{
 									case NAWS:
@@ -759,16 +771,15 @@ public class TelnetClient : ITelnetNotification
 	}
 
 	/// <summary>
-	/// NAWS sends width and height as two 16-bit big-endian values. Only the low byte of each is
-	/// read, so 80x24 arrives as 0 80 0 24 and gives b[1]=80, b[3]=24. Out-of-range values leave
-	/// the previous size unchanged.
+	/// NAWS sends width and height as two 16-bit big-endian values, so 80x24 arrives as 0 80 0 24
+	/// and 300 columns as 1 44. Out-of-range values leave the previous size unchanged.
 	/// </summary>
 	private bool parseTerminalWidthHeight(byte[] b,int len)
 	{
 		if ((b == null) || (len < 4) || (b.Length < 4)) return false;
-		int wA	   = (int)b[1];								
+		int wA	   = b[0] * 256 + b[1];								
 		if ((wA < 20)||(wA > 256)) return false;
-		int hA     = (int)b[3];
+		int hA     = b[2] * 256 + b[3];
 		if ((hA < 10)||(hA > 256)) return false;
 
 		termWidth  = wA;

@@ -488,9 +488,9 @@ namespace RalsaTec
 				// Up to 64 pending connections can queue before Accept takes them.
 				listenSocket.Listen(64);
 			}
-			catch (SocketException ex)
+			catch (Exception ex)
 			{
-				Console.WriteLine("Socket Exception: " + ex.Message);
+				Console.WriteLine("Exception: " + ex.Message);
 				Console.WriteLine("Bailing out...");
 				Environment.Exit(0x02);
 			}

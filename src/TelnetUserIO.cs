@@ -359,7 +359,8 @@ namespace RalsaTec
 
 		// Initialize transformation table
 
-		for (t=0; t<255; t++) inTab[t]  = (byte) t;
+		for (t=0; t<256; t++) inTab[t]  = (byte) t;
+		// Output 255 stays 0: send does not double it, so the client would read it as IAC.
 		for (t=0; t<255; t++) outTab[t] = (byte) t;
 
 		switch(charset)
@@ -1886,7 +1887,7 @@ namespace RalsaTec
 		}
 		else
 		{
-			telnetClient.sendChar((char) _outTab[(int)ch]);
+			telnetClient.sendChar(ch < 256 ? (char) _outTab[(int)ch] : '?');
 		}
 	}
 
@@ -1925,7 +1926,7 @@ namespace RalsaTec
 			}
 			else
 			{
-				sb.Append((char) _outTab[(int)s[x]]);
+				sb.Append(s[x] < 256 ? (char) _outTab[(int)s[x]] : '?');
 			}
 		}
 		// We have to add it even there are no newline in it

@@ -56,6 +56,7 @@ namespace RalsaTec
 			}
 			alarmtime = DateTime.Now.AddSeconds(seconds);
 			killTimerThread = false;
+			running = true;
 			timer = new Thread(new ThreadStart(TimerThread));
 			timer.Start();
 			return true;
