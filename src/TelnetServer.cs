@@ -157,8 +157,15 @@ namespace RalsaTec
 
 				/* display command prompt */
 				Console.Write(">> ");
-				// The prompt repeats after every command. Only exit or quit ends the loop.
+				// The prompt repeats after every command. Only exit or quit ends the loop, or the end
+				// of standard input once the listener has stopped: the server serves on without a
+				// console.
 				line = Console.ReadLine();
+				if (line == null)
+				{
+					WaitForConnectionThread.Join();
+					break;
+				}
 
 				/* extract command args */
 				int i = line.IndexOf(" ");
@@ -378,8 +385,8 @@ namespace RalsaTec
 				}
 			} /* while */
 
-			// Runs after exit or quit. It stops the listener, disposes the session cache, and
-			// exits with code 0.
+			// Runs after exit or quit, or after the end of input once the listener has stopped. It
+			// stops the listener, disposes the session cache, and exits with code 0.
 			WaitForConnectionThread.Abort();
 			if (WaitForConnectionThread.IsAlive)
 			{
@@ -481,9 +488,9 @@ namespace RalsaTec
 				// Up to 64 pending connections can queue before Accept takes them.
 				listenSocket.Listen(64);
 			}
-			catch (SocketException ex)
+			catch (Exception ex)
 			{
-				Console.WriteLine("Socket Exception: " + ex.Message);
+				Console.WriteLine("Exception: " + ex.Message);
 				Console.WriteLine("Bailing out...");
 				Environment.Exit(0x02);
 			}
@@ -493,26 +500,41 @@ namespace RalsaTec
 				while (true)
 				{
 					Socket clientSocket = listenSocket.Accept();
+					try
+					{
+						// On close, the socket waits up to 10 seconds for unsent data to be delivered.
+						// KeepAlive lets dead peers be detected on idle connections.
+						LingerOption lingerOption = new LingerOption(true, 10);
+						clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Linger, lingerOption);
+						clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, 1);
+						// Linux lets only a privileged process set the debug option; for others it stays off.
+						try
+						{
+							clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Debug, 1);
+						}
+						catch (SocketException)
+						{
+						}
 
-					// On close, the socket waits up to 10 seconds for unsent data to be delivered.
-					// KeepAlive lets dead peers be detected on idle connections.
-					LingerOption lingerOption = new LingerOption(true, 10);
-					clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Linger, lingerOption);
-					clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, 1);
-					clientSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Debug, 1);
+						NumberOfConnections++;
+						Console.WriteLine("");
+						Console.WriteLine("{0} Incoming connection from {1}", RalsaTec.Util.LogDate(), clientSocket.RemoteEndPoint.ToString());
 
-					NumberOfConnections++;
-					Console.WriteLine("");
-					Console.WriteLine("{0} Incoming connection from {1}", RalsaTec.Util.LogDate(), clientSocket.RemoteEndPoint.ToString());
+						TelnetClient aTelnetClient = new TelnetClient(clientSocket);
 
-					TelnetClient aTelnetClient = new TelnetClient(clientSocket);
+						Thread telnetClientThread = new Thread(new ThreadStart(aTelnetClient.run));
+						// Each thread is named with the running connection count, which makes the
+						// names unique in the "top" output.
+						telnetClientThread.Name = "telnetClient " + NumberOfConnections;
 
-					Thread telnetClientThread = new Thread(new ThreadStart(aTelnetClient.run));
-					// Each thread is named with the running connection count, which makes the
-					// names unique in the "top" output.
-					telnetClientThread.Name = "telnetClient " + NumberOfConnections;
-
-					telnetClientThread.Start();
+						telnetClientThread.Start();
+					}
+					catch (Exception e)
+					{
+						// Only this client is dropped; the loop goes on accepting.
+						Console.WriteLine("WaitForConnection Exception: {0}", e.Message);
+						clientSocket.Close();
+					}
 				}
 			}
 			catch (Exception e)

@@ -1,3 +1,6 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace RalsaTec.Tests
@@ -23,6 +26,25 @@ namespace RalsaTec.Tests
 				Assert.Matches("Total [1-9][0-9]* threads", server.Console("top"));
 				Assert.Contains("Du befinner dig i", s.Command("var"));
 			}
+			// Another program serves on when its console input ends; one whose setting is no
+			// number stops at start.
+			int port = ServerFixture.FreePort();
+			Process eof = server.StartProgram("Interface: 127.0.0.1\nTelnetPort: " + port + "\nBackendHostname: 127.0.0.1\nBackendPortNumber: 1\n");
+			Process bad = server.StartProgram("Interface: 127.0.0.1\nTelnetPort: " + ServerFixture.FreePort() + "\nSoapTimeout: trettio\nBackendHostname: 127.0.0.1\nBackendPortNumber: 1\n");
+			try
+			{
+				ServerFixture.WaitForPort(port);
+				eof.StandardInput.Close();
+				Assert.True(bad.WaitForExit(20000));
+				Assert.Equal(2, bad.ExitCode);
+				Assert.False(eof.HasExited);
+			}
+			finally
+			{
+				foreach (Process p in new Process[] { eof, bad })
+					if (!p.HasExited)
+						p.Kill();
+			}
 		}
 
 		[Fact]
@@ -39,6 +61,11 @@ namespace RalsaTec.Tests
 		[Fact]
 		public void NewUserLogsInAndSettingsSurviveLogout()
 		{
+			// A client that resets at once leaves the server accepting the next.
+			Socket gone = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+			gone.LingerState = new LingerOption(true, 0);
+			gone.Connect(IPAddress.Loopback, server.TelnetPort);
+			gone.Close();
 			TelnetSession s = server.LoginNewUser();
 			string name = s.Name, password = s.Password;
 			Assert.Contains("Du befinner dig i", s.Command("var"));
