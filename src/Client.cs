@@ -8,17 +8,17 @@ namespace RalsaTec {
 		public static int instances = 0;
 
 		private Client() {
-			Client.instances++;
+			System.Threading.Interlocked.Increment(ref Client.instances);
 		}
 
 		public Client(IUserIO u) {
 			sessiondata.userio = u;
 			userio = u;
-			Client.instances++;
+			System.Threading.Interlocked.Increment(ref Client.instances);
 		}
 
 		~Client() {
-			Client.instances--;
+			System.Threading.Interlocked.Decrement(ref Client.instances);
 		}
 
 		private IUserIO userio;
