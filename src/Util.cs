@@ -283,8 +283,8 @@ namespace RalsaTec
                 return;
             FilterManager fm = sessiondata.user.filtermanager;
             System.DateTime now = System.DateTime.Now;
-            // Removing at i shifts the following filter down into slot i, and the loop still
-            // advances, so the filter after a removed one is not checked on this call.
+            // Removing at i shifts the following filter down into slot i, so i steps back to
+            // check it. GetFilterAsString and Remove count from 1.
             for (int i = 0; i < fm.Count(); ++i)
             {
                 Filter f = fm.Get(i);
@@ -293,9 +293,10 @@ namespace RalsaTec
                 System.DateTime okBefore = f.created.AddDays(days);
                 if (now > okBefore)
                 {
-                    string s = fm.GetFilterAsString(i);
+                    string s = fm.GetFilterAsString(i + 1);
                     sessiondata.userio.WriteLine("Följande filter raderas nu för att det blivit för gammalt: " + s);
-                    fm.Remove(i);
+                    fm.Remove(i + 1);
+                    --i;
                 }
             }
         }
@@ -407,7 +408,7 @@ namespace RalsaTec
                 {
                     if (j < sl && i < tl && str[j] == templ[i])
                     {
-                        if (WildMatch(templ.Substring(++i), str.Substring(++j)))
+                        if (WildMatch(templ.Substring(i + 1), str.Substring(j + 1)))
                         {
                             return true;
                         }

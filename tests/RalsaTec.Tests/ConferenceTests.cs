@@ -53,6 +53,8 @@ namespace RalsaTec.Tests
 				// b was logged in before the conference existed: a notice tells it.
 				string name = Create(a, "M" + a.Name, "7");
 				Thread.Sleep(3000);
+				// "m*tx" needs "tx" together: it does not name "mt<n>x".
+				Assert.DoesNotContain("nu medlem", b.Command("medlem m*tx" + a.Name.Substring(a.Name.IndexOf('x') + 1)));
 				Assert.Contains("nu medlem i " + name, b.Command("medlem " + name));
 				Assert.Contains("Du har prioriterat " + name, b.Command("prioritera " + name + ",1"));
 				Assert.Contains("Du har avprioriterat " + name, b.Command("avprioritera " + name));
