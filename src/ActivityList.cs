@@ -33,7 +33,7 @@ namespace RalsaTec
 		private string updateArg;
 		private static int checkerThreadDelay;
 		private bool killUpdaterThread = false;
-		private bool killCheckerThread = false;
+		private static bool killCheckerThread = false;
 		private bool updateRequest = false;
 		public AutoResetEvent newMessageEvent = new AutoResetEvent(false);
 		private struct MessageBuffer
@@ -99,7 +99,7 @@ namespace RalsaTec
 		/// </summary>
 		public ActivityList()
 		{
-			instances++;
+			Interlocked.Increment(ref instances);
 			updater = new Thread(new ThreadStart(UpdateThread));
 			updater.Name = "Updater";
 			updater.Start();
@@ -113,7 +113,7 @@ namespace RalsaTec
 		/// </summary>
 		~ActivityList()
 		{
-			instances--;
+			Interlocked.Decrement(ref instances);
 		}
 	
 		/// <summary>
@@ -124,7 +124,9 @@ namespace RalsaTec
 			Util.ConsoleLog("Startar meddelande-tråd");
 			while(true)
 			{
-				if(killCheckerThread == true)
+				// A start after the last stop may have put a new thread in checker before this one
+				// saw the flag.
+				if(killCheckerThread == true || checker != Thread.CurrentThread)
 				{
 					Util.ConsoleLog("Avslutar meddelande-tråd");
 					return; // terminate thread
@@ -170,7 +172,9 @@ namespace RalsaTec
 						{
 							mp.set(key, localAction, localArg);
 							forceReload = true;
-							updateRequest = false; // clear request
+							// An Update made during the call keeps its request.
+							if(localAction == updateAction && localArg == updateArg)
+								updateRequest = false; // clear request
 						}
 					}
 					catch(System.Web.Services.Protocols.SoapException soapex)
@@ -348,9 +352,9 @@ namespace RalsaTec
 					string[] tmp;
 					tmp = md[i].text.Split(new char[] {'\t'});
 					if(tmp[0] != null) { al[i - 1].arg = tmp[0]; }
-					if(tmp[1] != null) { al[i - 1].userfrom = tmp[1]; }
-					if(tmp[2] != null) { al[i - 1].userip = tmp[2]; }
-					if(tmp[3] != null) { al[i - 1].servername = tmp[3]; }
+					if(tmp.Length > 1 && tmp[1] != null) { al[i - 1].userfrom = tmp[1]; }
+					if(tmp.Length > 2 && tmp[2] != null) { al[i - 1].userip = tmp[2]; }
+					if(tmp.Length > 3 && tmp[3] != null) { al[i - 1].servername = tmp[3]; }
 					/* last input time attribute */
 					if(tmp.Length > 4 && tmp[4] != null) 
 					{

@@ -133,6 +133,13 @@ namespace RalsaTec.Tests
 				return console.ToString(start, console.Length - start);
 		}
 
+		/// <summary>Everything the program has printed on its console so far.</summary>
+		public string ConsoleOutput()
+		{
+			lock (console)
+				return console.ToString();
+		}
+
 		public TelnetSession Connect()
 		{
 			return new TelnetSession(TelnetPort);

@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace RalsaTec.Tests
@@ -40,14 +42,23 @@ namespace RalsaTec.Tests
 		public void NewUserLogsInAndSettingsSurviveLogout()
 		{
 			TelnetSession s = server.LoginNewUser();
+			TelnetSession t = server.LoginNewUser();
 			string name = s.Name, password = s.Password;
 			Assert.Contains("Du befinner dig i", s.Command("var"));
 			s.Command("alias xyz var");
 			s.Send("logga ut\r");
 			s.ReadUntil("Välkommen åter!");
 			s.Dispose();
+			// The last to stop is not the session whose message checker runs: it stops all the
+			// same, and the next login runs one checker only.
+			t.Dispose();
 			using (TelnetSession again = server.Login(name, password))
+			{
 				Assert.Contains("xyz", again.Command("alias"));
+				Thread.Sleep(3000);
+				string log = server.ConsoleOutput();
+				Assert.InRange(Regex.Matches(log, "Startar meddelande-").Count - Regex.Matches(log, "Avslutar meddelande-").Count, 0, 1);
+			}
 		}
 
 		[Fact]
