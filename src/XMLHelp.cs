@@ -25,8 +25,8 @@ namespace RalsaTec
 			if (helpEntries == null || lastUpdated < File.GetLastWriteTime(filename))
 			{
 				Load();
-				// Set even when Load fails; once entries exist, a broken file is not reread until
-				// its write time changes again.
+				// Set even when Load fails; a broken file is not reread until its write time changes
+				// again.
 				lastUpdated = File.GetLastWriteTime(filename);
 			}
 			return instance;
@@ -53,7 +53,7 @@ namespace RalsaTec
 				// Parse errors surface here, before helpEntries is cleared, so the previous
 				// entries stay in use.
 				m.Load(r);
-				Console.WriteLine("XML-data laddat ({0}ms)",new TimeSpan(DateTime.Now.Ticks - now.Ticks).Milliseconds);
+				Console.WriteLine("XML-data laddat ({0}ms)",(long)new TimeSpan(DateTime.Now.Ticks - now.Ticks).TotalMilliseconds);
 				now = DateTime.Now;
 			
 				ArrayList descriptionList = new ArrayList();	// As there could be many <description> tags in a single help entry
@@ -64,6 +64,9 @@ namespace RalsaTec
 
 				foreach (XmlNode helpEntry in m.DocumentElement.ChildNodes)
 				{
+					// Comments and other non-element nodes have no attributes and are no entries.
+					if(helpEntry.NodeType != XmlNodeType.Element)
+					    continue;
 					HelpEntry h = new HelpEntry();
 					descriptionList.Clear();
 
@@ -117,6 +120,9 @@ namespace RalsaTec
 			catch(XmlException e)
 			{
 				Console.WriteLine("XmlException in Load(): " + e.Message);
+				// A file broken at the first load leaves no entries, not a null list.
+				if(helpEntries == null)
+				    helpEntries = new ArrayList();
 				return;
 			}
 			finally
