@@ -94,7 +94,7 @@ namespace RalsaTec
 				{
 					// An unreadable date is replaced by now, so that filter is kept for another
 					// full period.
-					filter.created = Convert.ToDateTime(items[pos++]);
+					filter.created = Convert.ToDateTime(items[pos++], iFormatProvider);
 				}
 				catch (Exception)
 				{
@@ -271,9 +271,9 @@ namespace RalsaTec
 			}
 			for (int i=0 ; i<filters.Count ; ++i)
 			{
-				// Produces the new four-field format read back by Add(string). Dates use the
-				// current culture's short format, while the parse test above uses sv-SE.
-				str += ((Filter)filters[i]).created.ToShortDateString() + ";" + ((Filter)filters[i]).type + ";" + ((Filter)filters[i]).arg1 + ";" + ((Filter)filters[i]).arg2;
+				// Produces the new four-field format read back by Add(string). Dates use the sv-SE
+				// short format that the parse test above expects.
+				str += ((Filter)filters[i]).created.ToString("d", new System.Globalization.CultureInfo("sv-SE", true)) + ";" + ((Filter)filters[i]).type + ";" + ((Filter)filters[i]).arg1 + ";" + ((Filter)filters[i]).arg2;
 				if (i != filters.Count-1)
 				{
 					str += ";";
