@@ -25,7 +25,7 @@ namespace RalsaTec
 
 		public HistoryStack()
 		{
-			instances++;
+			System.Threading.Interlocked.Increment(ref instances);
 			// allocate stack
 			this.stack = new string[MAXHISTORYLINES];
 			// push a ""
@@ -38,7 +38,7 @@ namespace RalsaTec
 
 		~HistoryStack()
 		{
-			instances--;
+			System.Threading.Interlocked.Decrement(ref instances);
 		}
 
 		public void	add(string s)
@@ -101,8 +101,10 @@ namespace RalsaTec
 
 		public string getCurrent()
 		{
-			// After add, stackPos equals stackEntries, so this indexes an unset slot until
+			// After add, stackPos equals stackEntries: there is no current entry until
 			// getPrevious is called.
+			if(this.stackPos >= this.stackEntries)
+				return null;
 			return this.stack[this.stackPos];
 		}
 
