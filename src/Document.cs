@@ -98,7 +98,7 @@ namespace RalsaTec
 
 		public Document(SessionData sessiondata)
 		{
-			instances++;
+			System.Threading.Interlocked.Increment(ref instances);
 
 			this.sessiondata = sessiondata;
 			userio = sessiondata.userio;
@@ -110,7 +110,7 @@ namespace RalsaTec
 
 		~Document()
 		{
-			instances--;
+			System.Threading.Interlocked.Decrement(ref instances);
 		}
 
 		public void Init()
@@ -720,6 +720,7 @@ namespace RalsaTec
 					sessiondata.userio.WriteLine("Flertydigt mötesnamn.");
 					return;
 			}
+			ArrayList oldReceivers = (ArrayList)header.receivers.Clone();
 			RemoveReceiver(id);
 			switch (AddReceiverFaq(id)) {
 				case 0:
@@ -728,6 +729,7 @@ namespace RalsaTec
 				case 1:
 				case 2:
 					sessiondata.userio.WriteLine("Kunde inte addera {0}.", Db.NameFromId(sessiondata, id));
+					header.receivers = oldReceivers;
 					break;
 				default:
 					sessiondata.userio.WriteLine("Okänd returkod ifrån AddReceiverFaq()");
@@ -751,7 +753,7 @@ namespace RalsaTec
 			}
 
 			string[] data = arg.Split('/');
-			if (data.Length < 2 || data.Length > 3) {
+			if (data.Length < 2 || data.Length > 3 || data[0] == "") {
 				sessiondata.userio.WriteLine("Felaktig syntax: Skriv !byt /från/till/rader");
 				return;
 			}
@@ -1243,6 +1245,7 @@ namespace RalsaTec
 						return;
 
 					// Moving replaces every existing receiver with this single one.
+					ArrayList oldReceivers = (ArrayList)header.receivers.Clone();
 					header.receivers.Clear();
 					switch (AddReceiver(id)) {
 						case 0:
@@ -1274,6 +1277,7 @@ namespace RalsaTec
 							break;
 						case 2:
 							sessiondata.userio.WriteLine("Du har inga skrivrättigheter i {0}.", Db.NameFromId(sessiondata, id));
+							header.receivers = oldReceivers;
 							break;
 						default:
 							sessiondata.userio.WriteLine("Okänd returkod ifrån AddReceiver()");
@@ -1559,7 +1563,7 @@ namespace RalsaTec
 		{
 			// Poll question lines look like "## t", "## n", "## s:n", "## m:n" or "## i:n:m". The
 			// s limit here (99) is stricter than the one questionToString accepts.
-			if (!s.StartsWith("## ") || s.Length < 4)
+			if (!s.StartsWith("## ") || s.Trim().Length < 4)
 				return false;
 
 			s = s.Remove(0, 3).Trim();
@@ -2581,7 +2585,9 @@ namespace RalsaTec
 
 			for (int l = 0; l < s.Length; l++) {
 
-				if (count >= maxline) { // if row is full
+				// A '\n' still fits on a full row (buff has room for it), so it ends the row there
+				// instead of being carried into the next one.
+				if (count >= maxline && s[l] != '\n') { // if row is full
 
 					int breakcount = count;
 					for (; breakcount > 0; breakcount--) {
@@ -2615,7 +2621,7 @@ namespace RalsaTec
 					count = count - breakcount;
 					buff[count++] = s[l];
 
-				} else if (count < maxline) { // if the row is not fully written to
+				} else if (count < maxline || s[l] == '\n') { // if the row is not fully written to
 
 					// Control characters other than '\n', and code 155, are dropped.
 					if ((s[l] >= ' ' && s[l] != 155) || s[l] == '\n') { // if the char is legal

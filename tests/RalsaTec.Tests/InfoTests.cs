@@ -96,7 +96,8 @@ namespace RalsaTec.Tests
 			using (TelnetSession a = server.LoginNewUser())
 			using (TelnetSession b = server.LoginNewUser())
 			{
-				int n = int.Parse(Regex.Match(a.Command("skriv mötesl\rFrukt\rVilken?\r## s:3\r!enkät\r"), @"Text (\d+) \S+ nu sparad").Groups[1].Value);
+				// A line of only "## " is no question.
+				int n = int.Parse(Regex.Match(a.Command("skriv mötesl\rFrukt\rVilken?\r## \r## s:3\r!enkät\r"), @"Text (\d+) \S+ nu sparad").Groups[1].Value);
 				a.Command("läs " + n + "\r2\rj");
 				string o = a.Command("resultat " + n);
 				Assert.Contains("Fråga 1 (Envalsfråga, 1-3):\n  2: 1 (100%)", o);

@@ -115,14 +115,16 @@ namespace RalsaTec.Tests
 			}
 		}
 
-		// !radera removes a line; !byt changes a word and wraps the paragraph again.
+		// !radera removes a line; !byt changes a word and wraps the paragraph again, and refuses an
+		// empty search part.
 		[Fact]
 		public void EditorRaderaOchByt()
 		{
 			using (TelnetSession s = server.LoginNewUser())
 			{
-				string o = s.Command("skriv\rRader\rett\rtva\rtre\r!radera 2\r!byt /ett/ETT/\r!hela\r!avbryt");
+				string o = s.Command("skriv\rRader\rett\rtva\rtre\r!radera 2\r!byt /ett/ETT/\r!byt //x/\r!hela\r!avbryt");
 				Assert.Contains("en rad raderad", o);
+				Assert.Contains("Felaktig syntax: Skriv !byt", o);
 				Assert.Contains("ETT\ntre\n", o);
 				o = s.Command("skriv\rBryt\ralfa beta gamma delta epsilon zeta eta theta iota kappa lambda my ny xi omikron pi rho sigma tau\r" +
 					"!byt /beta/BETABETABETABETABETABETA/\r!hela\r!avbryt");
