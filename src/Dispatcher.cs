@@ -38,7 +38,7 @@ namespace RalsaTec
             if (input == "") return;
 
             Parser p = sessiondata.parser;
-            string ezid = p.ParseName(input, (1 << 2));
+            string ezid = p.ParseName(input, Parser.MATCH_CONFERENCENAME);
 
 
             switch (ezid) 
@@ -296,7 +296,7 @@ namespace RalsaTec
                         
             if (parameters != "") 
             {
-                ezid = sessiondata.parser.ParseName(parameters, 1, true);
+                ezid = sessiondata.parser.ParseName(parameters, Parser.MATCH_USERNAME, true);
 
                 if (ezid == "nomatch") 
                 {
@@ -558,7 +558,7 @@ namespace RalsaTec
                     }
                     else
                     {                        
-                        ezid = sessiondata.parser.ParseName(parameters, 1);
+                        ezid = sessiondata.parser.ParseName(parameters, Parser.MATCH_USERNAME);
                         
                         switch (ezid) 
                         {
@@ -599,8 +599,8 @@ namespace RalsaTec
                     else
                     {                        
                         // The recipient lookup uses the same name-kind flag as the deprioritise
-                        // command, while comment and author use 1.
-                        ezid = sessiondata.parser.ParseName(parameters, (1 << 2));
+                        // command, while comment and author use MATCH_USERNAME.
+                        ezid = sessiondata.parser.ParseName(parameters, Parser.MATCH_CONFERENCENAME);
                         
                         switch (ezid) 
                         {
@@ -638,7 +638,7 @@ namespace RalsaTec
                     }
                     else
                     {                        
-                        ezid = sessiondata.parser.ParseName(parameters, 1);
+                        ezid = sessiondata.parser.ParseName(parameters, Parser.MATCH_USERNAME);
                         
                         switch (ezid) 
                         {
@@ -724,7 +724,7 @@ namespace RalsaTec
             }
             
 
-            string ezid = sessiondata.parser.ParseName(who, 1, true);
+            string ezid = sessiondata.parser.ParseName(who, Parser.MATCH_USERNAME, true);
 
             if (ezid == "nomatch") 
             {

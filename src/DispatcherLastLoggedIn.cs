@@ -31,7 +31,7 @@ namespace RalsaTec
 				if (username != null && username != "")
 				{
 					// this ancient code just checks that the name exists.
-					string tmp = sessiondata.parser.ParseName(username, 1);
+					string tmp = sessiondata.parser.ParseName(username, Parser.MATCH_USERNAME);
 
 					switch (tmp)
 					{

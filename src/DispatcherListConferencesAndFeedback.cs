@@ -289,7 +289,7 @@ namespace RalsaTec
 			{
 				// A name that is ambiguous or unknown silently falls back to listing from the
 				// root.
-				startName = sessiondata.parser.ParseName(parameters, 4, false);
+				startName = sessiondata.parser.ParseName(parameters, Parser.MATCH_CONFERENCENAME, false);
 				if (startName == "ambigous" || startName == "nomatch")
 					startName = sessiondata.rootobject.ezid;
 			}
@@ -395,7 +395,7 @@ namespace RalsaTec
 			}
 
 			Parser parser = sessiondata.parser;
-			ezfullname = parser.ParseName(parameters, 5);
+			ezfullname = parser.ParseName(parameters, Parser.MATCH_BOTH);
 			if (ezfullname == "nomatch")
 			{
 				userio.WriteLine("Okänt möte");
@@ -448,7 +448,7 @@ namespace RalsaTec
 			}
 
 			Parser parser = sessiondata.parser;
-			ezfullname = parser.ParseName(parameters, 5);
+			ezfullname = parser.ParseName(parameters, Parser.MATCH_BOTH);
 			if (ezfullname == "nomatch")
 			{
 				userio.WriteLine("Okänt möte");

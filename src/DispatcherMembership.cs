@@ -66,7 +66,7 @@ public partial class Dispatcher
 		Parser parser = sessiondata.parser;
 		string mname;
 
-		mname = parser.ParseName(parameters, 4);
+		mname = parser.ParseName(parameters, Parser.MATCH_CONFERENCENAME);
 
 		bool matched = false;
 		switch(mname) {
@@ -81,11 +81,11 @@ public partial class Dispatcher
 				break;
 		}
 
-		// The name lookup first uses flag 4; on no match it tries flag 1, and only when that also
-		// fails are the keywords searched by case-insensitive substring.
+		// The name lookup first uses MATCH_CONFERENCENAME; on no match it tries MATCH_USERNAME, and
+		// only when that also fails are the keywords searched by case-insensitive substring.
 		if(!matched) {
 		// Inget möte med det namnet, skanna nyckelorden.
-		mname = parser.ParseName(parameters, 1);
+		mname = parser.ParseName(parameters, Parser.MATCH_USERNAME);
 		if(mname == Parser.PN_ALTERNATIVE_NOMATCH || 
 			mname == Parser.PN_ALTERNATIVE_AMBIGOUS) {
 
@@ -538,7 +538,7 @@ public partial class Dispatcher
 		if(mt >= 0 && mt < matchstr.Length-1) {
 			string tconf = matchstr.Substring(0,mt);
 			matchstr = matchstr.Remove(0,mt+1).Trim();
-			conft=parser.ParseName(tconf, 68);
+			conft=parser.ParseName(tconf, Parser.MATCH_CONFERENCENAME | Parser.MATCH_NONMEMBERS);
 		
 			switch(conft) {
 				case Parser.PN_ALTERNATIVE_AMBIGOUS:
@@ -591,7 +591,7 @@ public partial class Dispatcher
 				}
 			}
 		} else {
-			string mname = parser.ParseName(matchstr, 4);
+			string mname = parser.ParseName(matchstr, Parser.MATCH_CONFERENCENAME);
 
 			switch(mname) {
 				case Parser.PN_ALTERNATIVE_AMBIGOUS:
@@ -736,9 +736,10 @@ public partial class Dispatcher
 		if(mt >= 0 && mt < matchstr.Length-1) {
 			string tconf = matchstr.Substring(0,mt);
 			matchstr = matchstr.Remove(0,mt+1).Trim();
-			// The parent in leave is parsed with flag 36, the same set used for the plain name
-			// below, while join uses 68 for the parent and 4 for the name.
-			conft=parser.ParseName(tconf, 36);
+			// The parent in leave is parsed with MATCH_CONFERENCENAME | MATCH_MEMBERS, the same set
+			// used for the plain name below, while join uses MATCH_CONFERENCENAME |
+			// MATCH_NONMEMBERS for the parent and MATCH_CONFERENCENAME for the name.
+			conft=parser.ParseName(tconf, Parser.MATCH_CONFERENCENAME | Parser.MATCH_MEMBERS);
 		
 			switch(conft) {
 				case Parser.PN_ALTERNATIVE_AMBIGOUS:
@@ -789,7 +790,7 @@ public partial class Dispatcher
 				}
 			}
 		} else {
-			string mname = parser.ParseName(matchstr, 36);
+			string mname = parser.ParseName(matchstr, Parser.MATCH_CONFERENCENAME | Parser.MATCH_MEMBERS);
 
 			switch(mname) {
 				case Parser.PN_ALTERNATIVE_AMBIGOUS:
