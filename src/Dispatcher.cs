@@ -353,12 +353,12 @@ namespace RalsaTec
                     return;
                 }
 
-                // An empty line shows a hint unless user flag 7 is set. It also has to be caught
-                // here, because "".StartsWith holds for every word below and would match the help
-                // branch.
+                // An empty line shows a hint unless the f_expert flag is set. It also has to be
+                // caught here, because "".StartsWith holds for every word below and would match the
+                // help branch.
                 if (cmd == "")
                 {
-                    if (!sessiondata.user.Flag(7))
+                    if (!sessiondata.user.Flag(User.f_expert))
                     {
                         sessiondata.userio.NewLine();
                         sessiondata.userio.WriteLine("Skriv ? för hjälp");
@@ -849,8 +849,8 @@ namespace RalsaTec
             {
                 io.WriteLine("Dissade text {0} med {1} poäng.", text_no, value);
                 // The hint to explain yourself appears from 2 points for negative ratings but only
-                // at 3 for positive ones, and not at all when user flag 7 is set.
-                if (value > 1 && !sessiondata.user.Flag(7)) io.WriteLine("Motivera gärna din dissning i en kommentar till texten.");
+                // at 3 for positive ones, and not at all when the f_expert flag is set.
+                if (value > 1 && !sessiondata.user.Flag(User.f_expert)) io.WriteLine("Motivera gärna din dissning i en kommentar till texten.");
             }
             else 
             {
@@ -916,7 +916,7 @@ namespace RalsaTec
             if (Db.SetDocumentFeedback(sessiondata, text_no, true, (short)value) == 0) 
             {
                 io.WriteLine("Puckade text {0} med {1} poäng.", text_no, value);
-                if (value > 2 && !sessiondata.user.Flag(7)) io.WriteLine("Motivera gärna din puckning i en kommentar till texten.");
+                if (value > 2 && !sessiondata.user.Flag(User.f_expert)) io.WriteLine("Motivera gärna din puckning i en kommentar till texten.");
             }            
             else 
             {
@@ -935,7 +935,7 @@ namespace RalsaTec
             
             if (textno <= 0) 
             {
-                if (sessiondata.user.Flag(3)) 
+                if (sessiondata.user.Flag(User.f_nerd)) 
                 {
                     sessiondata.userio.WriteLine("Do re mi, fa so la, ti to fr lö sö");
                     return;
@@ -995,8 +995,9 @@ namespace RalsaTec
                 sessiondata.from = "";
                 sessiondata.userio.WriteLine("Nollställer från.");
 
-                // The activity list is updated on reset only when user flag 18 is not set.
-                if (!sessiondata.user.Flag(18)) 
+                // The activity list is updated on reset only when the f_activity_updates flag is
+                // not set.
+                if (!sessiondata.user.Flag(User.f_activity_updates)) 
                     sessiondata.activitylist.Update("-","");
             }
             else 

@@ -39,25 +39,25 @@ namespace RalsaTec
 		public static void cmdListFlags(SessionData sessiondata)
 		{
 			// Categories are printed in this fixed order, stopping at the first user break.
-			printFlags(sessiondata, 6, "Läsa");
+			printFlags(sessiondata, User.FLAG_CATEGORY_READ, "Läsa");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 7, "Skriva");
+			printFlags(sessiondata, User.FLAG_CATEGORY_WRITE, "Skriva");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 2, "Personlig integritet");
+			printFlags(sessiondata, User.FLAG_CATEGORY_PRIVACY, "Personlig integritet");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 3, "Meddelanden");
+			printFlags(sessiondata, User.FLAG_CATEGORY_MESSAGES, "Meddelanden");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 4, "Prompten");
+			printFlags(sessiondata, User.FLAG_CATEGORY_PROMPT, "Prompten");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 5, "Medlemsskap");
+			printFlags(sessiondata, User.FLAG_CATEGORY_MEMBERSHIP, "Medlemsskap");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 1, "Diverse");
+			printFlags(sessiondata, User.FLAG_CATEGORY_MISC, "Diverse");
 		}
 
 		// Command: List Flags (lo)

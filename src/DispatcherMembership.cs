@@ -114,7 +114,7 @@ public partial class Dispatcher
 		if(foundconfs.Count == 0) {
 
 		// gå till firman tillagd 2005-01-09
-		if (sessiondata.user.Flag(3)) {
+		if (sessiondata.user.Flag(User.f_nerd)) {
 			if (DateTime.Now.DayOfWeek == DayOfWeek.Sunday) {
 				sessiondata.userio.Write("binärsöker bland nyckelorden...");
 				Thread.Sleep(750);
@@ -556,7 +556,7 @@ public partial class Dispatcher
 			ConferenceInfo[] conflist = Db.GetConferenceList(sessiondata);
 			foreach(ConferenceInfo c in conflist) {
 				if(Util.WildMatch(matchstr.ToLower(), c.name.ToLower()) &&
-					Db.HasPermission(sessiondata, c.ezid, 3)) {
+					Db.HasPermission(sessiondata, c.ezid, (int)ConferenceAccess.READ_PERMISSION)) {
 
 					if(conft == "" || c.parent == conft) {
 						mlist.Add(c.ezid);
@@ -645,7 +645,7 @@ public partial class Dispatcher
 				}
 			}
 
-			if(!Db.HasPermission(sessiondata, mname, 3)) {
+			if(!Db.HasPermission(sessiondata, mname, (int)ConferenceAccess.READ_PERMISSION)) {
 				sessiondata.userio.WriteLine("Du har inte läsrättigheter i {0}.", Db.NameFromId(sessiondata, mname));
 				continue;
 			}
@@ -673,9 +673,10 @@ public partial class Dispatcher
 
 			// kolla om anv flag 21 == markera automatiskt
 
-			if(sessiondata.user.Flag(21)) {
-				// With user flag 21 the texts of the newly joined conference are marked again via
-				// Db.Only; a failure here does not undo the membership.
+			if(sessiondata.user.Flag(User.f_join_equals_no_unread_texts)) {
+				// With the f_join_equals_no_unread_texts flag the texts of the newly joined
+				// conference are marked again via Db.Only; a failure here does not undo the
+				// membership.
 				if(Db.Only(sessiondata, mname, 0, 0, false, false) == -1) {
 					sessiondata.userio.WriteLine("Misslyckades oläsmarkera alla texter i mötet {0}.", Db.NameFromId(sessiondata, mname));
 					continue;
@@ -861,10 +862,10 @@ public partial class Dispatcher
 			}
 
 			// Moving to the next conference only happens when exactly one conference was left, it
-			// was the current one, and user flag 20 is set.
+			// was the current one, and the f_resign_conf_equals_next_conf flag is set.
 			if(mlist.Count == 1 && mname == sessiondata.currentconf) {
 				// current, if set to read next, then.
-				if(sessiondata.user.Flag(20)) {
+				if(sessiondata.user.Flag(User.f_resign_conf_equals_next_conf)) {
 					oc = true;
 				}
 			}
