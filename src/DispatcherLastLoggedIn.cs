@@ -83,10 +83,10 @@ namespace RalsaTec
 					// 19 columns fits the seconds format, keeping names aligned in both styles.
 					formattedDate = formattedDate.PadRight(19, ' ');
 					sessiondata.userio.Write(formattedDate);
-					Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.NAME_COLOR));
+					Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.NAME_COLOR));
 					sessiondata.userio.Write("  {0}",
 											 list[i].name);
-					Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
+					Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
 					sessiondata.userio.NewLine();
 				}
 

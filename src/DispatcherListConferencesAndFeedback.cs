@@ -47,7 +47,7 @@ namespace RalsaTec
 				{
 					useSortOrder = true;
 					if (sessiondata.user.conferenceSortOrder >= 0)
-						parameters = ((int) sessiondata.user.conferenceSortOrder).ToString();
+						parameters = sessiondata.user.conferenceSortOrder.ToString();
 				}
 				// Any value outside 1..6 that isn't 0 is treated as a search word below, so "7"
 				// searches for conferences containing "7".
@@ -107,18 +107,18 @@ namespace RalsaTec
 							// Insert created/updated date
 							listString += String.Format(" {0}{1} ",
 								Term.getColor(sessiondata,
-								  (int)sessiondata.user.colors.get((int)Colors.DATE_CREATED)),
+								  sessiondata.user.colors.get((int)Colors.DATE_CREATED)),
 								(sortOrder == 1 ?
 								  Util.NiceWriteDate(curconf.created, 6) :
 								  Util.NiceWriteDate(curconf.updated, 6)));
 						}
 						listString += String.Format("{0}{1,7} {2,7}",
 							Term.getColor(sessiondata,
-							  (int)sessiondata.user.colors.get((int)Colors.NUM_MESSAGES)),
+							  sessiondata.user.colors.get((int)Colors.NUM_MESSAGES)),
 							curconf.totaldocs,
 							curconf.unreaddocs);
 						listString += Term.getColor(sessiondata,
-										(int)sessiondata.user.colors.get((int)Colors.CONFERENCE_MARKERS));
+										sessiondata.user.colors.get((int)Colors.CONFERENCE_MARKERS));
 
 						// " S" marks conferences created by the current user and "*" marks those
 						// the user is not a member of; both keep a fixed width so names line up.
@@ -177,10 +177,10 @@ namespace RalsaTec
 						if (sortByCreator && curconf.creatorname != curCreator)
 						{
 							userio.WriteLine("{0} -- Möten skapade av {1}{2}{3} -- ",
-											 Term.getColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR)),
-											 Term.getColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.NAME_COLOR)),
+											 Term.getColor(sessiondata, sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR)),
+											 Term.getColor(sessiondata, sessiondata.user.colors.get((int)Colors.NAME_COLOR)),
 											 curconf.creatorname,
-											 Term.getColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR))
+											 Term.getColor(sessiondata, sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR))
 											);
 							curCreator = curconf.creatorname;
 						}
@@ -206,17 +206,17 @@ namespace RalsaTec
 							nameString = curconf.name;
 
 						Term.setColor(sessiondata,
-							(int) sessiondata.user.colors.get((int)Colors.CONFERENCE_NAME));
+							sessiondata.user.colors.get((int)Colors.CONFERENCE_NAME));
 						userio.Write(nameString);
 						if (extraString.Length > 0)
 						{
 							userio.Write("{0}{1}",
 								Term.getColor(sessiondata,
-								   (int)sessiondata.user.colors.get((int)Colors.ATTRIBUTES)),
+								   sessiondata.user.colors.get((int)Colors.ATTRIBUTES)),
 								extraString);
 						}
 						Term.setColor(sessiondata,
-							(int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
+							sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
 
 						userio.NewLine();                        
 						hitCounter++;
@@ -335,7 +335,7 @@ namespace RalsaTec
 							// highlighted as a path element.
 							if (treeLimit > 1)
 								Term.setColor(sessiondata,
-									(int) sessiondata.user.colors.get((int)Colors.NAME_COLOR));
+									sessiondata.user.colors.get((int)Colors.NAME_COLOR));
 
 							cmdListConferencesRecurseWriteConf(sessiondata, list[i], last);
 
@@ -343,7 +343,7 @@ namespace RalsaTec
 								break;
 							else
 								Term.setColor(sessiondata,
-									(int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
+									sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
 							break;
 						}
 					}
@@ -367,11 +367,11 @@ namespace RalsaTec
 					// listing starts at the root.
 					if (treeLimit > 1 && level == 0)
 						Term.setColor(sessiondata,
-							  (int)sessiondata.user.colors.get((int)Colors.NAME_COLOR));
+							  sessiondata.user.colors.get((int)Colors.NAME_COLOR));
 					cmdListConferencesRecurseWriteConf(sessiondata, curconf, level);
 					if (treeLimit > 1 && level == 0)
 						Term.setColor(sessiondata,
-							(int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
+							sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
 
 					// Children are listed one level deeper, with treeLimit bounding how far the
 					// recursion goes.
@@ -551,7 +551,7 @@ namespace RalsaTec
 					{
 						// Somebody else has the message
 						PrintSubjectFeedbackData(sessiondata, null,
-								(RalsaTec.Soap.FeedbackData) templist[index + listindex],
+								templist[index + listindex],
 								(index+listindex==0));
 					}
 				} // End for each header in the list
@@ -621,7 +621,7 @@ namespace RalsaTec
 					{
 						// Somebody else has the message
 						PrintSubjectFeedbackData(sessiondata, null,
-												 (RalsaTec.Soap.FeedbackData) templist[index + listindex],
+												 templist[index + listindex],
 												 (index+listindex==0));
 					}
 				} // End for each header in the list
@@ -690,7 +690,7 @@ namespace RalsaTec
 					{
 						// Somebody else has the message
 						PrintSubjectFeedbackData(sessiondata, null,
-								(RalsaTec.Soap.FeedbackData) templist[index + listindex],
+								templist[index + listindex],
 								(index+listindex==0));
 					}
 				} // End for each header in the list
@@ -757,7 +757,7 @@ namespace RalsaTec
 					{
 						// Somebody else has the message
 						PrintSubjectFeedbackData(sessiondata, null,
-												 (RalsaTec.Soap.FeedbackData) templist[index + listindex],
+												 templist[index + listindex],
 												 (index+listindex==0));
 					}
 				} // End for each header in the list

@@ -19,18 +19,18 @@ namespace RalsaTec
 			}
 			al.Sort(new Dispatcher.cmpSortList());
 
-			Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.NAME_COLOR));
+			Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.NAME_COLOR));
 			sessiondata.userio.WriteLine(name);
-			Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
+			Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
 
 			for (int i = 0; i < al.Count && !sessiondata.userio.userbreak; i++)
 			{
-				Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.FLAG_VALUE_COLOR));
+				Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.FLAG_VALUE_COLOR));
 				if (sessiondata.user.Flag(((Dispatcher.SortList)al[i]).index))
 					sessiondata.userio.Write("På  ");
 				else
 					sessiondata.userio.Write("Av  ");
-				Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
+				Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
 				sessiondata.userio.WriteLine(((Dispatcher.SortList)al[i]).str);
 			}
 		}
@@ -78,12 +78,12 @@ namespace RalsaTec
 			// Print the array
 			for (int i = 0; i < user.FlagCount(); i++)
 			{
-				Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.NAME_COLOR));
+				Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.NAME_COLOR));
 				if (user.Flag(list[i].index))
 					userio.Write("På  ");
 				else
 					userio.Write("Av  ");
-				Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
+				Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
 				userio.WriteLine(list[i].str);
 			}
 		}

@@ -491,7 +491,7 @@ namespace RalsaTec
 				//  kolla efter exakt matchning mot användarnamn
 				if((flags & MATCH_USERNAME) > 0)
 				{
-					foreach(ParseItem item in (ParseItem[]) Db.GetUserNames(sessiondata))
+					foreach(ParseItem item in Db.GetUserNames(sessiondata))
 					{
 						if(item.name.ToLower() == str)
 						{
@@ -501,13 +501,13 @@ namespace RalsaTec
 			
 					// Prefix matches from every selected kind are pooled. A name listed both as a
 					// user and as an active user can appear twice and so count as ambiguous.
-					CheckName((ParseItem[]) Db.GetUserNames(sessiondata), ref matches, str, ref nMatches, flags);
+					CheckName(Db.GetUserNames(sessiondata), ref matches, str, ref nMatches, flags);
 				}
 
 				//  kolla efter exakt matchning mot aktiva användarnamn
 				if((flags & MATCH_ACTIVEUSERNAME) > 0)
 				{
-					foreach(ParseItem item in (ParseItem[]) Db.GetActiveUserNames(sessiondata))
+					foreach(ParseItem item in Db.GetActiveUserNames(sessiondata))
 					{
 						if(item.name.ToLower() == str)
 						{
@@ -515,13 +515,13 @@ namespace RalsaTec
 						}
 					}
 				
-					CheckName((ParseItem[]) Db.GetActiveUserNames(sessiondata), ref matches, str, ref nMatches, flags);
+					CheckName(Db.GetActiveUserNames(sessiondata), ref matches, str, ref nMatches, flags);
 				}
 
 				//  kolla efter exakt matchning mot mötesnamn
 				if((flags & MATCH_CONFERENCENAME) > 0)
 				{
-					foreach(ParseItem item in (ParseItem[]) Db.GetConferenceNames(sessiondata))
+					foreach(ParseItem item in Db.GetConferenceNames(sessiondata))
 					{
 						if(item.name.ToLower() == str)
 						{
@@ -529,12 +529,12 @@ namespace RalsaTec
 						}
 					}
 				
-					CheckName((ParseItem[]) Db.GetConferenceNames(sessiondata), ref matches, str, ref nMatches, flags);
+					CheckName(Db.GetConferenceNames(sessiondata), ref matches, str, ref nMatches, flags);
 				}
 
 				if((flags & MATCH_HEADER) > 0)
 				{
-					foreach(ParseItem item in (ParseItem[]) Db.GetHeaderNames(sessiondata, header))
+					foreach(ParseItem item in Db.GetHeaderNames(sessiondata, header))
 					{
 						if(item.name.ToLower() == str)
 						{
@@ -542,7 +542,7 @@ namespace RalsaTec
 						}
 					}
 				
-					CheckName((ParseItem[]) Db.GetHeaderNames(sessiondata, header), ref matches, str, ref nMatches, flags);
+					CheckName(Db.GetHeaderNames(sessiondata, header), ref matches, str, ref nMatches, flags);
 				}
 
 				if(nMatches == 0)
