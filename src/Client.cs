@@ -78,13 +78,13 @@ namespace RalsaTec {
 			int height;
 			int width;
 
-			userio.SetCharset(1/*ISO8859_1*/,false);
+			userio.SetCharset(Constants.CHARSET_ISO_8859_1,false);
 			userio.linecount = 0;
 
 			// Innan vi loggar in skriver vi ut versionsinformation.
 			userio.WriteLine();
-			userio.WriteLine("{0} ({1})","RalsaTec Telnet Client v1.3.0.0",Config.SystemName);
-			userio.Write("".PadLeft("RalsaTec Telnet Client v1.3.0.0".Length+Config.SystemName.Length+3,'-'));
+			userio.WriteLine("{0} ({1})",Constants.Version,Config.SystemName);
+			userio.Write("".PadLeft(Constants.Version.Length+Config.SystemName.Length+3,'-'));
 			userio.NewLine();
 
 			// Bejja ett par kollar innan vi börjar...
@@ -102,7 +102,7 @@ namespace RalsaTec {
 
 			while (true) {
 				userio.NewLine();
-				user = userio.GetLine("pl!","Namn: ",64,30000);
+				user = userio.GetLine("pl!","Namn: ",Constants.MAX_LOGINNAMELEN,Constants.LOGIN_TIMEOUT);
 				if (user == "") {
 					// Nej, inget namn angivet, skriv om prompten...
 					continue;
@@ -136,7 +136,7 @@ namespace RalsaTec {
 						}
 
 						// Normal inloggning
-						password = userio.GetLine("pl!*","Lösenord: ",40,30000);
+						password = userio.GetLine("pl!*","Lösenord: ",40,Constants.LOGIN_TIMEOUT);
 						userio.WriteLine();
 					}
 				}
@@ -195,7 +195,7 @@ namespace RalsaTec {
 
 			if (!reLogin) {
 				// #### VT100, ANSI etc
-				if (userio.charset == 99) {
+				if (userio.charset == Constants.CHARSET_DETECT) {
 					Term.DetectCharset(userio);
 				} else {
 					userio.SetCharset(userio.charset,false);
@@ -214,7 +214,7 @@ namespace RalsaTec {
 				sessiondata.user.lastlogin = System.DateTime.Now;		// Senaste inslogg
 				sessiondata.logintime      = System.DateTime.Now;		// Aktuell inslogg
 
-				if (userio.charset == 99) {
+				if (userio.charset == Constants.CHARSET_DETECT) {
 					Term.DetectCharset(userio);
 				} else {
 					userio.SetCharset(userio.charset,false);
@@ -257,11 +257,11 @@ namespace RalsaTec {
 				if (sessiondata.user.name.IndexOf(' ') > 0) {
 					userio.WriteLine("Välkommen {0}, du var senast inloggad {1}.",
 						sessiondata.user.name.Substring(0,sessiondata.user.name.IndexOf(' ')), 
-						Util.NiceWriteDate(sessiondata.user.lastlogout,6));
+						Util.NiceWriteDate(sessiondata.user.lastlogout,Util.DATE_FMT_LONG_WITHOUT_SECONDS));
 				} else {
 					userio.WriteLine("Välkommen {0}, du var senast inloggad {1}.",
 						sessiondata.user.name,
-						Util.NiceWriteDate(sessiondata.user.lastlogout,6));
+						Util.NiceWriteDate(sessiondata.user.lastlogout,Util.DATE_FMT_LONG_WITHOUT_SECONDS));
 				}
 
 				// Hämta oläst-statistik & listor om allt är normalt...
@@ -332,7 +332,7 @@ namespace RalsaTec {
 			}
 
 			// Ta bort filter som inte använs längre (istället för var x:e)
-			Util.RemoveOldFilters(sessiondata,120);
+			Util.RemoveOldFilters(sessiondata,Constants.FILTER_AUTODELETE_DAYS);
 
 			// Visa var vi är
 			Dispatcher.cmdWhere(sessiondata);
@@ -624,7 +624,7 @@ namespace RalsaTec {
 						ParseItem[ ] users = Db.GetUserNames(sessiondata);
 						int    MAX = users.Length;
 						int    aktiva = 0;
-						int    flags = 37;
+						int    flags = User.MAX_FLAGS;
 						int[ ] stats = new int[flags];
 						int[ ] clstats = new int[1000];		// ConferenceListSortOrder
 						int[ ] alstats = new int[1000];		// ActivityListSortOrder
@@ -827,7 +827,7 @@ namespace RalsaTec {
 							userio.WriteLine("Felrapporter.");
 							userio.WriteLine("%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%");
 							userio.NewLine();
-							userio.WriteLine("RalsaTec Telnet Client v1.3.0.0");
+							userio.WriteLine(Constants.Version);
 							userio.WriteLine("Server {0}",Config.SystemName);
 							userio.NewLine();
 							userio.WriteLine(e.ToString());
@@ -842,7 +842,7 @@ namespace RalsaTec {
 							userio.WriteLine("%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%");
 							userio.WriteLine("Din sessionsnyckel har blivit ogiltig.");
 							userio.WriteLine("Du får nu möjlighet att återansluta din session.");
-							userio.WriteLine("RalsaTec Telnet Client v1.3.0.0");
+							userio.WriteLine(Constants.Version);
 							userio.WriteLine("Server {0}",Config.SystemName);
 							userio.WriteLine("%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%");
 							userio.NewLine();

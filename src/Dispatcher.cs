@@ -28,7 +28,7 @@ namespace RalsaTec
 
             if (confname == "")
             {
-                input = sessiondata.userio.GetLine("pl", "Möte att avprioritera: ", 64);
+                input = sessiondata.userio.GetLine("pl", "Möte att avprioritera: ", Constants.MAX_CONFERENCENAMELEN);
             }
             else
             {

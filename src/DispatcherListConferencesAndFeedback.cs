@@ -109,8 +109,8 @@ namespace RalsaTec
 								Term.getColor(sessiondata,
 								  sessiondata.user.colors.get((int)Colors.DATE_CREATED)),
 								(sortOrder == 1 ?
-								  Util.NiceWriteDate(curconf.created, 6) :
-								  Util.NiceWriteDate(curconf.updated, 6)));
+								  Util.NiceWriteDate(curconf.created, Util.DATE_FMT_LONG_WITHOUT_SECONDS) :
+								  Util.NiceWriteDate(curconf.updated, Util.DATE_FMT_LONG_WITHOUT_SECONDS)));
 						}
 						listString += String.Format("{0}{1,7} {2,7}",
 							Term.getColor(sessiondata,
