@@ -573,7 +573,7 @@ namespace RalsaTec
 
 					sessiondata.userio.NewLine();
 
-					tmpStr = sessiondata.userio.GetLine("pl", "Ange nummer eller namn: ", MATCH_NONMEMBERS);
+					tmpStr = sessiondata.userio.GetLine("pl", "Ange nummer eller namn: ", 64);
 					sessiondata.userio.NewLine();
 		
 					// An empty answer gives up with "ambigous" rather than repeating the prompt.
@@ -862,7 +862,7 @@ namespace RalsaTec
 
 					sessiondata.userio.NewLine();
 
-					string answer = sessiondata.userio.GetLine("pl", "Ange nummer eller nytt kommando: ", MATCH_NONMEMBERS);
+					string answer = sessiondata.userio.GetLine("pl", "Ange nummer eller nytt kommando: ", 64);
 					
 					// An empty answer cancels with not-found.
 					if(answer == "")
