@@ -11,9 +11,9 @@ namespace RalsaTec {
 			System.Threading.Interlocked.Increment(ref Client.instances);
 		}
 
-		public Client(IUserIO u) {
-			sessiondata.userio = u;
-			userio = u;
+		public Client(IUserIO userio) {
+			sessiondata.userio = userio;
+			this.userio = userio;
 			System.Threading.Interlocked.Increment(ref Client.instances);
 		}
 

@@ -31,9 +31,9 @@ namespace RalsaTec
 				if (username != null && username != "")
 				{
 					// this ancient code just checks that the name exists.
-					string tmp = sessiondata.parser.ParseName(username, Parser.MATCH_USERNAME);
+					string ezid = sessiondata.parser.ParseName(username, Parser.MATCH_USERNAME);
 
-					switch (tmp)
+					switch (ezid)
 					{
 						case "ambigous" :
 							sessiondata.userio.WriteLine("Flertydigt användarnamn.");
@@ -42,7 +42,7 @@ namespace RalsaTec
 							sessiondata.userio.WriteLine("Det finns ingen sådan användare.");
 							return;
 						default :
-							ezname = Db.NameFromId(sessiondata, tmp);
+							ezname = Db.NameFromId(sessiondata, ezid);
 							break;
 					} // switch
 				}

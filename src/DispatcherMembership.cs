@@ -178,18 +178,18 @@ public partial class Dispatcher
 
 		 string q;
 		 int resultcount = 3;
-		 IUserIO s=sessiondata.userio;
+		 IUserIO userio=sessiondata.userio;
 
 		 if(Config.GoogleKey == null || Config.GoogleKey == "") {
-			  s.WriteLine("Ingen söknyckel för Google finns angiven - lägg till en nyckel i ralsatec.ini");
+			  userio.WriteLine("Ingen söknyckel för Google finns angiven - lägg till en nyckel i ralsatec.ini");
 			  return;
 		 }
 
 
 		 if(sessiondata.parameters == "") {
-			  q=s.GetLine("pl", "Vad vill du söka på? ", 40);
+			  q=userio.GetLine("pl", "Vad vill du söka på? ", 40);
 			  if(q=="") return;
-			      s.NewLine();
+			      userio.NewLine();
 		 }
 		 else {
 			  q = sessiondata.parameters;
@@ -229,15 +229,14 @@ public partial class Dispatcher
 		 GoogleSearchService googsrv = new GoogleSearchService();
 
 		 try {
-			  s.Write("Söker...");
+			  userio.Write("Söker...");
 
 			  // The spelling suggestion returns at once; the other switches have no effect in this
 			  // mode.
 			  if(spellcheck) {
-                   string sug = googsrv.doSpellingSuggestion(Config.GoogleKey, q.Trim());
 				   // The leading "\r" returns the cursor so that the answer overwrites the
 				   // "Söker..." prompt.
-				   s.WriteLine("\rStavningsförslag: "+sug);
+				   userio.WriteLine("\rStavningsförslag: "+googsrv.doSpellingSuggestion(Config.GoogleKey, q.Trim()));
 				   return;
 			  }
 
@@ -246,7 +245,7 @@ public partial class Dispatcher
 			  if(maljp) {
 				   q = q.Trim();
 				   if(q == "") {
-						s.WriteLine("Du måste ange ett eller flera sökord");
+						userio.WriteLine("Du måste ange ett eller flera sökord");
 						return;
 				   }
 				   // With "/j" each space-separated word is searched on its own and only its
@@ -268,8 +267,7 @@ public partial class Dispatcher
 							 ""  //oututencodeing
 							 );
 
-						int reslen = result.estimatedTotalResultsCount;
-						s.WriteLine("\r{0}: {1}",p,reslen);
+						userio.WriteLine("\r{0}: {1}",p,result.estimatedTotalResultsCount);
 				   }
 				   return;
 			  }
@@ -291,26 +289,26 @@ public partial class Dispatcher
 			  int hits = result.estimatedTotalResultsCount;
 
 			  if(result.estimateIsExact) {
-				   s.WriteLine("\rAntal träffar: "+hits);
+				   userio.WriteLine("\rAntal träffar: "+hits);
 			  } else {
-				   s.WriteLine("\rAntal träffar: ca "+hits);
+				   userio.WriteLine("\rAntal träffar: ca "+hits);
 			  }
 
 			  if(resultelements) {
 				foreach(ResultElement re in result.resultElements) {
-					s.WriteLine(re.URL);
+					userio.WriteLine(re.URL);
 					if (re.summary != "") {
-						s.WriteLine("SUMMARY:"+Util.StripHtml(re.summary));
+						userio.WriteLine("SUMMARY:"+Util.StripHtml(re.summary));
 					}
-					s.WriteLine(Util.StripHtml(re.snippet));
-					s.NewLine();
+					userio.WriteLine(Util.StripHtml(re.snippet));
+					userio.NewLine();
 				}
 			  }
 		 } catch (System.Web.Services.Protocols.SoapException e) {
 			  Db.SoapException("cmdGoogle", e, sessiondata);
-			s.WriteLine("Felmeddelande från Google: "+e.Message);
+			userio.WriteLine("Felmeddelande från Google: "+e.Message);
 		} catch (System.Net.WebException) { 
-			s.WriteLine("Kunde inte kontakta GOOGLES-söktjänst.  Försök igen lite senare.");
+			userio.WriteLine("Kunde inte kontakta GOOGLES-söktjänst.  Försök igen lite senare.");
 		} catch (System.Exception e) {
 			  Db.GeneralException("cmdGoogle", e, sessiondata);
 		 }

@@ -35,12 +35,12 @@ namespace RalsaTec
         /// </summary>
         private ParseCommand() { }
 
-        public ParseCommand(string d, string c, string p, parseFuncDelegate f)
+        public ParseCommand(string description, string command, string parameters, parseFuncDelegate func)
         {
-            description = d;
-            command = c;
-            parameters = p;
-            func = f;
+            this.description = description;
+            this.command = command;
+            this.parameters = parameters;
+            this.func = func;
         }
     }
 }

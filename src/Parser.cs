@@ -55,14 +55,13 @@ namespace RalsaTec
 		/// </summary>
 		private string SmartAlias(string alias, string arg)
 		{
-			string tmp = arg;
 			string[] args;
 			int i;
 			string tmpalias;
 			
 			// Split on single spaces, so two spaces in a row give an empty word that still takes a
 			// position.
-			args = tmp.Split(' ');
+			args = arg.Split(' ');
 
 			// Only %1 to %8 exist. A placeholder whose word is missing stays in the text
 			// unchanged.
@@ -120,7 +119,7 @@ namespace RalsaTec
 		/// </summary>
 		private string ReplaceAliases(string str)
 		{
-			string tmp, tmp2;
+			string prefix, smartPrefix;
 			
 			foreach(Alias alias in sessiondata.user.aliases)
 			{
@@ -130,21 +129,21 @@ namespace RalsaTec
 					// "läs" turns "x 5" into "läs 5".
 					if(alias.name.StartsWith("^"))
 					{
-						tmp = alias.name.Remove(0, 1);
+						prefix = alias.name.Remove(0, 1);
 						
-						if(str.StartsWith(tmp))
+						if(str.StartsWith(prefix))
 						{
-							str = alias.content + str.Remove(0, tmp.Length);
+							str = alias.content + str.Remove(0, prefix.Length);
 						}
 					}
 					else if(alias.name[0] == '%')
 					{
-						tmp2 = alias.name.Remove(0, 1);
+						smartPrefix = alias.name.Remove(0, 1);
 						
-						if(str.StartsWith(tmp2))
+						if(str.StartsWith(smartPrefix))
 						{
 							// An empty char array makes TrimStart remove whitespace.
-							str = SmartAlias(alias.content, str.Remove(0, tmp2.Length).TrimStart(new char[]{}));
+							str = SmartAlias(alias.content, str.Remove(0, smartPrefix.Length).TrimStart(new char[]{}));
 						}
 					}
 					else
@@ -417,13 +416,13 @@ namespace RalsaTec
 		{
 			int i;
 			string s = str.ToLower();
-			string tmp;
+			string name;
 			
 			for(i = 0; i < names.Length; i++)
 			{
-				tmp = Util.RemoveParenthesis(names[i].name).ToLower();
+				name = Util.RemoveParenthesis(names[i].name).ToLower();
 
-				if(Util.MatchStrings(s, tmp) && nMatches < matches.Length)
+				if(Util.MatchStrings(s, name) && nMatches < matches.Length)
 				{
 					// MATCH_MEMBERS is checked before MATCH_NONMEMBERS. When both are set, only
 					// members are kept.
@@ -475,7 +474,7 @@ namespace RalsaTec
 			{
 				ParseItem[] matches;
 				int nMatches, i;
-				string tmpStr;
+				string answer;
 
 				str = str.ToLower().Trim();
 				// There is room for MAX_MATCHES plus one entry, shared across all name kinds
@@ -573,18 +572,18 @@ namespace RalsaTec
 
 					sessiondata.userio.NewLine();
 
-					tmpStr = sessiondata.userio.GetLine("pl", "Ange nummer eller namn: ", 64);
+					answer = sessiondata.userio.GetLine("pl", "Ange nummer eller namn: ", 64);
 					sessiondata.userio.NewLine();
 		
 					// An empty answer gives up with "ambigous" rather than repeating the prompt.
-					if(tmpStr == "")
+					if(answer == "")
 					{
 						return "ambigous";
 					}
 
 					// A number within 1 to nMatches picks that entry. Anything else, including
 					// out-of-range numbers, is resolved again as a name.
-					res = Util.StringToInt(tmpStr);
+					res = Util.StringToInt(answer);
 
 					if(res >= 1 && res <= nMatches)
 					{
@@ -592,7 +591,7 @@ namespace RalsaTec
 					}
 					else
 					{
-						str = tmpStr;
+						str = answer;
 					}
 				}
 			}
