@@ -28,7 +28,7 @@ namespace RalsaTec
 
             if (confname == "")
             {
-                input = sessiondata.userio.GetLine("pl", "Möte att avprioritera: ", 64);
+                input = sessiondata.userio.GetLine("pl", "Möte att avprioritera: ", Constants.MAX_CONFERENCENAMELEN);
             }
             else
             {
@@ -38,7 +38,7 @@ namespace RalsaTec
             if (input == "") return;
 
             Parser p = sessiondata.parser;
-            string ezid = p.ParseName(input, (1 << 2));
+            string ezid = p.ParseName(input, Parser.MATCH_CONFERENCENAME);
 
 
             switch (ezid) 
@@ -296,7 +296,7 @@ namespace RalsaTec
                         
             if (parameters != "") 
             {
-                ezid = sessiondata.parser.ParseName(parameters, 1, true);
+                ezid = sessiondata.parser.ParseName(parameters, Parser.MATCH_USERNAME, true);
 
                 if (ezid == "nomatch") 
                 {
@@ -353,12 +353,12 @@ namespace RalsaTec
                     return;
                 }
 
-                // An empty line shows a hint unless user flag 7 is set. It also has to be caught
-                // here, because "".StartsWith holds for every word below and would match the help
-                // branch.
+                // An empty line shows a hint unless the f_expert flag is set. It also has to be
+                // caught here, because "".StartsWith holds for every word below and would match the
+                // help branch.
                 if (cmd == "")
                 {
-                    if (!sessiondata.user.Flag(7))
+                    if (!sessiondata.user.Flag(User.f_expert))
                     {
                         sessiondata.userio.NewLine();
                         sessiondata.userio.WriteLine("Skriv ? för hjälp");
@@ -558,7 +558,7 @@ namespace RalsaTec
                     }
                     else
                     {                        
-                        ezid = sessiondata.parser.ParseName(parameters, 1);
+                        ezid = sessiondata.parser.ParseName(parameters, Parser.MATCH_USERNAME);
                         
                         switch (ezid) 
                         {
@@ -599,8 +599,8 @@ namespace RalsaTec
                     else
                     {                        
                         // The recipient lookup uses the same name-kind flag as the deprioritise
-                        // command, while comment and author use 1.
-                        ezid = sessiondata.parser.ParseName(parameters, (1 << 2));
+                        // command, while comment and author use MATCH_USERNAME.
+                        ezid = sessiondata.parser.ParseName(parameters, Parser.MATCH_CONFERENCENAME);
                         
                         switch (ezid) 
                         {
@@ -638,7 +638,7 @@ namespace RalsaTec
                     }
                     else
                     {                        
-                        ezid = sessiondata.parser.ParseName(parameters, 1);
+                        ezid = sessiondata.parser.ParseName(parameters, Parser.MATCH_USERNAME);
                         
                         switch (ezid) 
                         {
@@ -724,7 +724,7 @@ namespace RalsaTec
             }
             
 
-            string ezid = sessiondata.parser.ParseName(who, 1, true);
+            string ezid = sessiondata.parser.ParseName(who, Parser.MATCH_USERNAME, true);
 
             if (ezid == "nomatch") 
             {
@@ -849,8 +849,8 @@ namespace RalsaTec
             {
                 io.WriteLine("Dissade text {0} med {1} poäng.", text_no, value);
                 // The hint to explain yourself appears from 2 points for negative ratings but only
-                // at 3 for positive ones, and not at all when user flag 7 is set.
-                if (value > 1 && !sessiondata.user.Flag(7)) io.WriteLine("Motivera gärna din dissning i en kommentar till texten.");
+                // at 3 for positive ones, and not at all when the f_expert flag is set.
+                if (value > 1 && !sessiondata.user.Flag(User.f_expert)) io.WriteLine("Motivera gärna din dissning i en kommentar till texten.");
             }
             else 
             {
@@ -916,7 +916,7 @@ namespace RalsaTec
             if (Db.SetDocumentFeedback(sessiondata, text_no, true, (short)value) == 0) 
             {
                 io.WriteLine("Puckade text {0} med {1} poäng.", text_no, value);
-                if (value > 2 && !sessiondata.user.Flag(7)) io.WriteLine("Motivera gärna din puckning i en kommentar till texten.");
+                if (value > 2 && !sessiondata.user.Flag(User.f_expert)) io.WriteLine("Motivera gärna din puckning i en kommentar till texten.");
             }            
             else 
             {
@@ -935,7 +935,7 @@ namespace RalsaTec
             
             if (textno <= 0) 
             {
-                if (sessiondata.user.Flag(3)) 
+                if (sessiondata.user.Flag(User.f_nerd)) 
                 {
                     sessiondata.userio.WriteLine("Do re mi, fa so la, ti to fr lö sö");
                     return;
@@ -995,8 +995,9 @@ namespace RalsaTec
                 sessiondata.from = "";
                 sessiondata.userio.WriteLine("Nollställer från.");
 
-                // The activity list is updated on reset only when user flag 18 is not set.
-                if (!sessiondata.user.Flag(18)) 
+                // The activity list is updated on reset only when the f_activity_updates flag is
+                // not set.
+                if (!sessiondata.user.Flag(User.f_activity_updates)) 
                     sessiondata.activitylist.Update("-","");
             }
             else 

@@ -55,14 +55,13 @@ namespace RalsaTec
 		/// </summary>
 		private string SmartAlias(string alias, string arg)
 		{
-			string tmp = arg;
 			string[] args;
 			int i;
 			string tmpalias;
 			
 			// Split on single spaces, so two spaces in a row give an empty word that still takes a
 			// position.
-			args = tmp.Split(' ');
+			args = arg.Split(' ');
 
 			// Only %1 to %8 exist. A placeholder whose word is missing stays in the text
 			// unchanged.
@@ -120,7 +119,7 @@ namespace RalsaTec
 		/// </summary>
 		private string ReplaceAliases(string str)
 		{
-			string tmp, tmp2;
+			string prefix, smartPrefix;
 			
 			foreach(Alias alias in sessiondata.user.aliases)
 			{
@@ -130,21 +129,21 @@ namespace RalsaTec
 					// "läs" turns "x 5" into "läs 5".
 					if(alias.name.StartsWith("^"))
 					{
-						tmp = alias.name.Remove(0, 1);
+						prefix = alias.name.Remove(0, 1);
 						
-						if(str.StartsWith(tmp))
+						if(str.StartsWith(prefix))
 						{
-							str = alias.content + str.Remove(0, tmp.Length);
+							str = alias.content + str.Remove(0, prefix.Length);
 						}
 					}
 					else if(alias.name[0] == '%')
 					{
-						tmp2 = alias.name.Remove(0, 1);
+						smartPrefix = alias.name.Remove(0, 1);
 						
-						if(str.StartsWith(tmp2))
+						if(str.StartsWith(smartPrefix))
 						{
 							// An empty char array makes TrimStart remove whitespace.
-							str = SmartAlias(alias.content, str.Remove(0, tmp2.Length).TrimStart(new char[]{}));
+							str = SmartAlias(alias.content, str.Remove(0, smartPrefix.Length).TrimStart(new char[]{}));
 						}
 					}
 					else
@@ -417,13 +416,13 @@ namespace RalsaTec
 		{
 			int i;
 			string s = str.ToLower();
-			string tmp;
+			string name;
 			
 			for(i = 0; i < names.Length; i++)
 			{
-				tmp = Util.RemoveParenthesis(names[i].name).ToLower();
+				name = Util.RemoveParenthesis(names[i].name).ToLower();
 
-				if(Util.MatchStrings(s, tmp) && nMatches < matches.Length)
+				if(Util.MatchStrings(s, name) && nMatches < matches.Length)
 				{
 					// MATCH_MEMBERS is checked before MATCH_NONMEMBERS. When both are set, only
 					// members are kept.
@@ -475,7 +474,7 @@ namespace RalsaTec
 			{
 				ParseItem[] matches;
 				int nMatches, i;
-				string tmpStr;
+				string answer;
 
 				str = str.ToLower().Trim();
 				// There is room for MAX_MATCHES plus one entry, shared across all name kinds
@@ -491,7 +490,7 @@ namespace RalsaTec
 				//  kolla efter exakt matchning mot användarnamn
 				if((flags & MATCH_USERNAME) > 0)
 				{
-					foreach(ParseItem item in (ParseItem[]) Db.GetUserNames(sessiondata))
+					foreach(ParseItem item in Db.GetUserNames(sessiondata))
 					{
 						if(item.name.ToLower() == str)
 						{
@@ -501,13 +500,13 @@ namespace RalsaTec
 			
 					// Prefix matches from every selected kind are pooled. A name listed both as a
 					// user and as an active user can appear twice and so count as ambiguous.
-					CheckName((ParseItem[]) Db.GetUserNames(sessiondata), ref matches, str, ref nMatches, flags);
+					CheckName(Db.GetUserNames(sessiondata), ref matches, str, ref nMatches, flags);
 				}
 
 				//  kolla efter exakt matchning mot aktiva användarnamn
 				if((flags & MATCH_ACTIVEUSERNAME) > 0)
 				{
-					foreach(ParseItem item in (ParseItem[]) Db.GetActiveUserNames(sessiondata))
+					foreach(ParseItem item in Db.GetActiveUserNames(sessiondata))
 					{
 						if(item.name.ToLower() == str)
 						{
@@ -515,13 +514,13 @@ namespace RalsaTec
 						}
 					}
 				
-					CheckName((ParseItem[]) Db.GetActiveUserNames(sessiondata), ref matches, str, ref nMatches, flags);
+					CheckName(Db.GetActiveUserNames(sessiondata), ref matches, str, ref nMatches, flags);
 				}
 
 				//  kolla efter exakt matchning mot mötesnamn
 				if((flags & MATCH_CONFERENCENAME) > 0)
 				{
-					foreach(ParseItem item in (ParseItem[]) Db.GetConferenceNames(sessiondata))
+					foreach(ParseItem item in Db.GetConferenceNames(sessiondata))
 					{
 						if(item.name.ToLower() == str)
 						{
@@ -529,12 +528,12 @@ namespace RalsaTec
 						}
 					}
 				
-					CheckName((ParseItem[]) Db.GetConferenceNames(sessiondata), ref matches, str, ref nMatches, flags);
+					CheckName(Db.GetConferenceNames(sessiondata), ref matches, str, ref nMatches, flags);
 				}
 
 				if((flags & MATCH_HEADER) > 0)
 				{
-					foreach(ParseItem item in (ParseItem[]) Db.GetHeaderNames(sessiondata, header))
+					foreach(ParseItem item in Db.GetHeaderNames(sessiondata, header))
 					{
 						if(item.name.ToLower() == str)
 						{
@@ -542,7 +541,7 @@ namespace RalsaTec
 						}
 					}
 				
-					CheckName((ParseItem[]) Db.GetHeaderNames(sessiondata, header), ref matches, str, ref nMatches, flags);
+					CheckName(Db.GetHeaderNames(sessiondata, header), ref matches, str, ref nMatches, flags);
 				}
 
 				if(nMatches == 0)
@@ -573,18 +572,18 @@ namespace RalsaTec
 
 					sessiondata.userio.NewLine();
 
-					tmpStr = sessiondata.userio.GetLine("pl", "Ange nummer eller namn: ", MATCH_NONMEMBERS);
+					answer = sessiondata.userio.GetLine("pl", "Ange nummer eller namn: ", 64);
 					sessiondata.userio.NewLine();
 		
 					// An empty answer gives up with "ambigous" rather than repeating the prompt.
-					if(tmpStr == "")
+					if(answer == "")
 					{
 						return "ambigous";
 					}
 
 					// A number within 1 to nMatches picks that entry. Anything else, including
 					// out-of-range numbers, is resolved again as a name.
-					res = Util.StringToInt(tmpStr);
+					res = Util.StringToInt(answer);
 
 					if(res >= 1 && res <= nMatches)
 					{
@@ -592,7 +591,7 @@ namespace RalsaTec
 					}
 					else
 					{
-						str = tmpStr;
+						str = answer;
 					}
 				}
 			}
@@ -862,7 +861,7 @@ namespace RalsaTec
 
 					sessiondata.userio.NewLine();
 
-					string answer = sessiondata.userio.GetLine("pl", "Ange nummer eller nytt kommando: ", MATCH_NONMEMBERS);
+					string answer = sessiondata.userio.GetLine("pl", "Ange nummer eller nytt kommando: ", 64);
 					
 					// An empty answer cancels with not-found.
 					if(answer == "")

@@ -19,18 +19,18 @@ namespace RalsaTec
 			}
 			al.Sort(new Dispatcher.cmpSortList());
 
-			Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.NAME_COLOR));
+			Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.NAME_COLOR));
 			sessiondata.userio.WriteLine(name);
-			Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
+			Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
 
 			for (int i = 0; i < al.Count && !sessiondata.userio.userbreak; i++)
 			{
-				Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.FLAG_VALUE_COLOR));
+				Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.FLAG_VALUE_COLOR));
 				if (sessiondata.user.Flag(((Dispatcher.SortList)al[i]).index))
 					sessiondata.userio.Write("På  ");
 				else
 					sessiondata.userio.Write("Av  ");
-				Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
+				Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
 				sessiondata.userio.WriteLine(((Dispatcher.SortList)al[i]).str);
 			}
 		}
@@ -39,25 +39,25 @@ namespace RalsaTec
 		public static void cmdListFlags(SessionData sessiondata)
 		{
 			// Categories are printed in this fixed order, stopping at the first user break.
-			printFlags(sessiondata, 6, "Läsa");
+			printFlags(sessiondata, User.FLAG_CATEGORY_READ, "Läsa");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 7, "Skriva");
+			printFlags(sessiondata, User.FLAG_CATEGORY_WRITE, "Skriva");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 2, "Personlig integritet");
+			printFlags(sessiondata, User.FLAG_CATEGORY_PRIVACY, "Personlig integritet");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 3, "Meddelanden");
+			printFlags(sessiondata, User.FLAG_CATEGORY_MESSAGES, "Meddelanden");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 4, "Prompten");
+			printFlags(sessiondata, User.FLAG_CATEGORY_PROMPT, "Prompten");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 5, "Medlemsskap");
+			printFlags(sessiondata, User.FLAG_CATEGORY_MEMBERSHIP, "Medlemsskap");
 			if (sessiondata.userio.userbreak) return;
 			sessiondata.userio.NewLine();
-			printFlags(sessiondata, 1, "Diverse");
+			printFlags(sessiondata, User.FLAG_CATEGORY_MISC, "Diverse");
 		}
 
 		// Command: List Flags (lo)
@@ -78,12 +78,12 @@ namespace RalsaTec
 			// Print the array
 			for (int i = 0; i < user.FlagCount(); i++)
 			{
-				Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.NAME_COLOR));
+				Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.NAME_COLOR));
 				if (user.Flag(list[i].index))
 					userio.Write("På  ");
 				else
 					userio.Write("Av  ");
-				Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
+				Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
 				userio.WriteLine(list[i].str);
 			}
 		}

@@ -31,9 +31,9 @@ namespace RalsaTec
 				if (username != null && username != "")
 				{
 					// this ancient code just checks that the name exists.
-					string tmp = sessiondata.parser.ParseName(username, 1);
+					string ezid = sessiondata.parser.ParseName(username, Parser.MATCH_USERNAME);
 
-					switch (tmp)
+					switch (ezid)
 					{
 						case "ambigous" :
 							sessiondata.userio.WriteLine("Flertydigt användarnamn.");
@@ -42,7 +42,7 @@ namespace RalsaTec
 							sessiondata.userio.WriteLine("Det finns ingen sådan användare.");
 							return;
 						default :
-							ezname = Db.NameFromId(sessiondata, tmp);
+							ezname = Db.NameFromId(sessiondata, ezid);
 							break;
 					} // switch
 				}
@@ -83,10 +83,10 @@ namespace RalsaTec
 					// 19 columns fits the seconds format, keeping names aligned in both styles.
 					formattedDate = formattedDate.PadRight(19, ' ');
 					sessiondata.userio.Write(formattedDate);
-					Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.NAME_COLOR));
+					Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.NAME_COLOR));
 					sessiondata.userio.Write("  {0}",
 											 list[i].name);
-					Term.setColor(sessiondata, (int) sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
+					Term.setColor(sessiondata, sessiondata.user.colors.get((int)Colors.LINE_NAME_COLOR));
 					sessiondata.userio.NewLine();
 				}
 

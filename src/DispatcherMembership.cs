@@ -66,7 +66,7 @@ public partial class Dispatcher
 		Parser parser = sessiondata.parser;
 		string mname;
 
-		mname = parser.ParseName(parameters, 4);
+		mname = parser.ParseName(parameters, Parser.MATCH_CONFERENCENAME);
 
 		bool matched = false;
 		switch(mname) {
@@ -81,11 +81,11 @@ public partial class Dispatcher
 				break;
 		}
 
-		// The name lookup first uses flag 4; on no match it tries flag 1, and only when that also
-		// fails are the keywords searched by case-insensitive substring.
+		// The name lookup first uses MATCH_CONFERENCENAME; on no match it tries MATCH_USERNAME, and
+		// only when that also fails are the keywords searched by case-insensitive substring.
 		if(!matched) {
 		// Inget möte med det namnet, skanna nyckelorden.
-		mname = parser.ParseName(parameters, 1);
+		mname = parser.ParseName(parameters, Parser.MATCH_USERNAME);
 		if(mname == Parser.PN_ALTERNATIVE_NOMATCH || 
 			mname == Parser.PN_ALTERNATIVE_AMBIGOUS) {
 
@@ -114,7 +114,7 @@ public partial class Dispatcher
 		if(foundconfs.Count == 0) {
 
 		// gå till firman tillagd 2005-01-09
-		if (sessiondata.user.Flag(3)) {
+		if (sessiondata.user.Flag(User.f_nerd)) {
 			if (DateTime.Now.DayOfWeek == DayOfWeek.Sunday) {
 				sessiondata.userio.Write("binärsöker bland nyckelorden...");
 				Thread.Sleep(750);
@@ -178,18 +178,18 @@ public partial class Dispatcher
 
 		 string q;
 		 int resultcount = 3;
-		 IUserIO s=sessiondata.userio;
+		 IUserIO userio=sessiondata.userio;
 
 		 if(Config.GoogleKey == null || Config.GoogleKey == "") {
-			  s.WriteLine("Ingen söknyckel för Google finns angiven - lägg till en nyckel i ralsatec.ini");
+			  userio.WriteLine("Ingen söknyckel för Google finns angiven - lägg till en nyckel i ralsatec.ini");
 			  return;
 		 }
 
 
 		 if(sessiondata.parameters == "") {
-			  q=s.GetLine("pl", "Vad vill du söka på? ", 40);
+			  q=userio.GetLine("pl", "Vad vill du söka på? ", 40);
 			  if(q=="") return;
-			      s.NewLine();
+			      userio.NewLine();
 		 }
 		 else {
 			  q = sessiondata.parameters;
@@ -229,15 +229,14 @@ public partial class Dispatcher
 		 GoogleSearchService googsrv = new GoogleSearchService();
 
 		 try {
-			  s.Write("Söker...");
+			  userio.Write("Söker...");
 
 			  // The spelling suggestion returns at once; the other switches have no effect in this
 			  // mode.
 			  if(spellcheck) {
-                   string sug = googsrv.doSpellingSuggestion(Config.GoogleKey, q.Trim());
 				   // The leading "\r" returns the cursor so that the answer overwrites the
 				   // "Söker..." prompt.
-				   s.WriteLine("\rStavningsförslag: "+sug);
+				   userio.WriteLine("\rStavningsförslag: "+googsrv.doSpellingSuggestion(Config.GoogleKey, q.Trim()));
 				   return;
 			  }
 
@@ -246,7 +245,7 @@ public partial class Dispatcher
 			  if(maljp) {
 				   q = q.Trim();
 				   if(q == "") {
-						s.WriteLine("Du måste ange ett eller flera sökord");
+						userio.WriteLine("Du måste ange ett eller flera sökord");
 						return;
 				   }
 				   // With "/j" each space-separated word is searched on its own and only its
@@ -268,8 +267,7 @@ public partial class Dispatcher
 							 ""  //oututencodeing
 							 );
 
-						int reslen = result.estimatedTotalResultsCount;
-						s.WriteLine("\r{0}: {1}",p,reslen);
+						userio.WriteLine("\r{0}: {1}",p,result.estimatedTotalResultsCount);
 				   }
 				   return;
 			  }
@@ -291,26 +289,26 @@ public partial class Dispatcher
 			  int hits = result.estimatedTotalResultsCount;
 
 			  if(result.estimateIsExact) {
-				   s.WriteLine("\rAntal träffar: "+hits);
+				   userio.WriteLine("\rAntal träffar: "+hits);
 			  } else {
-				   s.WriteLine("\rAntal träffar: ca "+hits);
+				   userio.WriteLine("\rAntal träffar: ca "+hits);
 			  }
 
 			  if(resultelements) {
 				foreach(ResultElement re in result.resultElements) {
-					s.WriteLine(re.URL);
+					userio.WriteLine(re.URL);
 					if (re.summary != "") {
-						s.WriteLine("SUMMARY:"+Util.StripHtml(re.summary));
+						userio.WriteLine("SUMMARY:"+Util.StripHtml(re.summary));
 					}
-					s.WriteLine(Util.StripHtml(re.snippet));
-					s.NewLine();
+					userio.WriteLine(Util.StripHtml(re.snippet));
+					userio.NewLine();
 				}
 			  }
 		 } catch (System.Web.Services.Protocols.SoapException e) {
 			  Db.SoapException("cmdGoogle", e, sessiondata);
-			s.WriteLine("Felmeddelande från Google: "+e.Message);
+			userio.WriteLine("Felmeddelande från Google: "+e.Message);
 		} catch (System.Net.WebException) { 
-			s.WriteLine("Kunde inte kontakta GOOGLES-söktjänst.  Försök igen lite senare.");
+			userio.WriteLine("Kunde inte kontakta GOOGLES-söktjänst.  Försök igen lite senare.");
 		} catch (System.Exception e) {
 			  Db.GeneralException("cmdGoogle", e, sessiondata);
 		 }
@@ -538,7 +536,7 @@ public partial class Dispatcher
 		if(mt >= 0 && mt < matchstr.Length-1) {
 			string tconf = matchstr.Substring(0,mt);
 			matchstr = matchstr.Remove(0,mt+1).Trim();
-			conft=parser.ParseName(tconf, 68);
+			conft=parser.ParseName(tconf, Parser.MATCH_CONFERENCENAME | Parser.MATCH_NONMEMBERS);
 		
 			switch(conft) {
 				case Parser.PN_ALTERNATIVE_AMBIGOUS:
@@ -556,7 +554,7 @@ public partial class Dispatcher
 			ConferenceInfo[] conflist = Db.GetConferenceList(sessiondata);
 			foreach(ConferenceInfo c in conflist) {
 				if(Util.WildMatch(matchstr.ToLower(), c.name.ToLower()) &&
-					Db.HasPermission(sessiondata, c.ezid, 3)) {
+					Db.HasPermission(sessiondata, c.ezid, (int)ConferenceAccess.READ_PERMISSION)) {
 
 					if(conft == "" || c.parent == conft) {
 						mlist.Add(c.ezid);
@@ -591,7 +589,7 @@ public partial class Dispatcher
 				}
 			}
 		} else {
-			string mname = parser.ParseName(matchstr, 4);
+			string mname = parser.ParseName(matchstr, Parser.MATCH_CONFERENCENAME);
 
 			switch(mname) {
 				case Parser.PN_ALTERNATIVE_AMBIGOUS:
@@ -645,7 +643,7 @@ public partial class Dispatcher
 				}
 			}
 
-			if(!Db.HasPermission(sessiondata, mname, 3)) {
+			if(!Db.HasPermission(sessiondata, mname, (int)ConferenceAccess.READ_PERMISSION)) {
 				sessiondata.userio.WriteLine("Du har inte läsrättigheter i {0}.", Db.NameFromId(sessiondata, mname));
 				continue;
 			}
@@ -673,9 +671,10 @@ public partial class Dispatcher
 
 			// kolla om anv flag 21 == markera automatiskt
 
-			if(sessiondata.user.Flag(21)) {
-				// With user flag 21 the texts of the newly joined conference are marked again via
-				// Db.Only; a failure here does not undo the membership.
+			if(sessiondata.user.Flag(User.f_join_equals_no_unread_texts)) {
+				// With the f_join_equals_no_unread_texts flag the texts of the newly joined
+				// conference are marked again via Db.Only; a failure here does not undo the
+				// membership.
 				if(Db.Only(sessiondata, mname, 0, 0, false, false) == -1) {
 					sessiondata.userio.WriteLine("Misslyckades oläsmarkera alla texter i mötet {0}.", Db.NameFromId(sessiondata, mname));
 					continue;
@@ -736,9 +735,10 @@ public partial class Dispatcher
 		if(mt >= 0 && mt < matchstr.Length-1) {
 			string tconf = matchstr.Substring(0,mt);
 			matchstr = matchstr.Remove(0,mt+1).Trim();
-			// The parent in leave is parsed with flag 36, the same set used for the plain name
-			// below, while join uses 68 for the parent and 4 for the name.
-			conft=parser.ParseName(tconf, 36);
+			// The parent in leave is parsed with MATCH_CONFERENCENAME | MATCH_MEMBERS, the same set
+			// used for the plain name below, while join uses MATCH_CONFERENCENAME |
+			// MATCH_NONMEMBERS for the parent and MATCH_CONFERENCENAME for the name.
+			conft=parser.ParseName(tconf, Parser.MATCH_CONFERENCENAME | Parser.MATCH_MEMBERS);
 		
 			switch(conft) {
 				case Parser.PN_ALTERNATIVE_AMBIGOUS:
@@ -789,7 +789,7 @@ public partial class Dispatcher
 				}
 			}
 		} else {
-			string mname = parser.ParseName(matchstr, 36);
+			string mname = parser.ParseName(matchstr, Parser.MATCH_CONFERENCENAME | Parser.MATCH_MEMBERS);
 
 			switch(mname) {
 				case Parser.PN_ALTERNATIVE_AMBIGOUS:
@@ -860,10 +860,10 @@ public partial class Dispatcher
 			}
 
 			// Moving to the next conference only happens when exactly one conference was left, it
-			// was the current one, and user flag 20 is set.
+			// was the current one, and the f_resign_conf_equals_next_conf flag is set.
 			if(mlist.Count == 1 && mname == sessiondata.currentconf) {
 				// current, if set to read next, then.
-				if(sessiondata.user.Flag(20)) {
+				if(sessiondata.user.Flag(User.f_resign_conf_equals_next_conf)) {
 					oc = true;
 				}
 			}
