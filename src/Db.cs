@@ -8,7 +8,8 @@ namespace RalsaTec
 	/// <summary>
 	/// The data layer. Every call to the backend goes through a new proxy from src/Soap. This part
 	/// holds sessions, error reporting, users, names and types, permissions, cache clearing and the
-	/// activity list; conferences, unread texts, documents and feedback are in Db.2.cs.
+	/// activity list; conferences, unread texts, documents and feedback are in
+	/// DbConferencesAndDocuments.cs.
 	/// Inside Db the names SoapException and WebException are the reporters below, so the
 	/// exception types are always spelled in full.
 	/// </summary>
