@@ -50,22 +50,22 @@ namespace RalsaTec
 
 	public class ConferencePermissions
 	{
-		public const int r = 7;
-		public const int a = 15;
+		public const int READ_WRITE = 7;
+		public const int ALL = 15;
 	}
 
 	public class PermissionType
 	{
-		public const int EDITCONFINFO = ConferencePermissions.a;
+		public const int EDITCONFINFO = ConferencePermissions.ALL;
 	}
 
 	public class Membership
 	{
-		public const int PERMISSION_READ_WRITE_REPLY = ConferencePermissions.r;
+		public const int PERMISSION_READ_WRITE_REPLY = ConferencePermissions.READ_WRITE;
 	}
 
 	public enum ConfTypeMasks
 	{
-		AllowAnonymous = ConferencePermissions.r
+		AllowAnonymous = ConferencePermissions.READ_WRITE
 	}
 }

@@ -617,7 +617,7 @@ namespace RalsaTec {
 			string p;
 
 			// Moving a whole thread needs administrator permission in the current conference.
-			if (!Db.HasPermission(sessiondata, sessiondata.currentconf, ConferencePermissions.a)) {
+			if (!Db.HasPermission(sessiondata, sessiondata.currentconf, ConferencePermissions.ALL)) {
 				sessiondata.userio.
 					WriteLine("Du har inte rätt att flytta trädet. Administratörsrättigheter för mötet krävs."); 
 				return;
@@ -644,7 +644,7 @@ namespace RalsaTec {
 				sessiondata.userio.
 					WriteLine("Du kan inte flytta ett träd till samma möte som trädet redan ligger i.");
 			} else {
-				if (!Db.HasPermission(sessiondata, conf_name, ConferencePermissions.r) 
+				if (!Db.HasPermission(sessiondata, conf_name, ConferencePermissions.READ_WRITE) 
 					&& ! Util.getPrompt(sessiondata, "Du har inte läs och skrivrättigheter i mötet, vill du verkligen flytta trädet? ", "ja", "nej")) {
 					return;
 				}
@@ -652,12 +652,12 @@ namespace RalsaTec {
 				Conference conf = Db.GetConference(sessiondata, sessiondata.currentconf);
 				Conference targetConf = Db.GetConference(sessiondata, conf_name);
 
-				// Moving from or to a conference whose default permission is not r needs an extra
-				// confirmation.
-				if (conf.defaultpermission != ConferencePermissions.r || targetConf.defaultpermission != ConferencePermissions.r) {
-					if (conf.defaultpermission != ConferencePermissions.r)
+				// Moving from or to a conference whose default permission is not READ_WRITE needs an
+				// extra confirmation.
+				if (conf.defaultpermission != ConferencePermissions.READ_WRITE || targetConf.defaultpermission != ConferencePermissions.READ_WRITE) {
+					if (conf.defaultpermission != ConferencePermissions.READ_WRITE)
 						sessiondata.userio.WriteLine("Mötet du flyttar trädet ifrån är inte öppet");
-					if (targetConf.defaultpermission != ConferencePermissions.r)
+					if (targetConf.defaultpermission != ConferencePermissions.READ_WRITE)
 						sessiondata.userio.WriteLine("Mötet du flyttar trädet till är inte öppet");
 					
 					if (! Util.getPrompt(sessiondata, "Vill du fortsätta? ", "ja", "nej")) {

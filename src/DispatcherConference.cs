@@ -99,7 +99,7 @@ namespace RalsaTec
 					return;
 			}
 
-			int type = askConferenceType(sessiondata, ConferencePermissions.r);
+			int type = askConferenceType(sessiondata, ConferencePermissions.READ_WRITE);
 			if (type == -1)
 				return;
 
@@ -151,7 +151,7 @@ namespace RalsaTec
 				io.WriteLine("Kunde inte hämta mötet.");
 				return;
 			}
-			if (conf.creator != sessiondata.user.ezid && !Db.HasPermission(sessiondata, confid, ConferencePermissions.a))
+			if (conf.creator != sessiondata.user.ezid && !Db.HasPermission(sessiondata, confid, ConferencePermissions.ALL))
 			{
 				io.WriteLine("Du har inte rätt att radera mötet {0}.", conf.name);
 				return;

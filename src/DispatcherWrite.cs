@@ -169,7 +169,7 @@ namespace RalsaTec {
 		private static bool isReceiverAdmin(SessionData sessiondata, Header header) {
 			if (header.receivers != null) {
 				foreach (Receiver recpnt in header.receivers) {
-					if (Db.HasPermission(sessiondata, recpnt.id, ConferencePermissions.a))
+					if (Db.HasPermission(sessiondata, recpnt.id, ConferencePermissions.ALL))
 						return true;
 				}
 			}

@@ -522,7 +522,7 @@ namespace RalsaTec {
 
     public struct Permission {
         public const int WRITE = (int)ConferenceAccess.WRITE_PERMISSION;
-        public const int RESPOND = ConferencePermissions.a;
+        public const int RESPOND = ConferencePermissions.ALL;
         public String ezid;
         public int permission;
     }
