@@ -88,16 +88,16 @@ namespace RalsaTec
                 {
                     switch (type)
                     {
-                        case 1:
+                        case Receiver.RECEIVER:
                             userio.Write("Mottagare: ");
                             break;
-                        case 0:
+                        case Receiver.CC:
                             userio.Write("Kopia: ");
                             break;
-                        case 5:
+                        case Receiver.FAQ:
                             userio.Write("FAQ: ");
                             break;
-                        case 2:
+                        case Receiver.FWD:
                             userio.Write("Vidarebefordrad: ");
                             break;
                         default:
@@ -107,9 +107,9 @@ namespace RalsaTec
                     userio.Write(Db.NameFromId(sessiondata, receiver.id));
                     if (receiver.tagCreator != null && receiver.tagCreator != "" && this.author != receiver.tagCreator)
                     {
-                        // User flag 10 chooses date format 3 instead of 2, the same choice Display
-                        // makes for the creation date.
-                        userio.Write(" ({0}, {1})", Db.NameFromId(sessiondata, receiver.tagCreator), (sessiondata.user.Flag(10)) ? Util.NiceWriteDate(receiver.tagTime, 3) : Util.NiceWriteDate(receiver.tagTime, 2));
+                        // f_smart_date chooses the smart date format instead of the long one, the
+                        // same choice Display makes for the creation date.
+                        userio.Write(" ({0}, {1})", Db.NameFromId(sessiondata, receiver.tagCreator), (sessiondata.user.Flag(User.f_smart_date)) ? Util.NiceWriteDate(receiver.tagTime, Util.DATE_FMT_SMART) : Util.NiceWriteDate(receiver.tagTime, Util.DATE_FMT_LONG));
                     }
                     userio.NewLine();
                 }
@@ -126,7 +126,7 @@ namespace RalsaTec
         public void Display(SessionData sessiondata, bool showSubject, bool poll)
         {
             IUserIO userio = sessiondata.userio;
-            Term.setColor(sessiondata, sessiondata.user.colors.get(202));
+            Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_DOCUMENT_HEADER_NORMAL));
             if (docnum == 0)
                 userio.Write("Ny text ");
             else if (poll == true)
@@ -134,10 +134,10 @@ namespace RalsaTec
             else
                 userio.Write("Text {0} ", docnum);
             userio.Write("skriven av ");
-            Term.setColor(sessiondata, sessiondata.user.colors.get(203));
+            Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_DOCUMENT_HEADER_HILIGHT));
             userio.Write(Db.NameFromId(sessiondata, author));
-            Term.setColor(sessiondata, sessiondata.user.colors.get(202));
-            userio.WriteLine("; {0}; {1}", Util.NiceWrite(sessiondata, nLines, "inga rader", "rad", "rader"), (sessiondata.user.Flag(10)) ? Util.NiceWriteDate(created, 3) : Util.NiceWriteDate(created, 2));
+            Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_DOCUMENT_HEADER_NORMAL));
+            userio.WriteLine("; {0}; {1}", Util.NiceWrite(sessiondata, nLines, "inga rader", "rad", "rader"), (sessiondata.user.Flag(User.f_smart_date)) ? Util.NiceWriteDate(created, Util.DATE_FMT_SMART) : Util.NiceWriteDate(created, Util.DATE_FMT_LONG));
 
             if (poll == true)
                 userio.WriteLine(" ** Redovisningsdatum: " + this.pollTimeLimit);
@@ -151,14 +151,14 @@ namespace RalsaTec
                     userio.Write("text {0} ", replyTo);
                 else
                 {
-                    Term.setColor(sessiondata, sessiondata.user.colors.get(203));
+                    Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_DOCUMENT_HEADER_HILIGHT));
                     userio.Write("raderad text ");
-                    Term.setColor(sessiondata, sessiondata.user.colors.get(202));
+                    Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_DOCUMENT_HEADER_NORMAL));
                 }
                 userio.Write("av ");
-                Term.setColor(sessiondata, sessiondata.user.colors.get(203));
+                Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_DOCUMENT_HEADER_HILIGHT));
                 userio.Write(Db.NameFromId(sessiondata, replyCreator));
-                Term.setColor(sessiondata, sessiondata.user.colors.get(202));
+                Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_DOCUMENT_HEADER_NORMAL));
                 // The conference is named only when it is not a user and is not already listed
                 // among the receivers, so it is not printed twice.
                 if (replyConf != null && replyConf != "" && !Db.IsUserEzid(sessiondata, replyConf) && !receiverExists(receivers, replyConf))
@@ -168,15 +168,15 @@ namespace RalsaTec
 
             // Order of output is main receivers, copies, forwarded, then FAQ. Any other tagType is
             // never printed.
-            printReceivers(sessiondata, receivers, 1);
-            printReceivers(sessiondata, receivers, 0);
-            printReceivers(sessiondata, receivers, 2);
-            printReceivers(sessiondata, receivers, 5);
+            printReceivers(sessiondata, receivers, Receiver.RECEIVER);
+            printReceivers(sessiondata, receivers, Receiver.CC);
+            printReceivers(sessiondata, receivers, Receiver.FWD);
+            printReceivers(sessiondata, receivers, Receiver.FAQ);
 
 
             if (showSubject)
             {
-                userio.WriteLine("Ärende: {0}{1}{2}", Term.getColor(sessiondata, sessiondata.user.colors.get(203)), subject, Term.getColor(sessiondata, sessiondata.user.colors.get(202)));
+                userio.WriteLine("Ärende: {0}{1}{2}", Term.getColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_DOCUMENT_HEADER_HILIGHT)), subject, Term.getColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_DOCUMENT_HEADER_NORMAL)));
                 // Underline width is subject length plus 8, which is the length of "Ärende: ". The
                 // colour codes are not counted. A 5-character subject gives 13 dashes.
                 userio.WriteLine("".PadLeft(subject.Length + 8, '-'));
