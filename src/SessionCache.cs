@@ -40,7 +40,7 @@ namespace RalsaTec {
                 while (true) {
                     // The pass runs every five minutes. The thread starts with a sleep, so the
                     // first check comes five minutes after the first Add.
-                    Thread.Sleep(1000 * 5 * 60);
+                    Thread.Sleep(Constants.CLEANER_THREAD_TIMEOUT);
                     Util.ConsoleLog("Kör städ-tråd");
                     GC.Collect();
                     // killcleaner is checked only after each sleep. Shutdown and Dispose also call
@@ -157,19 +157,19 @@ namespace RalsaTec {
                                 sessionData.userio.WriteLine("Antal  sessioner: " + countBefore);
                                 sessionData.userio.WriteLine("Dödade sessioner: " + countAfter);
                             } else {
-                                // The notice is written in colour slot 101, then colour slot 100
-                                // is set again.
+                                // The notice is written in the normal highlight colour, then the
+                                // normal text colour is set again.
                                 Term.setColor(sessionData, sessionData.user.colors
-															.get(101));
-                                // User flag 3 selects the wording of the idle notice. Both texts
-                                // log the user out the same way.
-                                if (sessionData.user.Flag(3)) {
+															.get(Colorscheme.COLOR_NORMAL_HILIGHT));
+                                // f_nerd selects the wording of the idle notice. Both texts log
+                                // the user out the same way.
+                                if (sessionData.user.Flag(User.f_nerd)) {
                                     sessionData.userio.WriteLine("Du loggas ut pga ineffektivitet. Välkommen åter.");
                                 } else {
                                     sessionData.userio.WriteLine("Du loggas ut pga inaktivitet. Välkommen åter.");
                                 }
                                 Term.setColor(sessionData, sessionData.user.colors
-															.get(100));
+															.get(Colorscheme.COLOR_NORMAL_TEXT));
                             }
                         } catch (Exception ex) {
                             Console.WriteLine("{0} CleanerThread: Exception vid notifiering till användare: {1}", Util.LogDate(), ex.Message);
