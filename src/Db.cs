@@ -837,20 +837,20 @@ namespace RalsaTec
 		}
 
 		/// <summary>
-		/// With b set a mailbox is named as one, seen from the logged-in user.
+		/// With asMailbox set a mailbox is named as one, seen from the logged-in user.
 		/// </summary>
-		public static string NameFromId(SessionData sessiondata, string id, bool b)
+		public static string NameFromId(SessionData sessiondata, string id, bool asMailbox)
 		{
-			return NameFromId(sessiondata, id, null, b);
+			return NameFromId(sessiondata, id, null, asMailbox);
 		}
 
 		/// <summary>
-		/// With b set a mailbox is named as one: "sin brevlåda" when it belongs to userid,
+		/// With asMailbox set a mailbox is named as one: "sin brevlåda" when it belongs to userid,
 		/// "din brevlåda" when it is the logged-in user's, otherwise after its owner.
 		/// </summary>
-		public static string NameFromId(SessionData sessiondata, string id, string userid, bool b)
+		public static string NameFromId(SessionData sessiondata, string id, string userid, bool asMailbox)
 		{
-			if (!b || !IsUserEzid(sessiondata, id))
+			if (!asMailbox || !IsUserEzid(sessiondata, id))
 			{
 				return NameFromId(sessiondata, id);
 			}
@@ -1167,15 +1167,15 @@ namespace RalsaTec
 
 		/// <summary>
 		/// Everyone logged in, as a copy the caller may change. The list is shared by all sessions
-		/// for ACTIVITYLIST_TTL seconds unless b is set or an activity has changed since.
+		/// for ACTIVITYLIST_TTL seconds unless reload is set or an activity has changed since.
 		/// Never null.
 		/// </summary>
-		public static ActivityEntry[] GetOnlineUsers(SessionData sessiondata, bool b)
+		public static ActivityEntry[] GetOnlineUsers(SessionData sessiondata, bool reload)
 		{
 			DbCache cache = DbCache.getInstance();
 			lock (cache)
 			{
-				if (!b && !ActivityList.forceReload && cache.vilkacache != null
+				if (!reload && !ActivityList.forceReload && cache.vilkacache != null
 					&& DateTime.Now < cache.lastvilkafetch.AddSeconds(Constants.ACTIVITYLIST_TTL))
 				{
 					cache.vilkacachehits++;
@@ -1201,9 +1201,9 @@ namespace RalsaTec
 		/// The logged-in users that have been idle no longer than the user's idle filter (minutes,
 		/// 0 = no filter). Never null.
 		/// </summary>
-		public static ActivityEntry[] GetActiveUsers(SessionData sessiondata, bool b)
+		public static ActivityEntry[] GetActiveUsers(SessionData sessiondata, bool reload)
 		{
-			ActivityEntry[] online = GetOnlineUsers(sessiondata, b);
+			ActivityEntry[] online = GetOnlineUsers(sessiondata, reload);
 			int limit = sessiondata.user.idleFilter * 60;
 			if (limit <= 0)
 			{
