@@ -440,7 +440,7 @@ namespace RalsaTec
 			user.terminaltype = PropInt(props, "terminaltype", user.terminaltype);
 
 			user.colorScheme = PropInt(props, "colorscheme", user.colorScheme);
-			if (user.colorScheme == 1)
+			if (user.colorScheme == Colorscheme.SCHEME_BOLD)
 			{
 				user.colors = new BoldColorscheme();
 			}
