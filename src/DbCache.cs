@@ -63,8 +63,7 @@ namespace RalsaTec
 		
 		public bool isExpired (Conference conf)
 		{
-			DateTime now = DateTime.Now;
-			return isExpired (conf, now);
+			return isExpired (conf, DateTime.Now);
 		}
 		/// <summary>
 		/// A conference is expired from the instant expireDate is reached: time equal to expireDate

@@ -44,8 +44,7 @@ namespace RalsaTec
 
 		public bool isExpired (Conference conf)
 		{
-			DateTime now = DateTime.Now;
-			return isExpired (conf, now);
+			return isExpired (conf, DateTime.Now);
 		}
 		public bool isExpired (Conference conf, DateTime time)
 		{
