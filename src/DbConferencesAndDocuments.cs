@@ -1438,11 +1438,11 @@ namespace RalsaTec
 		/// Starts a search whose hits are then fetched with fetchData. obj is not used here;
 		/// queryByObject searches within an object. Null on failure.
 		/// </summary>
-		public static QueryData query(SessionData sessiondata, short type, string subject, int thread, string creator, string parentcreator, string obj, string content, long c0, long c1, long u0, long u1, short order)
+		public static QueryData query(SessionData sessiondata, short type, string subject, int thread, string creator, string parentcreator, string obj, string content, long created0, long created1, long updated0, long updated1, short order)
 		{
 			try
 			{
-				return new DocumentProxy().query(sessiondata.sessionId, type, subject, thread, creator, parentcreator, content, c0, c1, u0, u1, order);
+				return new DocumentProxy().query(sessiondata.sessionId, type, subject, thread, creator, parentcreator, content, created0, created1, updated0, updated1, order);
 			}
 			catch (Exception ex)
 			{
@@ -1453,13 +1453,13 @@ namespace RalsaTec
 
 		/// <summary>
 		/// As query, limited to the texts linked to obj with any receiver type ("" = texts with
-		/// no receivers). u0 and u1 have no counterpart in the backend call.
+		/// no receivers). updated0 and updated1 have no counterpart in the backend call.
 		/// </summary>
-		public static QueryData queryByObject(SessionData sessiondata, short type, string subject, int thread, string creator, string parentcreator, string obj, string content, long c0, long c1, long u0, long u1, short order)
+		public static QueryData queryByObject(SessionData sessiondata, short type, string subject, int thread, string creator, string parentcreator, string obj, string content, long created0, long created1, long updated0, long updated1, short order)
 		{
 			try
 			{
-				return new DocumentProxy().queryByObject(sessiondata.sessionId, obj, -1, type, subject, thread, creator, parentcreator, content, 0, 0, c0, c1, order);
+				return new DocumentProxy().queryByObject(sessiondata.sessionId, obj, -1, type, subject, thread, creator, parentcreator, content, 0, 0, created0, created1, order);
 			}
 			catch (Exception ex)
 			{
