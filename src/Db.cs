@@ -8,7 +8,8 @@ namespace RalsaTec
 	/// <summary>
 	/// The data layer. Every call to the backend goes through a new proxy from src/Soap. This part
 	/// holds sessions, error reporting, users, names and types, permissions, cache clearing and the
-	/// activity list; conferences, unread texts, documents and feedback are in Db.2.cs.
+	/// activity list; conferences, unread texts, documents and feedback are in
+	/// DbConferencesAndDocuments.cs.
 	/// Inside Db the names SoapException and WebException are the reporters below, so the
 	/// exception types are always spelled in full.
 	/// </summary>
@@ -439,7 +440,7 @@ namespace RalsaTec
 			user.terminaltype = PropInt(props, "terminaltype", user.terminaltype);
 
 			user.colorScheme = PropInt(props, "colorscheme", user.colorScheme);
-			if (user.colorScheme == 1)
+			if (user.colorScheme == Colorscheme.SCHEME_BOLD)
 			{
 				user.colors = new BoldColorscheme();
 			}
@@ -836,20 +837,20 @@ namespace RalsaTec
 		}
 
 		/// <summary>
-		/// With b set a mailbox is named as one, seen from the logged-in user.
+		/// With asMailbox set a mailbox is named as one, seen from the logged-in user.
 		/// </summary>
-		public static string NameFromId(SessionData sessiondata, string id, bool b)
+		public static string NameFromId(SessionData sessiondata, string id, bool asMailbox)
 		{
-			return NameFromId(sessiondata, id, null, b);
+			return NameFromId(sessiondata, id, null, asMailbox);
 		}
 
 		/// <summary>
-		/// With b set a mailbox is named as one: "sin brevlåda" when it belongs to userid,
+		/// With asMailbox set a mailbox is named as one: "sin brevlåda" when it belongs to userid,
 		/// "din brevlåda" when it is the logged-in user's, otherwise after its owner.
 		/// </summary>
-		public static string NameFromId(SessionData sessiondata, string id, string userid, bool b)
+		public static string NameFromId(SessionData sessiondata, string id, string userid, bool asMailbox)
 		{
-			if (!b || !IsUserEzid(sessiondata, id))
+			if (!asMailbox || !IsUserEzid(sessiondata, id))
 			{
 				return NameFromId(sessiondata, id);
 			}
@@ -1166,15 +1167,15 @@ namespace RalsaTec
 
 		/// <summary>
 		/// Everyone logged in, as a copy the caller may change. The list is shared by all sessions
-		/// for ACTIVITYLIST_TTL seconds unless b is set or an activity has changed since.
+		/// for ACTIVITYLIST_TTL seconds unless reload is set or an activity has changed since.
 		/// Never null.
 		/// </summary>
-		public static ActivityEntry[] GetOnlineUsers(SessionData sessiondata, bool b)
+		public static ActivityEntry[] GetOnlineUsers(SessionData sessiondata, bool reload)
 		{
 			DbCache cache = DbCache.getInstance();
 			lock (cache)
 			{
-				if (!b && !ActivityList.forceReload && cache.vilkacache != null
+				if (!reload && !ActivityList.forceReload && cache.vilkacache != null
 					&& DateTime.Now < cache.lastvilkafetch.AddSeconds(Constants.ACTIVITYLIST_TTL))
 				{
 					cache.vilkacachehits++;
@@ -1200,9 +1201,9 @@ namespace RalsaTec
 		/// The logged-in users that have been idle no longer than the user's idle filter (minutes,
 		/// 0 = no filter). Never null.
 		/// </summary>
-		public static ActivityEntry[] GetActiveUsers(SessionData sessiondata, bool b)
+		public static ActivityEntry[] GetActiveUsers(SessionData sessiondata, bool reload)
 		{
-			ActivityEntry[] online = GetOnlineUsers(sessiondata, b);
+			ActivityEntry[] online = GetOnlineUsers(sessiondata, reload);
 			int limit = sessiondata.user.idleFilter * 60;
 			if (limit <= 0)
 			{
