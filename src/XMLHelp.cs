@@ -168,35 +168,34 @@ namespace RalsaTec
 				// Each section is printed only when it is non-empty.
 				if(h.fullname != null && h.fullname != "")
 				{
-					// Colour 501 is used for headings and 500 for their text.
-					Term.setColor(sessiondata,sessiondata.user.colors.get(501));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_HILIGHT));
 				    sessiondata.userio.WriteLine("KOMMANDO");
-					Term.setColor(sessiondata,sessiondata.user.colors.get(500));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_NORMAL));
 				    sessiondata.userio.WriteLine("        {0}",h.fullname);
 				}
 				if(h.syntax != null && h.syntax != "")
 				{
 				    sessiondata.userio.NewLine();
-					Term.setColor(sessiondata,sessiondata.user.colors.get(501));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_HILIGHT));
 				    sessiondata.userio.WriteLine("SYNTAX");
-					Term.setColor(sessiondata,sessiondata.user.colors.get(500));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_NORMAL));
 				    sessiondata.userio.WriteLine("        {0}", h.syntax);
 				}
 				if(h.description != null && h.description.Length > 0)
 				{
 				    sessiondata.userio.NewLine();
-					Term.setColor(sessiondata,sessiondata.user.colors.get(501));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_HILIGHT));
 				    sessiondata.userio.WriteLine("BESKRIVNING");
-					Term.setColor(sessiondata,sessiondata.user.colors.get(500));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_NORMAL));
 				    for(int i=0;i<h.description.Length;i++)
 					    sessiondata.userio.WriteLine("        {0}",h.description[i]);
 				}
 				if(h.seealso != null && h.seealso != "")
 				{
 				    sessiondata.userio.NewLine();
-					Term.setColor(sessiondata,sessiondata.user.colors.get(501));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_HILIGHT));
 				    sessiondata.userio.WriteLine("SE OCKSÅ");
-					Term.setColor(sessiondata,sessiondata.user.colors.get(500));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_NORMAL));
 				    sessiondata.userio.WriteLine("        {0}", h.seealso);
 				}
 			}
