@@ -137,7 +137,7 @@ namespace RalsaTec
 			// A poll is answered here only while its time limit is in the future and this user has
 			// no vote on record. Otherwise its question lines print as ordinary text.
 			bool viewingEnkat = doctype == DOCTYPE_POLL && header.pollTimeLimit > DateTime.Now && !Db.HasVoted(sessiondata, header.docnum);
-			Term.setColor(sessiondata, sessiondata.user.colors.get(200));
+			Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_DOCUMENT_NORMAL));
 
 			ArrayList enkatsvar = null;
 
@@ -1161,10 +1161,10 @@ namespace RalsaTec
 			userio.WriteLine("Skriv in eller klistra in URLen nedan och tryck sedan enter så skapas en");
 			userio.WriteLine("RalsaTec Resource Locator (EARL) automatiskt som du kan hänvisa till.");
 			userio.NewLine();
-			userio.WriteLine("URLen får max innehålla {0} tecken.", 512);
+			userio.WriteLine("URLen får max innehålla {0} tecken.", Constants.MAX_URL_LENGTH);
 			userio.NewLine();
 
-			string url = sessiondata.userio.GetLine("pl", "URL: ", 512);
+			string url = sessiondata.userio.GetLine("pl", "URL: ", Constants.MAX_URL_LENGTH);
 			if (url == "") {
 				userio.WriteLine("URLen får ej vara tom, avbryter.");
 				return;
@@ -1366,7 +1366,7 @@ namespace RalsaTec
 			rcpt = parent.header.author;
 			if (arg != "" && arg != null) {
 				Parser p = new Parser(sessiondata);
-				string s = p.ParseName(arg, 1);
+				string s = p.ParseName(arg, Parser.MATCH_USERNAME);
 				switch (s) {
 					case "nomatch":
 					case "ambigous":
@@ -2185,8 +2185,8 @@ namespace RalsaTec
 			CheckReceipientsPermission();
 			header.Display(sessiondata, false);
 
-			// Flag 6 lets replies edit the subject too. Otherwise a reply keeps its subject.
-			if (header.replyTo == 0 || (sessiondata.user.Flag(6) && (header.replyTo != 0))) {
+			// This flag lets replies edit the subject too. Otherwise a reply keeps its subject.
+			if (header.replyTo == 0 || (sessiondata.user.Flag(User.f_subject_change_on_reply) && (header.replyTo != 0))) {
 				if (!skipSubject) {
 					header.subject = userio.GetLine("pilm", "Ärende: ", header.subject, Header.SIZE_SUBJECT);
 				} else {
@@ -2221,7 +2221,7 @@ namespace RalsaTec
 
 				string mode = null;
 				if (header.nLines == 0 || (header.currentLine != header.nLines)) {
-					if (sessiondata.user.Flag(16) && header.nLines == 0) {
+					if (sessiondata.user.Flag(User.f_backspace_equals_change_subject) && header.nLines == 0) {
 						mode = "plsweb";
 					} else {
 						mode = "plswe";
