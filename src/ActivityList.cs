@@ -191,7 +191,7 @@ namespace RalsaTec
 					}
 					updaterCounter++;
 				}
-				Thread.Sleep(2000);
+				Thread.Sleep(Constants.UPDATE_THREAD_UPDATE_TIMEOUT);
 			}
 		}
 	
@@ -288,13 +288,13 @@ namespace RalsaTec
 		public void Update(SessionData sessiondata, string type, string text)
 		{
 			string newtext;
-			if(sessiondata.user.Flag(18)) // check if hidden user
+			if(sessiondata.user.Flag(User.f_activity_updates)) // check if the user shows its activity
 			{
 				newtext = 
 					text + "\t"
 					+ sessiondata.from + "\t" 
-					+ (sessiondata.user.Flag(30) ? "hemligt" : sessiondata.userio.clientIp) + "\t" 
-					+ Config.SystemName + " 1.3.0.0" + "\t"
+					+ (sessiondata.user.Flag(User.f_hide_ip) ? "hemligt" : sessiondata.userio.clientIp) + "\t" 
+					+ Config.SystemName + " " + Constants.VersionNumber + "\t"
 					+ Util.DateTimeToUnixTime(sessiondata.userio.getLastInput()).ToString();
 				Update(type, newtext);
 			}
@@ -303,8 +303,8 @@ namespace RalsaTec
 				newtext = 
 					text + "\t"
 					+ sessiondata.from + "\t" 
-					+ (sessiondata.user.Flag(30) ? "hemligt" : sessiondata.userio.clientIp) + "\t" 
-					+ Config.SystemName + " 1.3.0.0" + "\t"
+					+ (sessiondata.user.Flag(User.f_hide_ip) ? "hemligt" : sessiondata.userio.clientIp) + "\t" 
+					+ Config.SystemName + " " + Constants.VersionNumber + "\t"
 					+ Util.DateTimeToUnixTime(sessiondata.userio.getLastInput()).ToString();
 				Update("-", newtext);
 			}
@@ -675,7 +675,7 @@ namespace RalsaTec
 			/* add local timestamp if option is enabled and
 			   last input was more than five minutes ago */
 			if (sessiondata.user.Flag(UserFlags.LOKALTID) 
-				&& sessiondata.userio.getIdleTimeInSeconds() > 300)
+				&& sessiondata.userio.getIdleTimeInSeconds() > Constants.IDLE_LIMIT)
 			{
 				header = DateTime.Now.ToString("t") + " " + header;
 			}
@@ -893,7 +893,7 @@ namespace RalsaTec
 					case "*jag": // user /me
 						prefix = Db.NameFromId(sessiondata, ud.ezid) + " ";
 						m = wordWrapMessage(sessiondata, prefix, ud.text, false, true);
-						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, 2);
+						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_I);
 						if(sessiondata.user.Flag(UserFlags.SEE_YELLS) && ud.ezid != sessiondata.user.ezid)
 						{
 							displaynextsay = printMessage(sessiondata, m, prompt, 
@@ -908,7 +908,7 @@ namespace RalsaTec
 						}
 						prefix += " ";
 						m = wordWrapMessage(sessiondata, prefix, ud.text, false, true);
-						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, 4);
+						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_MY);
 						if(sessiondata.user.Flag(UserFlags.SEE_YELLS) && ud.ezid != sessiondata.user.ezid)
 						{
 							displaynextsay = printMessage(sessiondata, m, prompt, 
@@ -919,7 +919,7 @@ namespace RalsaTec
 						prefix = Db.NameFromId(sessiondata, ud.ezid) + ": ";
 						m = wordWrapMessage(sessiondata, prefix, ud.text, false, true);
 						sessiondata.lastMessageOriginator = ud.ezid;
-						AddToPrivateMessageHistory(ud.ezid, prefix + ud.text, datetime, 3);
+						AddToPrivateMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_SAY);
 						if(sessiondata.user.Flag(UserFlags.SEE_TELLS) && ud.ezid != sessiondata.user.ezid)
 						{
 							if(sessiondata.user.Flag(UserFlags.BEEP))
@@ -933,7 +933,7 @@ namespace RalsaTec
 					case "*": // user say (yell)
 						prefix = Db.NameFromId(sessiondata, ud.ezid) + " skriker: ";
 						m = wordWrapMessage(sessiondata, prefix, ud.text, false, true);
-						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, 1);
+						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_YELL);
 						if(sessiondata.user.Flag(UserFlags.SEE_YELLS) && ud.ezid != sessiondata.user.ezid)
 						{
 							displaynextsay = printMessage(sessiondata, m, prompt, 
@@ -943,7 +943,7 @@ namespace RalsaTec
 					case "@": // anonymt meddelande
 						prefix = "Anonymt meddelande: ";
 						m = wordWrapMessage(sessiondata, prefix, ud.text, false, true);
-						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, 6);
+						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_ANONYMOUS);
 						if(sessiondata.user.Flag(UserFlags.SEE_ANONYMOUS))
 						{
 							displaynextsay = printMessage(sessiondata, m, prompt, 
@@ -1105,7 +1105,7 @@ namespace RalsaTec
 					case "*jag":
 						tmp = Db.NameFromId(sessiondata, ud.ezid) + " ";
 						m = wordWrapMessage(sessiondata, tmp, ud.text);
-						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, 2);
+						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_I);
 						if( ! sessiondata.user.Flag(UserFlags.SEE_YELLS))
 						{
 							continue;
@@ -1119,7 +1119,7 @@ namespace RalsaTec
 						}
 						tmp += " ";
 						m = wordWrapMessage(sessiondata, tmp, ud.text);
-						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, 4);
+						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_MY);
 						if( ! sessiondata.user.Flag(UserFlags.SEE_YELLS))
 						{
 							continue;
@@ -1129,7 +1129,7 @@ namespace RalsaTec
 						tmp = Db.NameFromId(sessiondata, ud.ezid) + ": ";
 						m = wordWrapMessage(sessiondata, tmp, ud.text);
 						sessiondata.lastMessageOriginator = ud.ezid;
-						AddToPrivateMessageHistory(ud.ezid, tmp + ud.text, datetime, 3);
+						AddToPrivateMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_SAY);
 						goto inskrivning;
 					case "*": // yell
 						tmp = Db.NameFromId(sessiondata, ud.ezid) + " skriker: ";
@@ -1162,14 +1162,14 @@ namespace RalsaTec
 								m = tmp + "";
 							}
 						}
-						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, 1);
+						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_YELL);
 						goto inskrivning;
 					case "@":
 						if(sessiondata.user.Flag(UserFlags.SEE_ANONYMOUS))
 						{
 							tmp = "Anonymt meddelande: ";
 							m = wordWrapMessage(sessiondata, tmp, ud.text);
-							AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, 6);
+							AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_ANONYMOUS);
 							goto inskrivning;
 						}
 						break;
@@ -1319,7 +1319,7 @@ namespace RalsaTec
 		/// </summary>
 		public void StartMessageChecker()
 		{
-			StartMessageChecker(2000);
+			StartMessageChecker(Constants.MESSAGE_CHECKER_THREAD_TIMEOUT);
 		}
 
 		/// <summary>
@@ -1433,7 +1433,7 @@ namespace RalsaTec
 			}
 			DateTime datenow = DateTime.Now;
 			AddToPrivateMessageHistory(receiverId, "=>" + Db.NameFromId(sessiondata, receiverId) + 
-				": " + message, datenow.ToString("d") + " " + datenow.ToString("t"), 3);
+				": " + message, datenow.ToString("d") + " " + datenow.ToString("t"), Constants.MESSAGE_TYPE_SAY);
 			sessiondata.user.nSayLines++;
 			return msgtok;
 		}
@@ -1481,7 +1481,7 @@ namespace RalsaTec
 			}
 	
 			DateTime datenow = DateTime.Now;
-			AddToPrivateMessageHistory(receiverId[0], "=>(flera): " + message, datenow.ToString("d") + " " + datenow.ToString("t"), 5);
+			AddToPrivateMessageHistory(receiverId[0], "=>(flera): " + message, datenow.ToString("d") + " " + datenow.ToString("t"), Constants.MESSAGE_TYPE_MULTICAST);
 			sessiondata.user.nSayLines++;
 			return msgtoklist;
 		}
