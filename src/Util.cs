@@ -513,7 +513,7 @@ namespace RalsaTec
         /// <summary>
         /// Wraps a chat-style message. The first line uses the full width and later lines are
         /// indented by the width of the name plus its separator, so text lines up under the
-        /// message: "name skriker: " for type 1, "name: " for type 3, otherwise "name ".
+        /// message: "name skriker: " for a yell, "name: " for a say, otherwise "name ".
         /// </summary>
         public static string WordwrapMessages(string username,
 				string s, int width, int type)
@@ -521,9 +521,9 @@ namespace RalsaTec
             int dent = 0;
             switch (type)
             {
-                case 1: dent += username.Length + " skriker: ".Length; break;
-                case 3: dent = username.Length + ": ".Length; break;
-                case 2:
+                case Constants.MESSAGE_TYPE_YELL: dent += username.Length + " skriker: ".Length; break;
+                case Constants.MESSAGE_TYPE_SAY: dent = username.Length + ": ".Length; break;
+                case Constants.MESSAGE_TYPE_I:
                 default: dent = username.Length + " ".Length; break;
             }
             string s0 = "";
@@ -1803,13 +1803,13 @@ namespace RalsaTec
         {
             switch (charset)
             {
-                case 99: return "Fråga vid inloggning";
-                case 0: return "Generisk 7-bitars";
-                case 2: return "IBM CP437";
-                case 4: return "Generisk IBM CP437";
-                case 5: return "Generisk ISO-8859-1";
-                case 1: return "ISO-8859-1";
-                case 3: return "Machintosh";
+                case Constants.CHARSET_DETECT: return "Fråga vid inloggning";
+                case Constants.CHARSET_GENERIC: return "Generisk 7-bitars";
+                case Constants.CHARSET_CP437: return "IBM CP437";
+                case Constants.CHARSET_GENERIC_CP437: return "Generisk IBM CP437";
+                case Constants.CHARSET_GENERIC_ISO_8859_1: return "Generisk ISO-8859-1";
+                case Constants.CHARSET_ISO_8859_1: return "ISO-8859-1";
+                case Constants.CHARSET_MAC: return "Machintosh";
             }
             return "Okänd teckenuppsättning";
         }
