@@ -103,9 +103,9 @@ namespace RalsaTec
 				filter.type = items[pos++];
 				filter.arg1 = items[pos++];
 				filter.arg2 = items[pos++];
-				// Filters expire 120 days after creation and are dropped on load, matching
-				// FILTER_AUTODELETE_DAYS; one made 121 days ago is not re-added.
-				DateTime dt = filter.created.AddDays(120);
+				// Filters expire FILTER_AUTODELETE_DAYS (120) days after creation and are dropped on
+				// load; one made 121 days ago is not re-added.
+				DateTime dt = filter.created.AddDays(Constants.FILTER_AUTODELETE_DAYS);
 				if (dt > DateTime.Now)
 				{
 					filters.Add(filter);
