@@ -332,15 +332,15 @@ namespace RalsaTec
 				return null;
 			}
 			ActivityEntry[] al = new ActivityEntry[md.Length - 1];
-			long servertime = (long)md[0].updated;
+			long servertime = md[0].updated;
 			for(int i = 1; i < md.Length; i++)
 			{
 				al[i - 1].userid = md[i].ezid;
 				al[i - 1].action = md[i].type;
-				al[i - 1].created = Util.UnixTimeToDateTime((long)md[i].created);
-				al[i - 1].updated = Util.UnixTimeToDateTime((long)md[i].updated);
-				al[i - 1].loggedon = (servertime - (long)md[i].created) / 1000;
-				al[i - 1].idle = (servertime - (long)md[i].updated) / 1000;
+				al[i - 1].created = Util.UnixTimeToDateTime(md[i].created);
+				al[i - 1].updated = Util.UnixTimeToDateTime(md[i].updated);
+				al[i - 1].loggedon = (servertime - md[i].created) / 1000;
+				al[i - 1].idle = (servertime - md[i].updated) / 1000;
 				al[i - 1].username = "";
 				al[i - 1].servername = "";
 				al[i - 1].userfrom = "";
@@ -405,7 +405,7 @@ namespace RalsaTec
 			MessagingProxy mp = new MessagingProxy();
 			for(int i = 0; i < keyList.Length; i++)
 			{
-				string k = (string)keyList[i];
+				string k = keyList[i];
 				MessageData[] ml;
 				try
 				{

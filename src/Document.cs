@@ -2011,7 +2011,7 @@ namespace RalsaTec
 				int insert = header.nLines;
 
 				for (int i = 0; i < len; i++)
-					sb.Append((char)buff[i]);
+					sb.Append(buff[i]);
 				lines[insert] = sb.ToString();
 
 				header.nLines++;
@@ -2021,13 +2021,13 @@ namespace RalsaTec
 				}
 
 				for (int i = 0; i < len; i++)
-					sb.Append((char)buff[i]);
+					sb.Append(buff[i]);
 				lines[line] = sb.ToString();
 
 				header.nLines++;
 			} else if (mode == ADDLINE_CHANGE) {
 				for (int i = 0; i < len; i++)
-					sb.Append((char)buff[i]);
+					sb.Append(buff[i]);
 				lines[line] = sb.ToString();
 			}
 		}
@@ -2255,7 +2255,7 @@ namespace RalsaTec
 					case SessionData.CTRL_CR:
 						if (res != "") {
 							if (hardCR) {
-								res = res + (char)'\n';
+								res = res + '\n';
 								hardCR = false;
 							}
 
@@ -2323,7 +2323,7 @@ namespace RalsaTec
 						userio.NewLine();
 						if (res != "") {
 							if (hardCR) {
-								res = res + (char)'\n';
+								res = res + '\n';
 								hardCR = false;
 							}
 
@@ -2347,7 +2347,7 @@ namespace RalsaTec
 							}
 
 							if (hardCR) {
-								res = res + (char)'\n';
+								res = res + '\n';
 								hardCR = false;
 							}
 
@@ -2542,11 +2542,11 @@ namespace RalsaTec
 							// back. Text that came from an escape is instead inserted as a new
 							// line.
 							if (addSpace && header.currentLine != header.nLines && ret != SessionData.CTRL_ESCAPED_WITHOUT_TEXT_USED) {
-								res = res + (char)' ';
+								res = res + ' ';
 								addSpace = false;
 							}
 							if (hardCR && ret != SessionData.CTRL_ESCAPED_WITHOUT_TEXT_USED || hardCR && header.currentLine != header.nLines && ret != SessionData.CTRL_ESCAPED_WITHOUT_TEXT_USED) {
-								res = res + (char)'\n';
+								res = res + '\n';
 								hardCR = false;
 							}
 
