@@ -525,8 +525,7 @@ namespace RalsaTec
 						ml = new MessageKeyData[((MessageBuffer)messageBufferList[i]).buffer.Count];
 						for(int j = 0; j < ml.Length; j++)
 						{
-							MessageKeyData m = (MessageKeyData)((MessageBuffer)messageBufferList[i]).buffer[j];
-							ml[j] = m;
+							ml[j] = (MessageKeyData)((MessageBuffer)messageBufferList[i]).buffer[j];
 						}
 						((MessageBuffer)messageBufferList[i]).buffer.Clear();
 						break;

@@ -2086,20 +2086,17 @@ namespace RalsaTec
 		/// </summary>
 		private void DisplayRow()
 		{
-			string tmp3 = Convert.ToString(header.currentLine + 1);
+			string lineNumber = Convert.ToString(header.currentLine + 1);
 
 			// The prompt ends in ';' while editing an existing line and ':' at the end of the
 			// text.
-			string tmp2 = "".PadLeft(3 - tmp3.Length, ' ') + tmp3 +
-						  ((header.currentLine != header.nLines) ? ";" : ":");
-
-			userio.Write(tmp2);
+			userio.Write("".PadLeft(3 - lineNumber.Length, ' ') + lineNumber +
+						  ((header.currentLine != header.nLines) ? ";" : ":"));
 		}
 
 		private string getPrompt(SessionData sessiondata)
 		{
-			string s = string.Format("{0}{1,3}{2}{3}", Term.getColor(sessiondata, sessiondata.user.colors.get(Color.FOOTER)), header.currentLine + 1, (header.currentLine != header.nLines) ? ";" : ":", Term.getColor(sessiondata, sessiondata.user.colors.get(Color.TEXT)));
-			return s;
+			return string.Format("{0}{1,3}{2}{3}", Term.getColor(sessiondata, sessiondata.user.colors.get(Color.FOOTER)), header.currentLine + 1, (header.currentLine != header.nLines) ? ";" : ":", Term.getColor(sessiondata, sessiondata.user.colors.get(Color.TEXT)));
 		}
 
 		private int parseCommands(string cmd, out string arg)

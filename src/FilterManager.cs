@@ -240,8 +240,7 @@ namespace RalsaTec
 				return "Ogiltigt filternummer.";
 			}
 			Filter f = (Filter)filters[n-1];
-			string str = "Datum=" + f.created.ToShortDateString() + "; Typ=" + f.type + "; Arg1=" + f.arg1 + "; Arg2=" + f.arg2;
-			return str;
+			return "Datum=" + f.created.ToShortDateString() + "; Typ=" + f.type + "; Arg1=" + f.arg1 + "; Arg2=" + f.arg2;
 		}
 
 		/// <summary>

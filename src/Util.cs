@@ -92,10 +92,9 @@ namespace RalsaTec
 
         public static string buildPrompt(SessionData sessiondata, string prompt)
         {
-            string s = string.Format("{0}{1}{2}{3}", Term.getColor(sessiondata, sessiondata.user.colors.get(ColorType.PROMPT_COLOR)),
+            return string.Format("{0}{1}{2}{3}", Term.getColor(sessiondata, sessiondata.user.colors.get(ColorType.PROMPT_COLOR)),
                 prompt, Term.getColor(sessiondata, sessiondata.user.colors.get(ColorType.PROMPT_EXTRA_COLOR)),
                     CustomUserPrompt(sessiondata));
-            return s;
         }
         
         /// <summary>
@@ -616,11 +615,10 @@ namespace RalsaTec
         /// </summary>
         public static int GetNumericalParameter(ref string s, string prompt)
         {
-            string t = prompt;
-            int idx = s.IndexOf(t);
+            int idx = s.IndexOf(prompt);
             if (idx == -1)
                 return -1;
-            int start = idx + t.Length;
+            int start = idx + prompt.Length;
             int len = 0;
             for ( ; (start + len) < s.Length && s[start + len]!=' '; ++len) ;
             int ret;
@@ -884,11 +882,10 @@ namespace RalsaTec
                         // instead of a relative word.
                         if (isoNow.Ticks - date.Ticks > TimeSpan.TicksPerDay * 7)
                         {
-                            string str = String.Format("{0}-{1}-{2} {3}:{4}:{5}",
+                            s = String.Format("{0}-{1}-{2} {3}:{4}:{5}",
                                 date.ToString("yyy"), date.ToString("MM"), date.ToString("dd"),
                                 date.ToString("HH"), date.ToString("mm"), date.ToString("ss")
                                 );
-                            s = str;
                             break;
                         }
 
@@ -917,27 +914,24 @@ namespace RalsaTec
                     break;
                 case DATE_FMT_LONG:
                     {
-                        string str = string.Format("{0}-{1}-{2} {3}:{4}:{5}",
+                        s = string.Format("{0}-{1}-{2} {3}:{4}:{5}",
                             date.ToString("yyy"), date.ToString("MM"), date.ToString("dd"),
                             date.ToString("HH"), date.ToString("mm"), date.ToString("ss"));
-                        s = str;
                         break;
                     }
                 case DATE_FMT_LONG_WITHOUT_SECONDS:
                     {
-                        string str = string.Format("{0}-{1}-{2} {3}:{4}",
+                        s = string.Format("{0}-{1}-{2} {3}:{4}",
                             date.ToString("yyy"), date.ToString("MM"), date.ToString("dd"),
                             date.ToString("HH"), date.ToString("mm"));
-                        s = str;
                         break;
                     }
                 case DATE_FMT_LONG_WITH_MILLISECONDS:
                     {
-                        string str = string.Format("{0}-{1}-{2} {3}:{4}:{5}.{6}",
+                        s = string.Format("{0}-{1}-{2} {3}:{4}:{5}.{6}",
                             date.ToString("yyy"), date.ToString("MM"), date.ToString("dd"),
                             date.ToString("HH"), date.ToString("mm"), date.ToString("ss"), date.ToString("ffff")
                             );
-                        s = str;
                         break;
                     }
                 default:
@@ -1202,8 +1196,7 @@ namespace RalsaTec
 
         public static string[] CommaSeparatedStringToStringArray(string str)
         {
-            string[] s = str.Split(new char[] { ',' });
-            return s;
+            return str.Split(new char[] { ',' });
         }
 
         /// <summary>
@@ -1330,8 +1323,7 @@ namespace RalsaTec
         {
             // Inverse of UnixTimeToDateTime: file time minus the 1970 offset, divided by 10 000,
             // gives milliseconds since 1970.
-            long res = (t.ToFileTime() - 116444736000000000L) / 10000L;
-            return res;
+            return (t.ToFileTime() - 116444736000000000L) / 10000L;
         }
 
         /// <summary>
@@ -1341,10 +1333,9 @@ namespace RalsaTec
         public static string LogDate()
         {
             DateTime t = DateTime.Now;
-            string s = string.Format("{0}{1}{2} {3}:{4}:{5}",
+            return string.Format("{0}{1}{2} {3}:{4}:{5}",
                 t.ToString("yy"), t.ToString("MM"), t.ToString("dd"), t.ToString("HH"), t.ToString("mm"), t.ToString("ss")
                 );
-            return s;
         }
 
         // OBS: ANVÄND INTE DENNA!
@@ -1600,8 +1591,7 @@ namespace RalsaTec
 
         public static DateTime getDateSinceMidnight(DateTime now)
         {
-            DateTime isostart = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
-            return isostart;
+            return new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
         }
 
         /*
