@@ -349,16 +349,16 @@ namespace RalsaTec
 				if(md[i].text != null && md[i].text.IndexOf('\t') >= 0)
 				{
 					//patch ny databas
-					string[] tmp;
-					tmp = md[i].text.Split(new char[] {'\t'});
-					if(tmp[0] != null) { al[i - 1].arg = tmp[0]; }
-					if(tmp.Length > 1 && tmp[1] != null) { al[i - 1].userfrom = tmp[1]; }
-					if(tmp.Length > 2 && tmp[2] != null) { al[i - 1].userip = tmp[2]; }
-					if(tmp.Length > 3 && tmp[3] != null) { al[i - 1].servername = tmp[3]; }
+					string[] fields;
+					fields = md[i].text.Split(new char[] {'\t'});
+					if(fields[0] != null) { al[i - 1].arg = fields[0]; }
+					if(fields.Length > 1 && fields[1] != null) { al[i - 1].userfrom = fields[1]; }
+					if(fields.Length > 2 && fields[2] != null) { al[i - 1].userip = fields[2]; }
+					if(fields.Length > 3 && fields[3] != null) { al[i - 1].servername = fields[3]; }
 					/* last input time attribute */
-					if(tmp.Length > 4 && tmp[4] != null) 
+					if(fields.Length > 4 && fields[4] != null) 
 					{
-						al[i - 1].lastInput = Util.UnixTimeToDateTime(long.Parse(tmp[4]));
+						al[i - 1].lastInput = Util.UnixTimeToDateTime(long.Parse(fields[4]));
 						if (al[i - 1].lastInput.Ticks > 0)
 						{ 
 							al[i - 1].idle = Util.TimeDiffInSeconds(al[i - 1].lastInput, System.DateTime.Now); 
@@ -410,10 +410,10 @@ namespace RalsaTec
 				try
 				{
 					ml = mp.pollReliably(k, commited);
-					long tmp = getHighestCommited(ml);
-					if(tmp > commited)
+					long highest = getHighestCommited(ml);
+					if(highest > commited)
 					{
-						commited = tmp;
+						commited = highest;
 					}
 				}
 				catch(System.Web.Services.Protocols.SoapException soapex)
@@ -462,10 +462,10 @@ namespace RalsaTec
 			try
 			{
 				ml = mp.pollListReliably(keyList, commited);
-				long tmp = getHighestCommited(ml);
-				if(tmp > commited)
+				long highest = getHighestCommited(ml);
+				if(highest > commited)
 				{
-					commited = tmp;
+					commited = highest;
 				}
 			}
 			catch(System.Web.Services.Protocols.SoapException soapex)

@@ -1670,7 +1670,7 @@ namespace RalsaTec
 				return false;
 			}
 
-			long dinh = -1;
+			long dagar = -1;
 			long timmar = -1;
 			long minuter = -1;
 
@@ -1678,12 +1678,12 @@ namespace RalsaTec
 			// "7:0:0" is seven days.
 			string[] tid = timestr.Split(':');
 			if (tid.Length == 3) {
-				dinh = Util.StringToInt(tid[0]);
+				dagar = Util.StringToInt(tid[0]);
 				timmar = Util.StringToInt(tid[1]);
 				minuter = Util.StringToInt(tid[2]);
 			}
 
-			if (dinh == -1 || timmar == -1 || minuter == -1) {
+			if (dagar == -1 || timmar == -1 || minuter == -1) {
 				userio.WriteLine("Felaktig tidsangivelse.");
 				return false;
 			}
@@ -1693,7 +1693,7 @@ namespace RalsaTec
 			long dt = Util.DateTimeToUnixTime(DateTime.Now);
 			dt += minuter * 60 * 1000;
 			dt += timmar * 60 * 60 * 1000;
-			dt += dinh * 60 * 60 * 24 * 1000;
+			dt += dagar * 60 * 60 * 24 * 1000;
 
 			header.pollTimeLimit = Util.UnixTimeToDateTime(dt);
 			doctype = DOCTYPE_POLL;
@@ -2707,13 +2707,13 @@ namespace RalsaTec
 
 		public bool HasOnlyClosedReceivers(SessionData sessiondata, ArrayList receivers)
 		{
-			Conference foo;
-			foreach (Receiver bar in receivers) {
-				foo = Db.GetConference(sessiondata, bar.id);
+			Conference conf;
+			foreach (Receiver receiver in receivers) {
+				conf = Db.GetConference(sessiondata, receiver.id);
 				// A receiver counts as open if its default permission is read-write-reply, or if
 				// it is a user. The conference is fetched for every receiver.
-				if (foo.defaultpermission == Membership.PERMISSION_READ_WRITE_REPLY
-					|| Db.isUserType(sessiondata, bar.id)) 
+				if (conf.defaultpermission == Membership.PERMISSION_READ_WRITE_REPLY
+					|| Db.isUserType(sessiondata, receiver.id)) 
 					return false;
 			}
 			return true;
@@ -2721,11 +2721,11 @@ namespace RalsaTec
 
 		public bool HasClosedReceivers(SessionData sessiondata, ArrayList receivers)
 		{
-			Conference foo;
-			foreach (Receiver bar in receivers) {
-				foo = Db.GetConference(sessiondata, bar.id);
-				if(foo.defaultpermission != Membership.PERMISSION_READ_WRITE_REPLY
-					&& !Db.isUserType(sessiondata, bar.id))
+			Conference conf;
+			foreach (Receiver receiver in receivers) {
+				conf = Db.GetConference(sessiondata, receiver.id);
+				if(conf.defaultpermission != Membership.PERMISSION_READ_WRITE_REPLY
+					&& !Db.isUserType(sessiondata, receiver.id))
 					return true;
 			}
 			return false;

@@ -76,20 +76,20 @@ namespace RalsaTec
 		public string[] expand(string s)
 		{
 			s = s.ToLower();
-			ArrayList a = new ArrayList();
+			ArrayList matches = new ArrayList();
 			for(int i=0; i < this.stackEntries; i++)
 			{
 				if(this.stack[i].ToLower().StartsWith(s))
 				{
-					a.Add(this.stack[i]);
+					matches.Add(this.stack[i]);
 				}
 			}
-			if(a.Count > 0)
+			if(matches.Count > 0)
 			{
-				string [] retur = new string[a.Count];
-				for(int i=0; i < a.Count; i++)
+				string [] retur = new string[matches.Count];
+				for(int i=0; i < matches.Count; i++)
 				{
-					retur[i] = (string) a[i];
+					retur[i] = (string) matches[i];
 				}
 				return retur;
 			}

@@ -39,20 +39,20 @@ namespace RalsaTec
 		public static void Load()
 		{
 			XmlTextReader r = null;
-			XmlDocument   m = null;
+			XmlDocument   doc = null;
 
 			try
 			{
 				r = new XmlTextReader(filename);
 				// With no resolver, DTDs and external entities are not fetched.
 				r.XmlResolver = null;
-				m = new XmlDocument();
+				doc = new XmlDocument();
 				
 				Console.WriteLine("Laddar XML...");
 				DateTime now = DateTime.Now;
 				// Parse errors surface here, before helpEntries is cleared, so the previous
 				// entries stay in use.
-				m.Load(r);
+				doc.Load(r);
 				Console.WriteLine("XML-data laddat ({0}ms)",(long)new TimeSpan(DateTime.Now.Ticks - now.Ticks).TotalMilliseconds);
 				now = DateTime.Now;
 			
@@ -62,7 +62,7 @@ namespace RalsaTec
 				else
 				    helpEntries.Clear();
 
-				foreach (XmlNode helpEntry in m.DocumentElement.ChildNodes)
+				foreach (XmlNode helpEntry in doc.DocumentElement.ChildNodes)
 				{
 					// Comments and other non-element nodes have no attributes and are no entries.
 					if(helpEntry.NodeType != XmlNodeType.Element)
@@ -129,7 +129,7 @@ namespace RalsaTec
 			{
 				if(r != null)
 				    r.Close();
-				m = null;
+				doc = null;
 			}
 		}
 
