@@ -4,8 +4,6 @@ using System.IO;
 using System.Text;
 using System.Threading;
 
-using Header = RalsaTec.Header;
-
 namespace RalsaTec
 {
 	/// <summary>
