@@ -191,7 +191,7 @@ namespace RalsaTec
 					}
 					updaterCounter++;
 				}
-				Thread.Sleep(2000);
+				Thread.Sleep(Constants.UPDATE_THREAD_UPDATE_TIMEOUT);
 			}
 		}
 	
@@ -288,13 +288,13 @@ namespace RalsaTec
 		public void Update(SessionData sessiondata, string type, string text)
 		{
 			string newtext;
-			if(sessiondata.user.Flag(18)) // check if hidden user
+			if(sessiondata.user.Flag(User.f_activity_updates)) // check if the user shows its activity
 			{
 				newtext = 
 					text + "\t"
 					+ sessiondata.from + "\t" 
-					+ (sessiondata.user.Flag(30) ? "hemligt" : sessiondata.userio.clientIp) + "\t" 
-					+ Config.SystemName + " 1.3.0.0" + "\t"
+					+ (sessiondata.user.Flag(User.f_hide_ip) ? "hemligt" : sessiondata.userio.clientIp) + "\t" 
+					+ Config.SystemName + " " + Constants.VersionNumber + "\t"
 					+ Util.DateTimeToUnixTime(sessiondata.userio.getLastInput()).ToString();
 				Update(type, newtext);
 			}
@@ -303,8 +303,8 @@ namespace RalsaTec
 				newtext = 
 					text + "\t"
 					+ sessiondata.from + "\t" 
-					+ (sessiondata.user.Flag(30) ? "hemligt" : sessiondata.userio.clientIp) + "\t" 
-					+ Config.SystemName + " 1.3.0.0" + "\t"
+					+ (sessiondata.user.Flag(User.f_hide_ip) ? "hemligt" : sessiondata.userio.clientIp) + "\t" 
+					+ Config.SystemName + " " + Constants.VersionNumber + "\t"
 					+ Util.DateTimeToUnixTime(sessiondata.userio.getLastInput()).ToString();
 				Update("-", newtext);
 			}
@@ -332,15 +332,15 @@ namespace RalsaTec
 				return null;
 			}
 			ActivityEntry[] al = new ActivityEntry[md.Length - 1];
-			long servertime = (long)md[0].updated;
+			long servertime = md[0].updated;
 			for(int i = 1; i < md.Length; i++)
 			{
 				al[i - 1].userid = md[i].ezid;
 				al[i - 1].action = md[i].type;
-				al[i - 1].created = Util.UnixTimeToDateTime((long)md[i].created);
-				al[i - 1].updated = Util.UnixTimeToDateTime((long)md[i].updated);
-				al[i - 1].loggedon = (servertime - (long)md[i].created) / 1000;
-				al[i - 1].idle = (servertime - (long)md[i].updated) / 1000;
+				al[i - 1].created = Util.UnixTimeToDateTime(md[i].created);
+				al[i - 1].updated = Util.UnixTimeToDateTime(md[i].updated);
+				al[i - 1].loggedon = (servertime - md[i].created) / 1000;
+				al[i - 1].idle = (servertime - md[i].updated) / 1000;
 				al[i - 1].username = "";
 				al[i - 1].servername = "";
 				al[i - 1].userfrom = "";
@@ -349,16 +349,16 @@ namespace RalsaTec
 				if(md[i].text != null && md[i].text.IndexOf('\t') >= 0)
 				{
 					//patch ny databas
-					string[] tmp;
-					tmp = md[i].text.Split(new char[] {'\t'});
-					if(tmp[0] != null) { al[i - 1].arg = tmp[0]; }
-					if(tmp.Length > 1 && tmp[1] != null) { al[i - 1].userfrom = tmp[1]; }
-					if(tmp.Length > 2 && tmp[2] != null) { al[i - 1].userip = tmp[2]; }
-					if(tmp.Length > 3 && tmp[3] != null) { al[i - 1].servername = tmp[3]; }
+					string[] fields;
+					fields = md[i].text.Split(new char[] {'\t'});
+					if(fields[0] != null) { al[i - 1].arg = fields[0]; }
+					if(fields.Length > 1 && fields[1] != null) { al[i - 1].userfrom = fields[1]; }
+					if(fields.Length > 2 && fields[2] != null) { al[i - 1].userip = fields[2]; }
+					if(fields.Length > 3 && fields[3] != null) { al[i - 1].servername = fields[3]; }
 					/* last input time attribute */
-					if(tmp.Length > 4 && tmp[4] != null) 
+					if(fields.Length > 4 && fields[4] != null) 
 					{
-						al[i - 1].lastInput = Util.UnixTimeToDateTime(long.Parse(tmp[4]));
+						al[i - 1].lastInput = Util.UnixTimeToDateTime(long.Parse(fields[4]));
 						if (al[i - 1].lastInput.Ticks > 0)
 						{ 
 							al[i - 1].idle = Util.TimeDiffInSeconds(al[i - 1].lastInput, System.DateTime.Now); 
@@ -405,15 +405,15 @@ namespace RalsaTec
 			MessagingProxy mp = new MessagingProxy();
 			for(int i = 0; i < keyList.Length; i++)
 			{
-				string k = (string)keyList[i];
+				string k = keyList[i];
 				MessageData[] ml;
 				try
 				{
 					ml = mp.pollReliably(k, commited);
-					long tmp = getHighestCommited(ml);
-					if(tmp > commited)
+					long highest = getHighestCommited(ml);
+					if(highest > commited)
 					{
-						commited = tmp;
+						commited = highest;
 					}
 				}
 				catch(System.Web.Services.Protocols.SoapException soapex)
@@ -462,10 +462,10 @@ namespace RalsaTec
 			try
 			{
 				ml = mp.pollListReliably(keyList, commited);
-				long tmp = getHighestCommited(ml);
-				if(tmp > commited)
+				long highest = getHighestCommited(ml);
+				if(highest > commited)
 				{
-					commited = tmp;
+					commited = highest;
 				}
 			}
 			catch(System.Web.Services.Protocols.SoapException soapex)
@@ -525,8 +525,7 @@ namespace RalsaTec
 						ml = new MessageKeyData[((MessageBuffer)messageBufferList[i]).buffer.Count];
 						for(int j = 0; j < ml.Length; j++)
 						{
-							MessageKeyData m = (MessageKeyData)((MessageBuffer)messageBufferList[i]).buffer[j];
-							ml[j] = m;
+							ml[j] = (MessageKeyData)((MessageBuffer)messageBufferList[i]).buffer[j];
 						}
 						((MessageBuffer)messageBufferList[i]).buffer.Clear();
 						break;
@@ -675,7 +674,7 @@ namespace RalsaTec
 			/* add local timestamp if option is enabled and
 			   last input was more than five minutes ago */
 			if (sessiondata.user.Flag(UserFlags.LOKALTID) 
-				&& sessiondata.userio.getIdleTimeInSeconds() > 300)
+				&& sessiondata.userio.getIdleTimeInSeconds() > Constants.IDLE_LIMIT)
 			{
 				header = DateTime.Now.ToString("t") + " " + header;
 			}
@@ -893,7 +892,7 @@ namespace RalsaTec
 					case "*jag": // user /me
 						prefix = Db.NameFromId(sessiondata, ud.ezid) + " ";
 						m = wordWrapMessage(sessiondata, prefix, ud.text, false, true);
-						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, 2);
+						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_I);
 						if(sessiondata.user.Flag(UserFlags.SEE_YELLS) && ud.ezid != sessiondata.user.ezid)
 						{
 							displaynextsay = printMessage(sessiondata, m, prompt, 
@@ -908,7 +907,7 @@ namespace RalsaTec
 						}
 						prefix += " ";
 						m = wordWrapMessage(sessiondata, prefix, ud.text, false, true);
-						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, 4);
+						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_MY);
 						if(sessiondata.user.Flag(UserFlags.SEE_YELLS) && ud.ezid != sessiondata.user.ezid)
 						{
 							displaynextsay = printMessage(sessiondata, m, prompt, 
@@ -919,7 +918,7 @@ namespace RalsaTec
 						prefix = Db.NameFromId(sessiondata, ud.ezid) + ": ";
 						m = wordWrapMessage(sessiondata, prefix, ud.text, false, true);
 						sessiondata.lastMessageOriginator = ud.ezid;
-						AddToPrivateMessageHistory(ud.ezid, prefix + ud.text, datetime, 3);
+						AddToPrivateMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_SAY);
 						if(sessiondata.user.Flag(UserFlags.SEE_TELLS) && ud.ezid != sessiondata.user.ezid)
 						{
 							if(sessiondata.user.Flag(UserFlags.BEEP))
@@ -933,7 +932,7 @@ namespace RalsaTec
 					case "*": // user say (yell)
 						prefix = Db.NameFromId(sessiondata, ud.ezid) + " skriker: ";
 						m = wordWrapMessage(sessiondata, prefix, ud.text, false, true);
-						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, 1);
+						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_YELL);
 						if(sessiondata.user.Flag(UserFlags.SEE_YELLS) && ud.ezid != sessiondata.user.ezid)
 						{
 							displaynextsay = printMessage(sessiondata, m, prompt, 
@@ -943,7 +942,7 @@ namespace RalsaTec
 					case "@": // anonymt meddelande
 						prefix = "Anonymt meddelande: ";
 						m = wordWrapMessage(sessiondata, prefix, ud.text, false, true);
-						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, 6);
+						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_ANONYMOUS);
 						if(sessiondata.user.Flag(UserFlags.SEE_ANONYMOUS))
 						{
 							displaynextsay = printMessage(sessiondata, m, prompt, 
@@ -1105,7 +1104,7 @@ namespace RalsaTec
 					case "*jag":
 						tmp = Db.NameFromId(sessiondata, ud.ezid) + " ";
 						m = wordWrapMessage(sessiondata, tmp, ud.text);
-						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, 2);
+						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_I);
 						if( ! sessiondata.user.Flag(UserFlags.SEE_YELLS))
 						{
 							continue;
@@ -1119,7 +1118,7 @@ namespace RalsaTec
 						}
 						tmp += " ";
 						m = wordWrapMessage(sessiondata, tmp, ud.text);
-						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, 4);
+						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_MY);
 						if( ! sessiondata.user.Flag(UserFlags.SEE_YELLS))
 						{
 							continue;
@@ -1129,7 +1128,7 @@ namespace RalsaTec
 						tmp = Db.NameFromId(sessiondata, ud.ezid) + ": ";
 						m = wordWrapMessage(sessiondata, tmp, ud.text);
 						sessiondata.lastMessageOriginator = ud.ezid;
-						AddToPrivateMessageHistory(ud.ezid, tmp + ud.text, datetime, 3);
+						AddToPrivateMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_SAY);
 						goto inskrivning;
 					case "*": // yell
 						tmp = Db.NameFromId(sessiondata, ud.ezid) + " skriker: ";
@@ -1162,14 +1161,14 @@ namespace RalsaTec
 								m = tmp + "";
 							}
 						}
-						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, 1);
+						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_YELL);
 						goto inskrivning;
 					case "@":
 						if(sessiondata.user.Flag(UserFlags.SEE_ANONYMOUS))
 						{
 							tmp = "Anonymt meddelande: ";
 							m = wordWrapMessage(sessiondata, tmp, ud.text);
-							AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, 6);
+							AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_ANONYMOUS);
 							goto inskrivning;
 						}
 						break;
@@ -1319,7 +1318,7 @@ namespace RalsaTec
 		/// </summary>
 		public void StartMessageChecker()
 		{
-			StartMessageChecker(2000);
+			StartMessageChecker(Constants.MESSAGE_CHECKER_THREAD_TIMEOUT);
 		}
 
 		/// <summary>
@@ -1433,7 +1432,7 @@ namespace RalsaTec
 			}
 			DateTime datenow = DateTime.Now;
 			AddToPrivateMessageHistory(receiverId, "=>" + Db.NameFromId(sessiondata, receiverId) + 
-				": " + message, datenow.ToString("d") + " " + datenow.ToString("t"), 3);
+				": " + message, datenow.ToString("d") + " " + datenow.ToString("t"), Constants.MESSAGE_TYPE_SAY);
 			sessiondata.user.nSayLines++;
 			return msgtok;
 		}
@@ -1481,7 +1480,7 @@ namespace RalsaTec
 			}
 	
 			DateTime datenow = DateTime.Now;
-			AddToPrivateMessageHistory(receiverId[0], "=>(flera): " + message, datenow.ToString("d") + " " + datenow.ToString("t"), 5);
+			AddToPrivateMessageHistory(receiverId[0], "=>(flera): " + message, datenow.ToString("d") + " " + datenow.ToString("t"), Constants.MESSAGE_TYPE_MULTICAST);
 			sessiondata.user.nSayLines++;
 			return msgtoklist;
 		}

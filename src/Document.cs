@@ -137,7 +137,7 @@ namespace RalsaTec
 			// A poll is answered here only while its time limit is in the future and this user has
 			// no vote on record. Otherwise its question lines print as ordinary text.
 			bool viewingEnkat = doctype == DOCTYPE_POLL && header.pollTimeLimit > DateTime.Now && !Db.HasVoted(sessiondata, header.docnum);
-			Term.setColor(sessiondata, sessiondata.user.colors.get(200));
+			Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_DOCUMENT_NORMAL));
 
 			ArrayList enkatsvar = null;
 
@@ -1161,10 +1161,10 @@ namespace RalsaTec
 			userio.WriteLine("Skriv in eller klistra in URLen nedan och tryck sedan enter så skapas en");
 			userio.WriteLine("RalsaTec Resource Locator (EARL) automatiskt som du kan hänvisa till.");
 			userio.NewLine();
-			userio.WriteLine("URLen får max innehålla {0} tecken.", 512);
+			userio.WriteLine("URLen får max innehålla {0} tecken.", Constants.MAX_URL_LENGTH);
 			userio.NewLine();
 
-			string url = sessiondata.userio.GetLine("pl", "URL: ", 512);
+			string url = sessiondata.userio.GetLine("pl", "URL: ", Constants.MAX_URL_LENGTH);
 			if (url == "") {
 				userio.WriteLine("URLen får ej vara tom, avbryter.");
 				return;
@@ -1366,7 +1366,7 @@ namespace RalsaTec
 			rcpt = parent.header.author;
 			if (arg != "" && arg != null) {
 				Parser p = new Parser(sessiondata);
-				string s = p.ParseName(arg, 1);
+				string s = p.ParseName(arg, Parser.MATCH_USERNAME);
 				switch (s) {
 					case "nomatch":
 					case "ambigous":
@@ -1670,7 +1670,7 @@ namespace RalsaTec
 				return false;
 			}
 
-			long dinh = -1;
+			long dagar = -1;
 			long timmar = -1;
 			long minuter = -1;
 
@@ -1678,12 +1678,12 @@ namespace RalsaTec
 			// "7:0:0" is seven days.
 			string[] tid = timestr.Split(':');
 			if (tid.Length == 3) {
-				dinh = Util.StringToInt(tid[0]);
+				dagar = Util.StringToInt(tid[0]);
 				timmar = Util.StringToInt(tid[1]);
 				minuter = Util.StringToInt(tid[2]);
 			}
 
-			if (dinh == -1 || timmar == -1 || minuter == -1) {
+			if (dagar == -1 || timmar == -1 || minuter == -1) {
 				userio.WriteLine("Felaktig tidsangivelse.");
 				return false;
 			}
@@ -1693,7 +1693,7 @@ namespace RalsaTec
 			long dt = Util.DateTimeToUnixTime(DateTime.Now);
 			dt += minuter * 60 * 1000;
 			dt += timmar * 60 * 60 * 1000;
-			dt += dinh * 60 * 60 * 24 * 1000;
+			dt += dagar * 60 * 60 * 24 * 1000;
 
 			header.pollTimeLimit = Util.UnixTimeToDateTime(dt);
 			doctype = DOCTYPE_POLL;
@@ -2011,7 +2011,7 @@ namespace RalsaTec
 				int insert = header.nLines;
 
 				for (int i = 0; i < len; i++)
-					sb.Append((char)buff[i]);
+					sb.Append(buff[i]);
 				lines[insert] = sb.ToString();
 
 				header.nLines++;
@@ -2021,13 +2021,13 @@ namespace RalsaTec
 				}
 
 				for (int i = 0; i < len; i++)
-					sb.Append((char)buff[i]);
+					sb.Append(buff[i]);
 				lines[line] = sb.ToString();
 
 				header.nLines++;
 			} else if (mode == ADDLINE_CHANGE) {
 				for (int i = 0; i < len; i++)
-					sb.Append((char)buff[i]);
+					sb.Append(buff[i]);
 				lines[line] = sb.ToString();
 			}
 		}
@@ -2086,20 +2086,17 @@ namespace RalsaTec
 		/// </summary>
 		private void DisplayRow()
 		{
-			string tmp3 = Convert.ToString(header.currentLine + 1);
+			string lineNumber = Convert.ToString(header.currentLine + 1);
 
 			// The prompt ends in ';' while editing an existing line and ':' at the end of the
 			// text.
-			string tmp2 = "".PadLeft(3 - tmp3.Length, ' ') + tmp3 +
-						  ((header.currentLine != header.nLines) ? ";" : ":");
-
-			userio.Write(tmp2);
+			userio.Write("".PadLeft(3 - lineNumber.Length, ' ') + lineNumber +
+						  ((header.currentLine != header.nLines) ? ";" : ":"));
 		}
 
 		private string getPrompt(SessionData sessiondata)
 		{
-			string s = string.Format("{0}{1,3}{2}{3}", Term.getColor(sessiondata, sessiondata.user.colors.get(Color.FOOTER)), header.currentLine + 1, (header.currentLine != header.nLines) ? ";" : ":", Term.getColor(sessiondata, sessiondata.user.colors.get(Color.TEXT)));
-			return s;
+			return string.Format("{0}{1,3}{2}{3}", Term.getColor(sessiondata, sessiondata.user.colors.get(Color.FOOTER)), header.currentLine + 1, (header.currentLine != header.nLines) ? ";" : ":", Term.getColor(sessiondata, sessiondata.user.colors.get(Color.TEXT)));
 		}
 
 		private int parseCommands(string cmd, out string arg)
@@ -2185,8 +2182,8 @@ namespace RalsaTec
 			CheckReceipientsPermission();
 			header.Display(sessiondata, false);
 
-			// Flag 6 lets replies edit the subject too. Otherwise a reply keeps its subject.
-			if (header.replyTo == 0 || (sessiondata.user.Flag(6) && (header.replyTo != 0))) {
+			// This flag lets replies edit the subject too. Otherwise a reply keeps its subject.
+			if (header.replyTo == 0 || (sessiondata.user.Flag(User.f_subject_change_on_reply) && (header.replyTo != 0))) {
 				if (!skipSubject) {
 					header.subject = userio.GetLine("pilm", "Ärende: ", header.subject, Header.SIZE_SUBJECT);
 				} else {
@@ -2221,7 +2218,7 @@ namespace RalsaTec
 
 				string mode = null;
 				if (header.nLines == 0 || (header.currentLine != header.nLines)) {
-					if (sessiondata.user.Flag(16) && header.nLines == 0) {
+					if (sessiondata.user.Flag(User.f_backspace_equals_change_subject) && header.nLines == 0) {
 						mode = "plsweb";
 					} else {
 						mode = "plswe";
@@ -2255,7 +2252,7 @@ namespace RalsaTec
 					case SessionData.CTRL_CR:
 						if (res != "") {
 							if (hardCR) {
-								res = res + (char)'\n';
+								res = res + '\n';
 								hardCR = false;
 							}
 
@@ -2323,7 +2320,7 @@ namespace RalsaTec
 						userio.NewLine();
 						if (res != "") {
 							if (hardCR) {
-								res = res + (char)'\n';
+								res = res + '\n';
 								hardCR = false;
 							}
 
@@ -2347,7 +2344,7 @@ namespace RalsaTec
 							}
 
 							if (hardCR) {
-								res = res + (char)'\n';
+								res = res + '\n';
 								hardCR = false;
 							}
 
@@ -2542,11 +2539,11 @@ namespace RalsaTec
 							// back. Text that came from an escape is instead inserted as a new
 							// line.
 							if (addSpace && header.currentLine != header.nLines && ret != SessionData.CTRL_ESCAPED_WITHOUT_TEXT_USED) {
-								res = res + (char)' ';
+								res = res + ' ';
 								addSpace = false;
 							}
 							if (hardCR && ret != SessionData.CTRL_ESCAPED_WITHOUT_TEXT_USED || hardCR && header.currentLine != header.nLines && ret != SessionData.CTRL_ESCAPED_WITHOUT_TEXT_USED) {
-								res = res + (char)'\n';
+								res = res + '\n';
 								hardCR = false;
 							}
 
@@ -2710,13 +2707,13 @@ namespace RalsaTec
 
 		public bool HasOnlyClosedReceivers(SessionData sessiondata, ArrayList receivers)
 		{
-			Conference foo;
-			foreach (Receiver bar in receivers) {
-				foo = Db.GetConference(sessiondata, bar.id);
+			Conference conf;
+			foreach (Receiver receiver in receivers) {
+				conf = Db.GetConference(sessiondata, receiver.id);
 				// A receiver counts as open if its default permission is read-write-reply, or if
 				// it is a user. The conference is fetched for every receiver.
-				if (foo.defaultpermission == Membership.PERMISSION_READ_WRITE_REPLY
-					|| Db.isUserType(sessiondata, bar.id)) 
+				if (conf.defaultpermission == Membership.PERMISSION_READ_WRITE_REPLY
+					|| Db.isUserType(sessiondata, receiver.id)) 
 					return false;
 			}
 			return true;
@@ -2724,11 +2721,11 @@ namespace RalsaTec
 
 		public bool HasClosedReceivers(SessionData sessiondata, ArrayList receivers)
 		{
-			Conference foo;
-			foreach (Receiver bar in receivers) {
-				foo = Db.GetConference(sessiondata, bar.id);
-				if(foo.defaultpermission != Membership.PERMISSION_READ_WRITE_REPLY
-					&& !Db.isUserType(sessiondata, bar.id))
+			Conference conf;
+			foreach (Receiver receiver in receivers) {
+				conf = Db.GetConference(sessiondata, receiver.id);
+				if(conf.defaultpermission != Membership.PERMISSION_READ_WRITE_REPLY
+					&& !Db.isUserType(sessiondata, receiver.id))
 					return true;
 			}
 			return false;

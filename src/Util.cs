@@ -4,8 +4,6 @@ using System.IO;
 using System.Text;
 using System.Threading;
 
-using Header = RalsaTec.Header;
-
 namespace RalsaTec
 {
 	/// <summary>
@@ -92,10 +90,9 @@ namespace RalsaTec
 
         public static string buildPrompt(SessionData sessiondata, string prompt)
         {
-            string s = string.Format("{0}{1}{2}{3}", Term.getColor(sessiondata, sessiondata.user.colors.get(ColorType.PROMPT_COLOR)),
+            return string.Format("{0}{1}{2}{3}", Term.getColor(sessiondata, sessiondata.user.colors.get(ColorType.PROMPT_COLOR)),
                 prompt, Term.getColor(sessiondata, sessiondata.user.colors.get(ColorType.PROMPT_EXTRA_COLOR)),
                     CustomUserPrompt(sessiondata));
-            return s;
         }
         
         /// <summary>
@@ -513,7 +510,7 @@ namespace RalsaTec
         /// <summary>
         /// Wraps a chat-style message. The first line uses the full width and later lines are
         /// indented by the width of the name plus its separator, so text lines up under the
-        /// message: "name skriker: " for type 1, "name: " for type 3, otherwise "name ".
+        /// message: "name skriker: " for a yell, "name: " for a say, otherwise "name ".
         /// </summary>
         public static string WordwrapMessages(string username,
 				string s, int width, int type)
@@ -521,9 +518,9 @@ namespace RalsaTec
             int dent = 0;
             switch (type)
             {
-                case 1: dent += username.Length + " skriker: ".Length; break;
-                case 3: dent = username.Length + ": ".Length; break;
-                case 2:
+                case Constants.MESSAGE_TYPE_YELL: dent += username.Length + " skriker: ".Length; break;
+                case Constants.MESSAGE_TYPE_SAY: dent = username.Length + ": ".Length; break;
+                case Constants.MESSAGE_TYPE_I:
                 default: dent = username.Length + " ".Length; break;
             }
             string s0 = "";
@@ -616,11 +613,10 @@ namespace RalsaTec
         /// </summary>
         public static int GetNumericalParameter(ref string s, string prompt)
         {
-            string t = prompt;
-            int idx = s.IndexOf(t);
+            int idx = s.IndexOf(prompt);
             if (idx == -1)
                 return -1;
-            int start = idx + t.Length;
+            int start = idx + prompt.Length;
             int len = 0;
             for ( ; (start + len) < s.Length && s[start + len]!=' '; ++len) ;
             int ret;
@@ -884,11 +880,10 @@ namespace RalsaTec
                         // instead of a relative word.
                         if (isoNow.Ticks - date.Ticks > TimeSpan.TicksPerDay * 7)
                         {
-                            string str = String.Format("{0}-{1}-{2} {3}:{4}:{5}",
+                            s = String.Format("{0}-{1}-{2} {3}:{4}:{5}",
                                 date.ToString("yyy"), date.ToString("MM"), date.ToString("dd"),
                                 date.ToString("HH"), date.ToString("mm"), date.ToString("ss")
                                 );
-                            s = str;
                             break;
                         }
 
@@ -917,27 +912,24 @@ namespace RalsaTec
                     break;
                 case DATE_FMT_LONG:
                     {
-                        string str = string.Format("{0}-{1}-{2} {3}:{4}:{5}",
+                        s = string.Format("{0}-{1}-{2} {3}:{4}:{5}",
                             date.ToString("yyy"), date.ToString("MM"), date.ToString("dd"),
                             date.ToString("HH"), date.ToString("mm"), date.ToString("ss"));
-                        s = str;
                         break;
                     }
                 case DATE_FMT_LONG_WITHOUT_SECONDS:
                     {
-                        string str = string.Format("{0}-{1}-{2} {3}:{4}",
+                        s = string.Format("{0}-{1}-{2} {3}:{4}",
                             date.ToString("yyy"), date.ToString("MM"), date.ToString("dd"),
                             date.ToString("HH"), date.ToString("mm"));
-                        s = str;
                         break;
                     }
                 case DATE_FMT_LONG_WITH_MILLISECONDS:
                     {
-                        string str = string.Format("{0}-{1}-{2} {3}:{4}:{5}.{6}",
+                        s = string.Format("{0}-{1}-{2} {3}:{4}:{5}.{6}",
                             date.ToString("yyy"), date.ToString("MM"), date.ToString("dd"),
                             date.ToString("HH"), date.ToString("mm"), date.ToString("ss"), date.ToString("ffff")
                             );
-                        s = str;
                         break;
                     }
                 default:
@@ -1202,8 +1194,7 @@ namespace RalsaTec
 
         public static string[] CommaSeparatedStringToStringArray(string str)
         {
-            string[] s = str.Split(new char[] { ',' });
-            return s;
+            return str.Split(new char[] { ',' });
         }
 
         /// <summary>
@@ -1330,8 +1321,7 @@ namespace RalsaTec
         {
             // Inverse of UnixTimeToDateTime: file time minus the 1970 offset, divided by 10 000,
             // gives milliseconds since 1970.
-            long res = (t.ToFileTime() - 116444736000000000L) / 10000L;
-            return res;
+            return (t.ToFileTime() - 116444736000000000L) / 10000L;
         }
 
         /// <summary>
@@ -1341,10 +1331,9 @@ namespace RalsaTec
         public static string LogDate()
         {
             DateTime t = DateTime.Now;
-            string s = string.Format("{0}{1}{2} {3}:{4}:{5}",
+            return string.Format("{0}{1}{2} {3}:{4}:{5}",
                 t.ToString("yy"), t.ToString("MM"), t.ToString("dd"), t.ToString("HH"), t.ToString("mm"), t.ToString("ss")
                 );
-            return s;
         }
 
         // OBS: ANVÄND INTE DENNA!
@@ -1600,8 +1589,7 @@ namespace RalsaTec
 
         public static DateTime getDateSinceMidnight(DateTime now)
         {
-            DateTime isostart = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
-            return isostart;
+            return new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
         }
 
         /*
@@ -1803,13 +1791,13 @@ namespace RalsaTec
         {
             switch (charset)
             {
-                case 99: return "Fråga vid inloggning";
-                case 0: return "Generisk 7-bitars";
-                case 2: return "IBM CP437";
-                case 4: return "Generisk IBM CP437";
-                case 5: return "Generisk ISO-8859-1";
-                case 1: return "ISO-8859-1";
-                case 3: return "Machintosh";
+                case Constants.CHARSET_DETECT: return "Fråga vid inloggning";
+                case Constants.CHARSET_GENERIC: return "Generisk 7-bitars";
+                case Constants.CHARSET_CP437: return "IBM CP437";
+                case Constants.CHARSET_GENERIC_CP437: return "Generisk IBM CP437";
+                case Constants.CHARSET_GENERIC_ISO_8859_1: return "Generisk ISO-8859-1";
+                case Constants.CHARSET_ISO_8859_1: return "ISO-8859-1";
+                case Constants.CHARSET_MAC: return "Machintosh";
             }
             return "Okänd teckenuppsättning";
         }

@@ -39,20 +39,20 @@ namespace RalsaTec
 		public static void Load()
 		{
 			XmlTextReader r = null;
-			XmlDocument   m = null;
+			XmlDocument   doc = null;
 
 			try
 			{
 				r = new XmlTextReader(filename);
 				// With no resolver, DTDs and external entities are not fetched.
 				r.XmlResolver = null;
-				m = new XmlDocument();
+				doc = new XmlDocument();
 				
 				Console.WriteLine("Laddar XML...");
 				DateTime now = DateTime.Now;
 				// Parse errors surface here, before helpEntries is cleared, so the previous
 				// entries stay in use.
-				m.Load(r);
+				doc.Load(r);
 				Console.WriteLine("XML-data laddat ({0}ms)",(long)new TimeSpan(DateTime.Now.Ticks - now.Ticks).TotalMilliseconds);
 				now = DateTime.Now;
 			
@@ -62,7 +62,7 @@ namespace RalsaTec
 				else
 				    helpEntries.Clear();
 
-				foreach (XmlNode helpEntry in m.DocumentElement.ChildNodes)
+				foreach (XmlNode helpEntry in doc.DocumentElement.ChildNodes)
 				{
 					// Comments and other non-element nodes have no attributes and are no entries.
 					if(helpEntry.NodeType != XmlNodeType.Element)
@@ -129,7 +129,7 @@ namespace RalsaTec
 			{
 				if(r != null)
 				    r.Close();
-				m = null;
+				doc = null;
 			}
 		}
 
@@ -168,35 +168,34 @@ namespace RalsaTec
 				// Each section is printed only when it is non-empty.
 				if(h.fullname != null && h.fullname != "")
 				{
-					// Colour 501 is used for headings and 500 for their text.
-					Term.setColor(sessiondata,sessiondata.user.colors.get(501));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_HILIGHT));
 				    sessiondata.userio.WriteLine("KOMMANDO");
-					Term.setColor(sessiondata,sessiondata.user.colors.get(500));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_NORMAL));
 				    sessiondata.userio.WriteLine("        {0}",h.fullname);
 				}
 				if(h.syntax != null && h.syntax != "")
 				{
 				    sessiondata.userio.NewLine();
-					Term.setColor(sessiondata,sessiondata.user.colors.get(501));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_HILIGHT));
 				    sessiondata.userio.WriteLine("SYNTAX");
-					Term.setColor(sessiondata,sessiondata.user.colors.get(500));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_NORMAL));
 				    sessiondata.userio.WriteLine("        {0}", h.syntax);
 				}
 				if(h.description != null && h.description.Length > 0)
 				{
 				    sessiondata.userio.NewLine();
-					Term.setColor(sessiondata,sessiondata.user.colors.get(501));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_HILIGHT));
 				    sessiondata.userio.WriteLine("BESKRIVNING");
-					Term.setColor(sessiondata,sessiondata.user.colors.get(500));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_NORMAL));
 				    for(int i=0;i<h.description.Length;i++)
 					    sessiondata.userio.WriteLine("        {0}",h.description[i]);
 				}
 				if(h.seealso != null && h.seealso != "")
 				{
 				    sessiondata.userio.NewLine();
-					Term.setColor(sessiondata,sessiondata.user.colors.get(501));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_HILIGHT));
 				    sessiondata.userio.WriteLine("SE OCKSÅ");
-					Term.setColor(sessiondata,sessiondata.user.colors.get(500));
+					Term.setColor(sessiondata,sessiondata.user.colors.get(Colorscheme.COLOR_HELP_NORMAL));
 				    sessiondata.userio.WriteLine("        {0}", h.seealso);
 				}
 			}
