@@ -53,7 +53,7 @@ namespace RalsaTec
 			}
 
 			Parser p = sessiondata.parser;
-			string retstr = p.ParseName(param, 5);
+			string retstr = p.ParseName(param, Parser.MATCH_BOTH);
 			switch (retstr)
 			{
 				case "nomatch":
@@ -101,7 +101,7 @@ namespace RalsaTec
 			}
 
 			Parser p = sessiondata.parser;
-			string retstr = p.ParseName(param, 5);
+			string retstr = p.ParseName(param, Parser.MATCH_BOTH);
 			switch (retstr)
 			{
 				case "nomatch":
@@ -147,7 +147,7 @@ namespace RalsaTec
 			}
 
 			Parser p = sessiondata.parser;
-			string retstr = p.ParseName(param, 5);
+			string retstr = p.ParseName(param, Parser.MATCH_BOTH);
 			switch (retstr)
 			{
 				case "nomatch":
@@ -191,7 +191,7 @@ namespace RalsaTec
 			}
 
 			Parser p = sessiondata.parser;
-			string retstr = p.ParseName(param, 1);
+			string retstr = p.ParseName(param, Parser.MATCH_USERNAME);
 			// Check retured string
 			if (retstr == "nomatch")
 			{
@@ -406,7 +406,7 @@ namespace RalsaTec
 			}
 
 			Parser p = sessiondata.parser;
-			string retstr = p.ParseName(param, 5);
+			string retstr = p.ParseName(param, Parser.MATCH_BOTH);
 			
 			switch (retstr)
 			{
@@ -653,7 +653,7 @@ namespace RalsaTec
 					return;
 				}
 				Parser p = sessiondata.parser;
-				string retstr = p.ParseName(param, 1);
+				string retstr = p.ParseName(param, Parser.MATCH_USERNAME);
 
 				// Sanity check the returned eid					
 				if (retstr == "nomatch")
@@ -781,7 +781,7 @@ namespace RalsaTec
 				} else
 					obj=param;
 				Parser p = sessiondata.parser;
-				confid = p.ParseName(obj, 4);
+				confid = p.ParseName(obj, Parser.MATCH_CONFERENCENAME);
 				if (confid == "nomatch")
 				{
 					io.WriteLine("Okänt namn");

@@ -91,7 +91,7 @@ namespace RalsaTec {
 				namearg = arg.Substring(pos + 1).Trim();
 			}
 
-			string ezid = (name.Trim() == "") ? "nomatch" : sessiondata.parser.ParseName(name, 1);
+			string ezid = (name.Trim() == "") ? "nomatch" : sessiondata.parser.ParseName(name, Parser.MATCH_USERNAME);
 			if (ezid == "nomatch") {
 				sessiondata.userio.WriteLine("Okänt användarnamn.");
 				return -1;
@@ -147,7 +147,7 @@ namespace RalsaTec {
 				return;
 			}
 
-			string ezid = sessiondata.parser.ParseName(param, 5);
+			string ezid = sessiondata.parser.ParseName(param, Parser.MATCH_BOTH);
 			if (ezid == "nomatch") {
 				io.WriteLine("Okänt namn.");
 			} else if (ezid == "ambigous") {

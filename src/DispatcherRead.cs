@@ -303,7 +303,7 @@ namespace RalsaTec {
 			string ezid = sessiondata.user.ezid;
 
 			if (param != "") {
-				ezid = sessiondata.parser.ParseName(param, 1);
+				ezid = sessiondata.parser.ParseName(param, Parser.MATCH_USERNAME);
 				if (ezid == "nomatch") {
 					io.WriteLine("Okänt namn");
 					return;
@@ -360,7 +360,7 @@ namespace RalsaTec {
 			int docnum = 0;
 
 			if (param != "") {
-				ezid = sessiondata.parser.ParseName(param, 5);
+				ezid = sessiondata.parser.ParseName(param, Parser.MATCH_BOTH);
 				if (ezid == "nomatch") {
 					io.WriteLine("Okänt namn");
 					return;

@@ -255,7 +255,7 @@ namespace RalsaTec {
 				return;
 
 			Parser p = sessiondata.parser;
-			string username = p.ParseName(argument, 1);
+			string username = p.ParseName(argument, Parser.MATCH_USERNAME);
 			if (username == "nomatch") {
 				io.WriteLine("Okänt namn");
 				return;
@@ -316,7 +316,7 @@ namespace RalsaTec {
 				return;
 
 			Parser p = sessiondata.parser;
-			string username = p.ParseName(argument, 1);
+			string username = p.ParseName(argument, Parser.MATCH_USERNAME);
 			if (username == "nomatch") {
 				io.WriteLine("Okänt namn");
 				return;
@@ -393,7 +393,7 @@ namespace RalsaTec {
 
 				foreach (string name in names) {
 					string trimmedname = name.Trim();
-					string uname = sessiondata.parser.ParseName(trimmedname, 2, true);
+					string uname = sessiondata.parser.ParseName(trimmedname, Parser.MATCH_ACTIVEUSERNAME, true);
 					// An unresolved name is reported and skipped; the remaining names are still
 					// used.
 					if (uname == "nomatch") {
@@ -429,7 +429,7 @@ namespace RalsaTec {
 				}
 
 				//Resolve name
-				string uname = sessiondata.parser.ParseName(addresseestring, 4, true);
+				string uname = sessiondata.parser.ParseName(addresseestring, Parser.MATCH_CONFERENCENAME, true);
 
 				if (uname == "nomatch") {
 					io.WriteLine("Det finns inget sådant möte.");
@@ -484,7 +484,7 @@ namespace RalsaTec {
 					}
 				}
 
-				string uname = sessiondata.parser.ParseName(parstring, 2, true);
+				string uname = sessiondata.parser.ParseName(parstring, Parser.MATCH_ACTIVEUSERNAME, true);
 				if (uname == "nomatch") {
 					io.WriteLine("Det finns ingen sådan inloggad användare.");
 					return;
@@ -639,7 +639,7 @@ namespace RalsaTec {
 
 				for (int n = 0; n < names.Length; n++) {
 
-					string uname = sessiondata.parser.ParseName(names[n], 2, true);
+					string uname = sessiondata.parser.ParseName(names[n], Parser.MATCH_ACTIVEUSERNAME, true);
 					if (uname != "nomatch" && uname != "ambigous")
 						rlist.Add(uname);
 				}
@@ -695,9 +695,9 @@ namespace RalsaTec {
 
 				//Resolve name
 				Parser p = sessiondata.parser;
-				// Mode 2 must give exactly one match; if mode 1 would have matched more than one
-				// name, the resolved name is shown to the user.
-				string uname = p.ParseName(recipient, 2);
+				// MATCH_ACTIVEUSERNAME must give exactly one match; if MATCH_USERNAME would have
+				// matched more than one name, the resolved name is shown to the user.
+				string uname = p.ParseName(recipient, Parser.MATCH_ACTIVEUSERNAME);
 				switch (uname) {
 					case "ambigous":
 						sessiondata.userio.WriteLine("Flertydigt användarnamn.");
@@ -707,7 +707,7 @@ namespace RalsaTec {
 						return;
 				}
 
-				if (p.ParseName(recipient, 1, true) == "ambigous") {
+				if (p.ParseName(recipient, Parser.MATCH_USERNAME, true) == "ambigous") {
 					sessiondata.userio.WriteLine("Meddelandet skickas till {0}.", Db.NameFromId(sessiondata, uname));
 					sessiondata.userio.NewLine();
 				}
@@ -872,7 +872,7 @@ namespace RalsaTec {
 
 				for (int n = 0; n < names.Length; n++) {
 
-					string uname = sessiondata.parser.ParseName(names[n], 2, true);
+					string uname = sessiondata.parser.ParseName(names[n], Parser.MATCH_ACTIVEUSERNAME, true);
 					if (uname != "nomatch" && uname != "ambigous")
 						rlist.Add(uname);
 				}
@@ -926,7 +926,7 @@ namespace RalsaTec {
 
 				//Resolve name
 				Parser p = sessiondata.parser;
-				string uname = p.ParseName(recipient, 2);
+				string uname = p.ParseName(recipient, Parser.MATCH_ACTIVEUSERNAME);
 				switch (uname) {
 					case "ambigous":
 						sessiondata.userio.WriteLine("Flertydigt användarnamn.");
@@ -936,7 +936,7 @@ namespace RalsaTec {
 						return;
 				}
 
-				if (p.ParseName(recipient, 1, true) == "ambigous") {
+				if (p.ParseName(recipient, Parser.MATCH_USERNAME, true) == "ambigous") {
 					sessiondata.userio.WriteLine("Meddelandet skickas till {0}.", Db.NameFromId(sessiondata, uname));
 					sessiondata.userio.NewLine();
 				}

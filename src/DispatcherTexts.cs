@@ -626,8 +626,9 @@ namespace RalsaTec {
 			if (args == "") {
 				args = sessiondata.userio.GetLine("pl", "Flytta till möte: ", 64);
 			}
-			// The extra bit 1 is ORed into the parse flags here, unlike in the other name lookups.
-			p = sessiondata.parser.ParseName(args, (int)ParseFlag.do_all | 1);
+			// The extra MATCH_USERNAME bit is ORed into the parse flags here, unlike in the other
+			// name lookups.
+			p = sessiondata.parser.ParseName(args, (int)ParseFlag.do_all | Parser.MATCH_USERNAME);
 			switch (p) {
 				case "nomatch":
 					sessiondata.userio.WriteLine("Okänt mötesnamn.");

@@ -391,7 +391,7 @@ namespace RalsaTec
 			// "Lista nyheter <person>": the backend's counts for that user.
 			if (param != "")
 			{
-				string ezid = sessiondata.parser.ParseName(param, 1);
+				string ezid = sessiondata.parser.ParseName(param, Parser.MATCH_USERNAME);
 				if (ezid == "nomatch")
 				{
 					io.WriteLine("Okänt namn");

@@ -732,7 +732,7 @@ namespace RalsaTec
 		    string cname;
 
 		    // Translate conference name to ezid
-		    switch(cname = parser.ParseName(cmd_params, 4) ) {
+		    switch(cname = parser.ParseName(cmd_params, Parser.MATCH_CONFERENCENAME) ) {
 		    case "nomatch":
 					sessiondata.userio.WriteLine("Okänt mötesnamn.");
 					return;

@@ -274,7 +274,7 @@ namespace RalsaTec {
 				return;
 			}
 
-			string confid = sessiondata.parser.ParseName(name, 5);
+			string confid = sessiondata.parser.ParseName(name, Parser.MATCH_BOTH);
 			switch (confid) {
 				case "nomatch":
 					io.WriteLine("Okänt mötesnamn.");
