@@ -486,9 +486,9 @@ namespace RalsaTec
 				return;
 			}
 
-			// The warning is skipped when user flag 7 is set; the loop below still honours Ctrl-C
+			// The warning is skipped when f_expert is set; the loop below still honours Ctrl-C
 			// through userbreak either way.
-			if (backcount > 20 && !sessiondata.user.Flag(7))
+			if (backcount > 20 && !sessiondata.user.Flag(User.f_expert))
 			{
 				io.WriteLine("Backa på stort antal texter kan ta lång tid. Tryck Ctrl-C för att avbryta.");
 			}

@@ -784,10 +784,10 @@ namespace RalsaTec
             // updated every time this command runs.
             Db.SetUnreadCount(sessiondata, currentconf, unreads);
 
-            // When user flag 4 is set, a short form is printed: the conference name, the unread
+            // When f_short_where is set, a short form is printed: the conference name, the unread
             // count and the membership note, without colours, the parent conference or the text
             // count.
-            if (sessiondata.user.Flag(4))
+            if (sessiondata.user.Flag(User.f_short_where))
             {
                 userio.WriteLine(Db.NameFromId(sessiondata, currentconf, true));
                 // 0 and 1 get worded sentences. Other counts are printed as digits.

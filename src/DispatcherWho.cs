@@ -198,8 +198,8 @@ namespace RalsaTec
 					case "säg": if(entry.arg == "*") out_str = "pratar med flera"; else if(entry.arg == sessiondata.user.ezid) out_str = "pratar med dig"; else out_str = "pratar med " + Db.NameFromId(sessiondata, entry.arg); break;
 					case "-": out_str = "-"; break;
 					case "sök": out_str = "använder sökfunktionen"; break;
-					// Flag 14 adds the raw action name to the text for unknown actions.
-					default: if( sessiondata.user.Flag(14) ) {
+					// f_debug adds the raw action name to the text for unknown actions.
+					default: if( sessiondata.user.Flag(User.f_debug) ) {
 									 out_str = "gör något onämnbart (debug: '" + entry.action + "')";
 								 } else {
 									 out_str = "gör något onämnbart";
@@ -252,9 +252,9 @@ namespace RalsaTec
 				Term.setColor(sessiondata, sessiondata.user.colors.get(803));
 				sessiondata.userio.Write(entry.username);
 				Term.setColor(sessiondata, sessiondata.user.colors.get(804));
-				// The activity text is shown only when flag 18 is set. The line is ended either
-				// way.
-				if( sessiondata.user.Flag( 18 ) ) {
+				// The activity text is shown only when f_activity_updates is set. The line is ended
+				// either way.
+				if( sessiondata.user.Flag( User.f_activity_updates ) ) {
 					sessiondata.userio.Write(" {0}", out_str);
 				}
 				Term.setColor(sessiondata, sessiondata.user.colors.get(100));
@@ -435,7 +435,7 @@ namespace RalsaTec
 					case "säg": if (entry.arg == sessiondata.user.ezid) out_str = "pratar med dig"; else out_str = "pratar med " + Db.NameFromId(sessiondata, entry.arg); break;
 					case "-": out_str = "-"; break;
 					case "sök": out_str = "använder sökfunktionen"; break;
-					default: if (sessiondata.user.Flag(14)) {
+					default: if (sessiondata.user.Flag(User.f_debug)) {
 							out_str = "gör något onämnbart (debug: '" + entry.action + "')";
 						}
 						else {
@@ -480,7 +480,7 @@ namespace RalsaTec
 				Term.setColor(sessiondata, sessiondata.user.colors.get(101));
 				sessiondata.userio.Write(entry.username);
 				Term.setColor(sessiondata, sessiondata.user.colors.get(100));
-				if (sessiondata.user.Flag(18)) {
+				if (sessiondata.user.Flag(User.f_activity_updates)) {
 					sessiondata.userio.WriteLine(" {0}", out_str);
 				}
 				else {
@@ -654,7 +654,7 @@ namespace RalsaTec
 					case "säg": if(entry.arg == sessiondata.user.ezid) out_str = "pratar med dig"; else out_str = "pratar med " + Db.NameFromId(sessiondata, entry.arg); break;
 					case "-": out_str = "-"; break;
 					case "sök": out_str = "använder sökfunktionen"; break;
-					default: if( sessiondata.user.Flag(14) ) {
+					default: if( sessiondata.user.Flag(User.f_debug) ) {
 									 out_str = "gör något onämnbart (debug: '" + entry.action + "')";
 								 } else {
 									 out_str = "gör något onämnbart";
@@ -694,7 +694,7 @@ namespace RalsaTec
 				Term.setColor(sessiondata, sessiondata.user.colors.get(101));
 				sessiondata.userio.Write(entry.username);
 				Term.setColor(sessiondata, sessiondata.user.colors.get(100));
-				if( sessiondata.user.Flag( 18 ) ) {
+				if( sessiondata.user.Flag( User.f_activity_updates ) ) {
 					sessiondata.userio.WriteLine(" {0}", out_str);
 				} else {
 					sessiondata.userio.NewLine();
