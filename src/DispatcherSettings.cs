@@ -104,9 +104,9 @@ namespace RalsaTec
 				}
 				al.Sort(new Dispatcher.cmpSortList());
 
-				Term.setColor(sessiondata, (int) user.colors.get((int)Colors.NAME_COLOR));
+				Term.setColor(sessiondata, user.colors.get((int)Colors.NAME_COLOR));
 				io.WriteLine(names[c]);
-				Term.setColor(sessiondata, (int) user.colors.get((int)Colors.LINE_NAME_COLOR));
+				Term.setColor(sessiondata, user.colors.get((int)Colors.LINE_NAME_COLOR));
 
 				for (int i = 0; i < al.Count; i++)
 				{

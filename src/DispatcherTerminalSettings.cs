@@ -812,11 +812,11 @@ namespace RalsaTec
             }
 
             userio.Write("Du befinner dig i ");
-            // Colour 101 highlights the conference name, and colour 100 is set again after it for
-            // the rest of the line.
-            Term.setColor(sessiondata, sessiondata.user.colors.get(101));
+            // COLOR_NORMAL_HILIGHT highlights the conference name, and COLOR_NORMAL_TEXT is set
+            // again after it for the rest of the line.
+            Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_HILIGHT));
             userio.Write(Db.NameFromId(sessiondata, currentconf, true));
-            Term.setColor(sessiondata, sessiondata.user.colors.get(100));
+            Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_TEXT));
 
             // An empty parent means the conference is at the top level, so the "under ..." part is
             // left out.

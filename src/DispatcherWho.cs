@@ -225,7 +225,7 @@ namespace RalsaTec
 				// skipped, the "alone" message below is printed instead.
 				if( first_it ) {
 					first_it = false;
-					Term.setColor(sessiondata, sessiondata.user.colors.get(805));
+					Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_NORMAL));
 					if( long_name ) {
 						sessiondata.userio.WriteLine("Inlog  Idle  Namn                    Aktivitet");
 						sessiondata.userio.WriteLine("-----  ----  ----                    ---------");
@@ -245,19 +245,19 @@ namespace RalsaTec
 				}
 
 
-				Term.setColor(sessiondata, sessiondata.user.colors.get(801));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_TIME));
 				sessiondata.userio.Write("{0} ", Util.TimeDiffToString(entry.loggedon));
-				Term.setColor(sessiondata, sessiondata.user.colors.get(802));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_IDLE));
 				sessiondata.userio.Write("{0}  ", Util.TimeDiffToString(idletime));
-				Term.setColor(sessiondata, sessiondata.user.colors.get(803));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_NAME));
 				sessiondata.userio.Write(entry.username);
-				Term.setColor(sessiondata, sessiondata.user.colors.get(804));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_ACTIVITY));
 				// The activity text is shown only when f_activity_updates is set. The line is ended
 				// either way.
 				if( sessiondata.user.Flag( User.f_activity_updates ) ) {
 					sessiondata.userio.Write(" {0}", out_str);
 				}
-				Term.setColor(sessiondata, sessiondata.user.colors.get(100));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_TEXT));
 				sessiondata.userio.NewLine();
 				
 				// A user break stops the listing, but the summary is still printed for the rows
@@ -267,7 +267,7 @@ namespace RalsaTec
 				}
 			}
 
-			Term.setColor(sessiondata, sessiondata.user.colors.get(805));
+			Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_NORMAL));
 			// first_it still being true means no row was printed, whether the list was empty or
 			// every entry was skipped.
 			if( first_it ) {
@@ -474,12 +474,12 @@ namespace RalsaTec
 					idletime = entry.idle;
 				}
 
-				// The login time and idle time use the default colour. Only the name gets colour
-				// 101.
+				// The login time and idle time use the default colour. Only the name gets
+				// COLOR_NORMAL_HILIGHT.
 				sessiondata.userio.Write("{0} {1}  ", Util.TimeDiffToString(entry.loggedon), Util.TimeDiffToString(idletime));
-				Term.setColor(sessiondata, sessiondata.user.colors.get(101));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_HILIGHT));
 				sessiondata.userio.Write(entry.username);
-				Term.setColor(sessiondata, sessiondata.user.colors.get(100));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_TEXT));
 				if (sessiondata.user.Flag(User.f_activity_updates)) {
 					sessiondata.userio.WriteLine(" {0}", out_str);
 				}
@@ -691,9 +691,9 @@ namespace RalsaTec
 				}
 
 				sessiondata.userio.Write("{0} {1}  ", Util.TimeDiffToString(entry.loggedon), Util.TimeDiffToString(idletime));
-				Term.setColor(sessiondata, sessiondata.user.colors.get(101));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_HILIGHT));
 				sessiondata.userio.Write(entry.username);
-				Term.setColor(sessiondata, sessiondata.user.colors.get(100));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_TEXT));
 				if( sessiondata.user.Flag( User.f_activity_updates ) ) {
 					sessiondata.userio.WriteLine(" {0}", out_str);
 				} else {
