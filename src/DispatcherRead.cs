@@ -284,7 +284,7 @@ namespace RalsaTec {
 		/// </summary>
 		public static void cmdCls(SessionData sessiondata) {
 			IUserIO io = sessiondata.userio;
-			if (io.terminalType == 2) {
+			if (io.terminalType == Constants.TERM_VT100) {
 				io.WriteRaw("\x1b[H\x1b[2J");
 			} else {
 				// Raw newlines, so the screenful does not stop at the more prompt.

@@ -181,7 +181,7 @@ namespace RalsaTec
 
                 // Charset 99 is the stored form of menu choice 0 ("ask at login"). It is shown as
                 // 0 so that the default matches the menu numbering.
-                if (userio.charset == 99)
+                if (userio.charset == Constants.CHARSET_DETECT)
                     userio.charset = 0;
 
                 line = userio.GetLine("pil", ref tmpline, "Teckenuppsättning: ", userio.charset.ToString(), 3);
@@ -189,7 +189,7 @@ namespace RalsaTec
                 {
                     // The shown 0 is stored as 99 again.
                     if (userio.charset == 0)
-                        userio.charset = 99;
+                        userio.charset = Constants.CHARSET_DETECT;
                     break;
                 }
 
@@ -214,22 +214,22 @@ namespace RalsaTec
                         case 0:
                             // Choice 0 is stored as 99. Other choices are stored as their own
                             // number.
-                            userio.charset = 99;
+                            userio.charset = Constants.CHARSET_DETECT;
                             break;
                         case 1:
-                            userio.charset = 1;
+                            userio.charset = Constants.CHARSET_ISO_8859_1;
                             break;
                         case 2:
-                            userio.charset = 2;
+                            userio.charset = Constants.CHARSET_CP437;
                             break;
                         case 3:
-                            userio.charset = 3;
+                            userio.charset = Constants.CHARSET_MAC;
                             break;
                         case 4:
-                            userio.charset = 4;
+                            userio.charset = Constants.CHARSET_GENERIC_CP437;
                             break;
                         case 5:
-                            userio.charset = 5;
+                            userio.charset = Constants.CHARSET_GENERIC_ISO_8859_1;
                             break;
                         // This is never reached, because values outside 0 to 5 are rejected above.
                         default:
@@ -261,8 +261,8 @@ namespace RalsaTec
 
                 // A stored terminal type outside 1 to 2 is reset to 1 (TTY), so the offered
                 // default is always a valid menu entry.
-                if (userio.terminalType < 1 || userio.terminalType > 2)
-                    userio.terminalType = 1;
+                if (userio.terminalType < Constants.TERM_TTY || userio.terminalType > Constants.TERM_VT100)
+                    userio.terminalType = Constants.TERM_TTY;
 
                 line = userio.GetLine("pil", ref tmpline, "Terminaltyp: ", userio.terminalType.ToString(), 3);
                 if (line == "")
@@ -287,12 +287,12 @@ namespace RalsaTec
                     switch (tmp)
                     {
                         case 1:
-                            userio.terminalType = 1;
+                            userio.terminalType = Constants.TERM_TTY;
                             // A valid choice returns from the whole method, because this is the
                             // last question.
                             return;
                         case 2:
-                            userio.terminalType = 2;
+                            userio.terminalType = Constants.TERM_VT100;
                             return;
                         // This is never reached, because the range check above allows only 1 and
                         // 2.
@@ -334,7 +334,7 @@ namespace RalsaTec
                     sessiondata.user.textwidth == 0 ? " (samma som terminalbredd)" : "");
                 userio.WriteLine("3. Teckenuppsättning: {0}", Util.charsetToString(userio.charset));
                 userio.WriteLine("4. Terminaltyp: {0}",
-                    (userio.terminalType == 2) ? "VT100" : "TTY");
+                    (userio.terminalType == Constants.TERM_VT100) ? "VT100" : "TTY");
                 userio.WriteLine("5. Färgschema");
                 userio.NewLine();
 
@@ -447,7 +447,7 @@ namespace RalsaTec
                         userio.NewLine();
 
                         // 99 ("ask at login") is shown as 0, the same as in the old dispatcher.
-                        if (userio.charset == 99)
+                        if (userio.charset == Constants.CHARSET_DETECT)
                             userio.charset = 0;
 
                         while (true)
@@ -466,25 +466,25 @@ namespace RalsaTec
                             switch (tmp)
                             {
                                 case 0:
-                                    userio.charset = 99;
+                                    userio.charset = Constants.CHARSET_DETECT;
                                     break;
                                 case 1:
-                                    userio.charset = 1;
+                                    userio.charset = Constants.CHARSET_ISO_8859_1;
                                     break;
                                 case 2:
-                                    userio.charset = 2;
+                                    userio.charset = Constants.CHARSET_CP437;
                                     break;
                                 case 3:
-                                    userio.charset = 3;
+                                    userio.charset = Constants.CHARSET_MAC;
                                     break;
                                 case 4:
-                                    userio.charset = 4;
+                                    userio.charset = Constants.CHARSET_GENERIC_CP437;
                                     break;
                                 case 5:
-                                    userio.charset = 5;
+                                    userio.charset = Constants.CHARSET_GENERIC_ISO_8859_1;
                                     break;
                                 case 6:
-                                    userio.charset = 6;
+                                    userio.charset = Constants.CHARSET_NORWEIGAN_ISO_8859_1;
                                     break;
                             }
                             // The range check comes after the switch, so an invalid value leaves
@@ -495,7 +495,7 @@ namespace RalsaTec
                         }
                         // For "ask at login", the charset is detected now with Term.DetectCharset
                         // instead of being left for the next login.
-                        if (userio.charset != 99)
+                        if (userio.charset != Constants.CHARSET_DETECT)
                         {
                             userio.SetCharset(userio.charset, false);
                         }
@@ -535,10 +535,10 @@ namespace RalsaTec
                         switch (tmp)
                         {
                             case 1:
-                                userio.terminalType = 1;
+                                userio.terminalType = Constants.TERM_TTY;
                                 break;
                             case 2:
-                                userio.terminalType = 2;
+                                userio.terminalType = Constants.TERM_VT100;
                                 break;
                             // This is never reached, because the loop above lets through only 1 or
                             // 2.
@@ -613,7 +613,7 @@ namespace RalsaTec
             IUserIO userio = sessiondata.userio;
 
             userio.WriteLine("{0} ({1})",
-                "RalsaTec Telnet Client v1.3.0.0",
+                Constants.Version,
                 Config.SystemName
             );
             // The parameters are searched as plain substrings, so several of "sid", "info", "stat"
@@ -651,17 +651,17 @@ namespace RalsaTec
                 userio.WriteLine("  Random numbers        : {0}",
                     Rand.getInstance().getRandomNumbersGenerated());
 
-                // The conference TTL, fuzzy and reload figures are fixed numbers printed as is,
-                // not read from the cache.
+                // The conference TTL, fuzzy and reload figures are the cache constants, printed as
+                // they are.
                 userio.NewLine();
                 userio.WriteLine("  Conference TTL        : {0} seconds",
-                    3600);
+                    Constants.CONFERENCE_CACHE_TTL);
 
                 userio.WriteLine("  Conference Fuzzy      : {0} seconds",
-                    600);
+                    Constants.CONFERENCE_CACHE_FUZZY);
 
                 userio.WriteLine("  Conference Reload     : {0}",
-                    10);
+                    Constants.CONFERENCE_CACHE_RELOAD_LIMIT);
                 userio.NewLine();
             }
 
