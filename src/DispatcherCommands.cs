@@ -80,9 +80,9 @@ namespace RalsaTec
 				return;
 			}
 
-			// Type 1 adds a normal receiver; -1 is reported as failure, and the message points to
-			// text ownership as the likely reason.
-			if (Db.AddReceiver(sessiondata, docnum, confid, 1) == -1)
+			// Type RECEIVER adds a normal receiver; -1 is reported as failure, and the message
+			// points to text ownership as the likely reason.
+			if (Db.AddReceiver(sessiondata, docnum, confid, Receiver.RECEIVER) == -1)
 				sessiondata.userio.WriteLine("Misslyckades med att lägga till mottagare, är du skapare av texten?");
 			else
 				sessiondata.userio.WriteLine("Adderade mottagare {0} till text {1}.", Db.NameFromId(sessiondata, confid), docnum);
@@ -127,8 +127,8 @@ namespace RalsaTec
 			}
 
 
-			// Type 0 adds a copy receiver to the last read text.
-			if (Db.AddReceiver(sessiondata, sessiondata.lastdoc, confid, 0) == -1)
+			// Type CC adds a copy receiver to the last read text.
+			if (Db.AddReceiver(sessiondata, sessiondata.lastdoc, confid, Receiver.CC) == -1)
 				sessiondata.userio.WriteLine("Misslyckades med att lägga till kopiemottagare, är du skapare av texten?");
 			else
 				sessiondata.userio.WriteLine("Adderade kopiemottagare {0} till text {1}.", Db.NameFromId(sessiondata, confid), sessiondata.lastdoc);
@@ -160,9 +160,9 @@ namespace RalsaTec
 					confid = retstr;
 					break;
 			}
-			// Receiver type 5 marks an FAQ entry; unlike the receiver commands, the write
+			// Receiver type FAQ marks an FAQ entry; unlike the receiver commands, the write
 			// permission and open meeting checks are not made here.
-			if (Db.AddReceiver(sessiondata, sessiondata.lastdoc, confid, 5) == -1)
+			if (Db.AddReceiver(sessiondata, sessiondata.lastdoc, confid, Receiver.FAQ) == -1)
 				sessiondata.userio.WriteLine("Misslyckades med att lägga till faq, har du admin-rättigheter i mötet?");
 			else
 				sessiondata.userio.WriteLine("Adderade faq {0} till text {1}.", Db.NameFromId(sessiondata, confid), sessiondata.lastdoc);
@@ -178,7 +178,7 @@ namespace RalsaTec
 				io.WriteLine("Kunde inte ladda mötet.");
 				return;
 			}
-			if (!Db.HasPermission(sessiondata, sessiondata.currentconf, 15))
+			if (!Db.HasPermission(sessiondata, sessiondata.currentconf, ConferencePermissions.a))
 			{
 				io.WriteLine("Du har inte rätt att addera rättigheter för mötet.");
 				return;
@@ -205,16 +205,16 @@ namespace RalsaTec
 			}
 			string ezid = retstr;
 
-			// Granting rights to oneself is stopped when one already has right 15, which is always
-			// true here given the check above.
-			if (ezid == sessiondata.user.ezid && Db.HasPermission(sessiondata, sessiondata.currentconf, 15))
+			// Granting rights to oneself is stopped when one already has ConferencePermissions.a,
+			// which is always true here given the check above.
+			if (ezid == sessiondata.user.ezid && Db.HasPermission(sessiondata, sessiondata.currentconf, ConferencePermissions.a))
 			{
 				sessiondata.userio.WriteLine("Du har redan admin-rättigheter, avbryter...");
 				return;
 			}
-			// Rights value 7 is written for the chosen user; UpdateRights returning 0 is taken as
-			// success.
-			if (Db.UpdateRights(sessiondata, sessiondata.currentconf, ezid, 7) == 0)
+			// ConferencePermissions.r is written for the chosen user; UpdateRights returning 0 is
+			// taken as success.
+			if (Db.UpdateRights(sessiondata, sessiondata.currentconf, ezid, ConferencePermissions.r) == 0)
 				io.WriteLine("Rättigheter adderade för {0} i {1}.", Db.NameFromId(sessiondata, ezid), Db.NameFromId(sessiondata, sessiondata.currentconf));
 			else
 				io.WriteLine("Kunde inte ge {0} rättigheter i {1}.", Db.NameFromId(sessiondata, ezid), Db.NameFromId(sessiondata, sessiondata.currentconf));
@@ -557,13 +557,13 @@ namespace RalsaTec
 					case "1":
 						io.NewLine();
 						io.WriteLine("Valde standard som färgschema");
-						sessiondata.user.colorScheme = 0;
+						sessiondata.user.colorScheme = Colorscheme.SCHEME_STANDARD;
 						sessiondata.user.colors = new StandardColorscheme();
 						return;
 					case "2":
 						io.NewLine();
 						io.WriteLine("Valde fetstil som färgschema");
-						sessiondata.user.colorScheme = 1;
+						sessiondata.user.colorScheme = Colorscheme.SCHEME_BOLD;
 						sessiondata.user.colors = new BoldColorscheme();
 						return;
 					default:
@@ -792,8 +792,8 @@ namespace RalsaTec
 					io.WriteLine("Flertydigt namn");
 					return;
 				}
-                // Only type 4 objects are accepted, the same type ParseName was asked for above.
-                if (Db.TypeFromEzid(sessiondata, confid) != 4) {
+                // Only conferences are accepted, the kind ParseName was asked for above.
+                if (Db.TypeFromEzid(sessiondata, confid) != DbTypes.CONFERENCE) {
                     io.WriteLine("Okänd objekttyp i cmdChangePresentation()");
                     io.WriteLine("(detta ska inte inträffa)");
 				    return;
