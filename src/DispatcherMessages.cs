@@ -18,7 +18,7 @@ namespace RalsaTec {
 			userio.WriteLine("Ange användaruppgifter för den användare som ska läggas upp.");
 			userio.NewLine();
 
-			string loginnamn = userio.GetLine("pl", "Inloggningsnamn: ", 64);
+			string loginnamn = userio.GetLine("pl", "Inloggningsnamn: ", Constants.MAX_LOGINNAMELEN);
 			if (loginnamn == "")
 				return false;
 
@@ -27,12 +27,12 @@ namespace RalsaTec {
 				return false;
 			}
 
-			string realname = userio.GetLine("pl", "Riktigt namn (förnamn + efternamn): ", 64);
+			string realname = userio.GetLine("pl", "Riktigt namn (förnamn + efternamn): ", Constants.MAX_USERNAMELEN);
 			if (realname == "")
 				return false;
 
-			string password = userio.GetLine("pl*", "Lösenord: ", 64);
-			string password2 = userio.GetLine("pl*", "Lösenordet igen: ", 64);
+			string password = userio.GetLine("pl*", "Lösenord: ", Constants.MAX_PASSWORDLEN);
+			string password2 = userio.GetLine("pl*", "Lösenordet igen: ", Constants.MAX_PASSWORDLEN);
 
 			if (password != password2) {
 				userio.WriteLine("Lösenorden stämmer inte överens.");

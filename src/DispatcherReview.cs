@@ -508,7 +508,7 @@ namespace RalsaTec {
 			sessiondata.activitylist.Update(sessiondata, "säg", recipients.Count == 1 ? (string)recipients[0] : "*");
 
 			//If recipient has been idle for more than 5 minutes, input a newline
-			if (Util.CheckUserIdleTime(sessiondata, Util.ArrayListToStringArray(recipients), 300) > 0)
+			if (Util.CheckUserIdleTime(sessiondata, Util.ArrayListToStringArray(recipients), Constants.IDLE_LIMIT) > 0)
 				io.NewLine();
 
 			if (message == null) {
@@ -730,7 +730,7 @@ namespace RalsaTec {
 						sessiondata.userio.WriteLine("Meddelandet kunde inte skickas.");
 
 					//If name is idle, send newline
-					Util.CheckUserIdleTime(sessiondata, recipient, 300);
+					Util.CheckUserIdleTime(sessiondata, recipient, Constants.IDLE_LIMIT);
 
 				} else {
 					//Send multicast message
@@ -763,7 +763,7 @@ namespace RalsaTec {
 					}
 
 					//If name is idle, send newline
-					Util.CheckUserIdleTime(sessiondata, multicasts_recipients, 300);
+					Util.CheckUserIdleTime(sessiondata, multicasts_recipients, Constants.IDLE_LIMIT);
 				}
 				return;
 			}
@@ -804,7 +804,7 @@ namespace RalsaTec {
 					// each line.
 					if (!firstmessage) {
 						//If name is idle, send newline
-						Util.CheckUserIdleTime(sessiondata, recipient, 300);
+						Util.CheckUserIdleTime(sessiondata, recipient, Constants.IDLE_LIMIT);
 						firstmessage = true;
 					}
 				} else {
@@ -839,7 +839,7 @@ namespace RalsaTec {
 
 					if (!firstmessage) {
 						//If name is idle, send newline
-						Util.CheckUserIdleTime(sessiondata, multicasts_recipients, 300);
+						Util.CheckUserIdleTime(sessiondata, multicasts_recipients, Constants.IDLE_LIMIT);
 						firstmessage = true;
 					}
 				}
@@ -959,7 +959,7 @@ namespace RalsaTec {
 						sessiondata.userio.WriteLine("Meddelandet kunde inte skickas.");
 
 					//If name is idle, send newline
-					Util.CheckUserIdleTime(sessiondata, recipient, 300);
+					Util.CheckUserIdleTime(sessiondata, recipient, Constants.IDLE_LIMIT);
 
 				} else {
 					//Send multicast message
@@ -992,7 +992,7 @@ namespace RalsaTec {
 					}
 
 					//If name is idle, send newline
-					Util.CheckUserIdleTime(sessiondata, multicasts_recipients, 300);
+					Util.CheckUserIdleTime(sessiondata, multicasts_recipients, Constants.IDLE_LIMIT);
 				}
 				return;
 			}
@@ -1028,7 +1028,7 @@ namespace RalsaTec {
 
 					if (!firstmessage) {
 						//If name is idle, send newline
-						Util.CheckUserIdleTime(sessiondata, recipient, 300);
+						Util.CheckUserIdleTime(sessiondata, recipient, Constants.IDLE_LIMIT);
 						firstmessage = true;
 					}
 				} else {
@@ -1063,7 +1063,7 @@ namespace RalsaTec {
 
 					if (!firstmessage) {
 						//If name is idle, send newline
-						Util.CheckUserIdleTime(sessiondata, multicasts_recipients, 300);
+						Util.CheckUserIdleTime(sessiondata, multicasts_recipients, Constants.IDLE_LIMIT);
 						firstmessage = true;
 					}
 				}

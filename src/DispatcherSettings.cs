@@ -91,7 +91,8 @@ namespace RalsaTec
 		{
 			IUserIO io = sessiondata.userio;
 			User user = sessiondata.user;
-			int[] categories = { 6, 7, 2, 3, 4, 5, 1 };
+			int[] categories = { User.FLAG_CATEGORY_READ, User.FLAG_CATEGORY_WRITE, User.FLAG_CATEGORY_PRIVACY,
+				User.FLAG_CATEGORY_MESSAGES, User.FLAG_CATEGORY_PROMPT, User.FLAG_CATEGORY_MEMBERSHIP, User.FLAG_CATEGORY_MISC };
 			string[] names = { "Läsa", "Skriva", "Personlig integritet", "Meddelanden", "Prompten", "Medlemsskap", "Diverse" };
 
 			for (int c = 0; c < categories.Length; c++)

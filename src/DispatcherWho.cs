@@ -826,10 +826,10 @@ namespace RalsaTec
 			sessiondata.userio.WriteLine("Skriv in eller klistra in URLen nedan och tryck sedan enter så skapas en");
 			sessiondata.userio.WriteLine("RalsaTec Resource Locator (EARL) automatiskt som du kan hänvisa till.");
 			sessiondata.userio.NewLine();
-			sessiondata.userio.WriteLine("URLen får max innehålla {0} tecken.", 512);
+			sessiondata.userio.WriteLine("URLen får max innehålla {0} tecken.", Constants.MAX_URL_LENGTH);
 			sessiondata.userio.NewLine();
 
-			string theURL = sessiondata.userio.GetLine("pl", "URL: ", 512);
+			string theURL = sessiondata.userio.GetLine("pl", "URL: ", Constants.MAX_URL_LENGTH);
 
 			if( theURL == "") {
 				sessiondata.userio.WriteLine("URLen får ej vara tom, avbryter.");
