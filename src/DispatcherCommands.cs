@@ -272,26 +272,26 @@ namespace RalsaTec
 			if (end > 0)
 			{
 				// Add alias or update alias
-				string a = cmd.Substring(0,end);
+				string name = cmd.Substring(0,end);
 				string content = cmd.Remove(0,end+1);
 				// Underscores become spaces only when '_' is not the first character, so "_x"
 				// stays unchanged while "a_b" becomes "a b".
-				if (a.IndexOf('_') > 0)
-					a = a.Replace('_', ' ');
+				if (name.IndexOf('_') > 0)
+					name = name.Replace('_', ' ');
 
 				// This rejects any name that is a substring of "alias", such as "a", "li" or
 				// "ias", not just the exact word.
-				if("alias".IndexOf(a.Trim().ToLower()) >= 0)
+				if("alias".IndexOf(name.Trim().ToLower()) >= 0)
 				{
 					sessiondata.userio.WriteLine("Du kan inte göra ett alias som krockar med 'alias'.");
 					return;
 				}
-				if("^alias".IndexOf(a.Trim().ToLower()) >= 0)
+				if("^alias".IndexOf(name.Trim().ToLower()) >= 0)
 				{
 					sessiondata.userio.WriteLine("Du kan inte göra ett alias som krockar med '^alias'.");
 					return;
 				}
-				if("&alias".IndexOf(a.Trim().ToLower()) >= 0)
+				if("&alias".IndexOf(name.Trim().ToLower()) >= 0)
 				{
 					sessiondata.userio.WriteLine("Du kan inte göra ett alias som krockar med '&alias'.");
 					return;
@@ -299,14 +299,14 @@ namespace RalsaTec
 				for(int x = 0; x < sessiondata.user.aliases.Length; x ++)
 				{
 					// Names are compared as typed, as the Parser applies them.
-					if (sessiondata.user.aliases[x].name == a)
+					if (sessiondata.user.aliases[x].name == name)
 					{
 						// Update alias
 						sessiondata.user.aliases[x].content = content;
-						sessiondata.userio.WriteLine("Alias '{0}' uppdaterat.", a);
+						sessiondata.userio.WriteLine("Alias '{0}' uppdaterat.", name);
 						// Aliases starting with '&' are command aliases, so the parser is rebuilt
 						// to pick up the changed command set.
-						if(a.StartsWith("&"))
+						if(name.StartsWith("&"))
 							sessiondata.parser = new Parser(sessiondata);
 						return;
 					}
@@ -321,11 +321,11 @@ namespace RalsaTec
 					newaliaslist[x].name = sessiondata.user.aliases[x].name;
 					newaliaslist[x].content = sessiondata.user.aliases[x].content;
 				}
-				newaliaslist[sessiondata.user.aliases.Length].name = a;
+				newaliaslist[sessiondata.user.aliases.Length].name = name;
 				newaliaslist[sessiondata.user.aliases.Length].content = content;
 				sessiondata.user.aliases = newaliaslist;
-				sessiondata.userio.WriteLine("Alias '{0}' skapat.", a);
-				if(a.StartsWith("&"))
+				sessiondata.userio.WriteLine("Alias '{0}' skapat.", name);
+				if(name.StartsWith("&"))
 					sessiondata.parser = new Parser(sessiondata);
 				return;
 			}
@@ -580,10 +580,10 @@ namespace RalsaTec
 			IUserIO io = sessiondata.userio;
 			Document doc;
 
-			string ezid = Db.NameFromId(sessiondata, sessiondata.systemValues.userNoteEZID);
+			string notemeet = Db.NameFromId(sessiondata, sessiondata.systemValues.userNoteEZID);
 			// Covers the forms NameFromId returns for an unset or unknown id, so the note meeting
 			// counts as missing in each case.
-			if (ezid == "" || ezid == null|| ezid == "(null)"|| ezid == "<Okänt namn>")
+			if (notemeet == "" || notemeet == null|| notemeet == "(null)"|| notemeet == "<Okänt namn>")
 			{
 				io.WriteLine("Det finns inget lappmöte definerat i systemet.");
 				return;

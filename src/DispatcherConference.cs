@@ -117,10 +117,10 @@ namespace RalsaTec
 			// The creator becomes a member at once, as "medlem" would make him.
 			if (!Util.IsMember(sessiondata, confid) && Db.JoinConference(sessiondata, confid) != -1)
 			{
-				string[] tmp = new string[user.members.Length + 1];
-				user.members.CopyTo(tmp, 0);
-				tmp[user.members.Length] = confid;
-				user.members = tmp;
+				string[] members = new string[user.members.Length + 1];
+				user.members.CopyTo(members, 0);
+				members[user.members.Length] = confid;
+				user.members = members;
 			}
 			Db.SaveUser(sessiondata);
 		}
