@@ -90,7 +90,7 @@ namespace RalsaTec
 			string current = "";
 			if (!Db.IsUserEzid(sessiondata, sessiondata.currentconf))
 				current = Db.NameFromId(sessiondata, sessiondata.currentconf);
-			string parentname = io.GetLine("pil", "Skapa mötet under: ", current, 64).Trim();
+			string parentname = io.GetLine("pil", "Skapa mötet under: ", current, Constants.MAX_CONFERENCENAMELEN).Trim();
 			string parent = sessiondata.rootobject.ezid;
 			if (parentname != "")
 			{
@@ -132,7 +132,7 @@ namespace RalsaTec
 			string param = sessiondata.parameters;
 
 			if (param == "")
-				param = io.GetLine("pl", "Radera möte: ", 64);
+				param = io.GetLine("pl", "Radera möte: ", Constants.MAX_CONFERENCENAMELEN);
 			if (param == "")
 				return;
 
@@ -286,7 +286,7 @@ namespace RalsaTec
 						break;
 
 					case "4":
-						line = io.GetLine("pil", "Kommentarsmöte: ", replyname, 64).Trim();
+						line = io.GetLine("pil", "Kommentarsmöte: ", replyname, Constants.MAX_CONFERENCENAMELEN).Trim();
 						if (line == "")
 						{
 							conf.replyConf = "";
@@ -341,7 +341,7 @@ namespace RalsaTec
 			if (input == "")
 				input = Db.NameFromId(sessiondata, sessiondata.currentconf);
 			if (input == "")
-				input = io.GetLine("pl", "Möte att prioritera: ", 64);
+				input = io.GetLine("pl", "Möte att prioritera: ", Constants.MAX_CONFERENCENAMELEN);
 			if (input == "")
 				return;
 

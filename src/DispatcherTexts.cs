@@ -491,7 +491,7 @@ namespace RalsaTec {
 			}
 
 			if (args == "") {
-				target_name = sessiondata.userio.GetLine("pl", "Flytta mötet till: ", 64);
+				target_name = sessiondata.userio.GetLine("pl", "Flytta mötet till: ", Constants.MAX_CONFERENCENAMELEN);
 			} else {
 				target_name = args;
 			}
@@ -544,7 +544,7 @@ namespace RalsaTec {
 			string confarg = null;
 
 			if (args == "") {
-				confarg = sessiondata.userio.GetLine("pl", "Flytta till möte: ", 64);
+				confarg = sessiondata.userio.GetLine("pl", "Flytta till möte: ", Constants.MAX_CONFERENCENAMELEN);
 				sessiondata.userio.NewLine();
 			} else
 				confarg = args;
@@ -624,7 +624,7 @@ namespace RalsaTec {
 			}
 
 			if (args == "") {
-				args = sessiondata.userio.GetLine("pl", "Flytta till möte: ", 64);
+				args = sessiondata.userio.GetLine("pl", "Flytta till möte: ", Constants.MAX_CONFERENCENAMELEN);
 			}
 			// The extra MATCH_USERNAME bit is ORed into the parse flags here, unlike in the other
 			// name lookups.
@@ -701,7 +701,7 @@ namespace RalsaTec {
 			string args = sessiondata.parameters;
 
 			if (args == "") {
-				args = sessiondata.userio.GetLine("pl", "Flytta till möte: ", 64);
+				args = sessiondata.userio.GetLine("pl", "Flytta till möte: ", Constants.MAX_CONFERENCENAMELEN);
 			}
 			string p = sessiondata.parser.ParseName(args, (int)ParseFlag.do_all);
 			switch (p) {
