@@ -53,7 +53,7 @@ namespace RalsaTec
 			}
 
 			Parser p = sessiondata.parser;
-			string retstr = p.ParseName(param, 5);
+			string retstr = p.ParseName(param, Parser.MATCH_BOTH);
 			switch (retstr)
 			{
 				case "nomatch":
@@ -80,9 +80,9 @@ namespace RalsaTec
 				return;
 			}
 
-			// Type 1 adds a normal receiver; -1 is reported as failure, and the message points to
-			// text ownership as the likely reason.
-			if (Db.AddReceiver(sessiondata, docnum, confid, 1) == -1)
+			// Type RECEIVER adds a normal receiver; -1 is reported as failure, and the message
+			// points to text ownership as the likely reason.
+			if (Db.AddReceiver(sessiondata, docnum, confid, Receiver.RECEIVER) == -1)
 				sessiondata.userio.WriteLine("Misslyckades med att lägga till mottagare, är du skapare av texten?");
 			else
 				sessiondata.userio.WriteLine("Adderade mottagare {0} till text {1}.", Db.NameFromId(sessiondata, confid), docnum);
@@ -101,7 +101,7 @@ namespace RalsaTec
 			}
 
 			Parser p = sessiondata.parser;
-			string retstr = p.ParseName(param, 5);
+			string retstr = p.ParseName(param, Parser.MATCH_BOTH);
 			switch (retstr)
 			{
 				case "nomatch":
@@ -127,8 +127,8 @@ namespace RalsaTec
 			}
 
 
-			// Type 0 adds a copy receiver to the last read text.
-			if (Db.AddReceiver(sessiondata, sessiondata.lastdoc, confid, 0) == -1)
+			// Type CC adds a copy receiver to the last read text.
+			if (Db.AddReceiver(sessiondata, sessiondata.lastdoc, confid, Receiver.CC) == -1)
 				sessiondata.userio.WriteLine("Misslyckades med att lägga till kopiemottagare, är du skapare av texten?");
 			else
 				sessiondata.userio.WriteLine("Adderade kopiemottagare {0} till text {1}.", Db.NameFromId(sessiondata, confid), sessiondata.lastdoc);
@@ -147,7 +147,7 @@ namespace RalsaTec
 			}
 
 			Parser p = sessiondata.parser;
-			string retstr = p.ParseName(param, 5);
+			string retstr = p.ParseName(param, Parser.MATCH_BOTH);
 			switch (retstr)
 			{
 				case "nomatch":
@@ -160,9 +160,9 @@ namespace RalsaTec
 					confid = retstr;
 					break;
 			}
-			// Receiver type 5 marks an FAQ entry; unlike the receiver commands, the write
+			// Receiver type FAQ marks an FAQ entry; unlike the receiver commands, the write
 			// permission and open meeting checks are not made here.
-			if (Db.AddReceiver(sessiondata, sessiondata.lastdoc, confid, 5) == -1)
+			if (Db.AddReceiver(sessiondata, sessiondata.lastdoc, confid, Receiver.FAQ) == -1)
 				sessiondata.userio.WriteLine("Misslyckades med att lägga till faq, har du admin-rättigheter i mötet?");
 			else
 				sessiondata.userio.WriteLine("Adderade faq {0} till text {1}.", Db.NameFromId(sessiondata, confid), sessiondata.lastdoc);
@@ -178,7 +178,7 @@ namespace RalsaTec
 				io.WriteLine("Kunde inte ladda mötet.");
 				return;
 			}
-			if (!Db.HasPermission(sessiondata, sessiondata.currentconf, 15))
+			if (!Db.HasPermission(sessiondata, sessiondata.currentconf, ConferencePermissions.a))
 			{
 				io.WriteLine("Du har inte rätt att addera rättigheter för mötet.");
 				return;
@@ -191,7 +191,7 @@ namespace RalsaTec
 			}
 
 			Parser p = sessiondata.parser;
-			string retstr = p.ParseName(param, 1);
+			string retstr = p.ParseName(param, Parser.MATCH_USERNAME);
 			// Check retured string
 			if (retstr == "nomatch")
 			{
@@ -205,16 +205,16 @@ namespace RalsaTec
 			}
 			string ezid = retstr;
 
-			// Granting rights to oneself is stopped when one already has right 15, which is always
-			// true here given the check above.
-			if (ezid == sessiondata.user.ezid && Db.HasPermission(sessiondata, sessiondata.currentconf, 15))
+			// Granting rights to oneself is stopped when one already has ConferencePermissions.a,
+			// which is always true here given the check above.
+			if (ezid == sessiondata.user.ezid && Db.HasPermission(sessiondata, sessiondata.currentconf, ConferencePermissions.a))
 			{
 				sessiondata.userio.WriteLine("Du har redan admin-rättigheter, avbryter...");
 				return;
 			}
-			// Rights value 7 is written for the chosen user; UpdateRights returning 0 is taken as
-			// success.
-			if (Db.UpdateRights(sessiondata, sessiondata.currentconf, ezid, 7) == 0)
+			// ConferencePermissions.r is written for the chosen user; UpdateRights returning 0 is
+			// taken as success.
+			if (Db.UpdateRights(sessiondata, sessiondata.currentconf, ezid, ConferencePermissions.r) == 0)
 				io.WriteLine("Rättigheter adderade för {0} i {1}.", Db.NameFromId(sessiondata, ezid), Db.NameFromId(sessiondata, sessiondata.currentconf));
 			else
 				io.WriteLine("Kunde inte ge {0} rättigheter i {1}.", Db.NameFromId(sessiondata, ezid), Db.NameFromId(sessiondata, sessiondata.currentconf));
@@ -272,26 +272,26 @@ namespace RalsaTec
 			if (end > 0)
 			{
 				// Add alias or update alias
-				string a = cmd.Substring(0,end);
+				string name = cmd.Substring(0,end);
 				string content = cmd.Remove(0,end+1);
 				// Underscores become spaces only when '_' is not the first character, so "_x"
 				// stays unchanged while "a_b" becomes "a b".
-				if (a.IndexOf('_') > 0)
-					a = a.Replace('_', ' ');
+				if (name.IndexOf('_') > 0)
+					name = name.Replace('_', ' ');
 
 				// This rejects any name that is a substring of "alias", such as "a", "li" or
 				// "ias", not just the exact word.
-				if("alias".IndexOf(a.Trim().ToLower()) >= 0)
+				if("alias".IndexOf(name.Trim().ToLower()) >= 0)
 				{
 					sessiondata.userio.WriteLine("Du kan inte göra ett alias som krockar med 'alias'.");
 					return;
 				}
-				if("^alias".IndexOf(a.Trim().ToLower()) >= 0)
+				if("^alias".IndexOf(name.Trim().ToLower()) >= 0)
 				{
 					sessiondata.userio.WriteLine("Du kan inte göra ett alias som krockar med '^alias'.");
 					return;
 				}
-				if("&alias".IndexOf(a.Trim().ToLower()) >= 0)
+				if("&alias".IndexOf(name.Trim().ToLower()) >= 0)
 				{
 					sessiondata.userio.WriteLine("Du kan inte göra ett alias som krockar med '&alias'.");
 					return;
@@ -299,14 +299,14 @@ namespace RalsaTec
 				for(int x = 0; x < sessiondata.user.aliases.Length; x ++)
 				{
 					// Names are compared as typed, as the Parser applies them.
-					if (sessiondata.user.aliases[x].name == a)
+					if (sessiondata.user.aliases[x].name == name)
 					{
 						// Update alias
 						sessiondata.user.aliases[x].content = content;
-						sessiondata.userio.WriteLine("Alias '{0}' uppdaterat.", a);
+						sessiondata.userio.WriteLine("Alias '{0}' uppdaterat.", name);
 						// Aliases starting with '&' are command aliases, so the parser is rebuilt
 						// to pick up the changed command set.
-						if(a.StartsWith("&"))
+						if(name.StartsWith("&"))
 							sessiondata.parser = new Parser(sessiondata);
 						return;
 					}
@@ -321,11 +321,11 @@ namespace RalsaTec
 					newaliaslist[x].name = sessiondata.user.aliases[x].name;
 					newaliaslist[x].content = sessiondata.user.aliases[x].content;
 				}
-				newaliaslist[sessiondata.user.aliases.Length].name = a;
+				newaliaslist[sessiondata.user.aliases.Length].name = name;
 				newaliaslist[sessiondata.user.aliases.Length].content = content;
 				sessiondata.user.aliases = newaliaslist;
-				sessiondata.userio.WriteLine("Alias '{0}' skapat.", a);
-				if(a.StartsWith("&"))
+				sessiondata.userio.WriteLine("Alias '{0}' skapat.", name);
+				if(name.StartsWith("&"))
 					sessiondata.parser = new Parser(sessiondata);
 				return;
 			}
@@ -406,7 +406,7 @@ namespace RalsaTec
 			}
 
 			Parser p = sessiondata.parser;
-			string retstr = p.ParseName(param, 5);
+			string retstr = p.ParseName(param, Parser.MATCH_BOTH);
 			
 			switch (retstr)
 			{
@@ -486,9 +486,9 @@ namespace RalsaTec
 				return;
 			}
 
-			// The warning is skipped when user flag 7 is set; the loop below still honours Ctrl-C
+			// The warning is skipped when f_expert is set; the loop below still honours Ctrl-C
 			// through userbreak either way.
-			if (backcount > 20 && !sessiondata.user.Flag(7))
+			if (backcount > 20 && !sessiondata.user.Flag(User.f_expert))
 			{
 				io.WriteLine("Backa på stort antal texter kan ta lång tid. Tryck Ctrl-C för att avbryta.");
 			}
@@ -557,13 +557,13 @@ namespace RalsaTec
 					case "1":
 						io.NewLine();
 						io.WriteLine("Valde standard som färgschema");
-						sessiondata.user.colorScheme = 0;
+						sessiondata.user.colorScheme = Colorscheme.SCHEME_STANDARD;
 						sessiondata.user.colors = new StandardColorscheme();
 						return;
 					case "2":
 						io.NewLine();
 						io.WriteLine("Valde fetstil som färgschema");
-						sessiondata.user.colorScheme = 1;
+						sessiondata.user.colorScheme = Colorscheme.SCHEME_BOLD;
 						sessiondata.user.colors = new BoldColorscheme();
 						return;
 					default:
@@ -580,10 +580,10 @@ namespace RalsaTec
 			IUserIO io = sessiondata.userio;
 			Document doc;
 
-			string ezid = Db.NameFromId(sessiondata, sessiondata.systemValues.userNoteEZID);
+			string notemeet = Db.NameFromId(sessiondata, sessiondata.systemValues.userNoteEZID);
 			// Covers the forms NameFromId returns for an unset or unknown id, so the note meeting
 			// counts as missing in each case.
-			if (ezid == "" || ezid == null|| ezid == "(null)"|| ezid == "<Okänt namn>")
+			if (notemeet == "" || notemeet == null|| notemeet == "(null)"|| notemeet == "<Okänt namn>")
 			{
 				io.WriteLine("Det finns inget lappmöte definerat i systemet.");
 				return;
@@ -653,7 +653,7 @@ namespace RalsaTec
 					return;
 				}
 				Parser p = sessiondata.parser;
-				string retstr = p.ParseName(param, 1);
+				string retstr = p.ParseName(param, Parser.MATCH_USERNAME);
 
 				// Sanity check the returned eid					
 				if (retstr == "nomatch")
@@ -781,7 +781,7 @@ namespace RalsaTec
 				} else
 					obj=param;
 				Parser p = sessiondata.parser;
-				confid = p.ParseName(obj, 4);
+				confid = p.ParseName(obj, Parser.MATCH_CONFERENCENAME);
 				if (confid == "nomatch")
 				{
 					io.WriteLine("Okänt namn");
@@ -792,8 +792,8 @@ namespace RalsaTec
 					io.WriteLine("Flertydigt namn");
 					return;
 				}
-                // Only type 4 objects are accepted, the same type ParseName was asked for above.
-                if (Db.TypeFromEzid(sessiondata, confid) != 4) {
+                // Only conferences are accepted, the kind ParseName was asked for above.
+                if (Db.TypeFromEzid(sessiondata, confid) != DbTypes.CONFERENCE) {
                     io.WriteLine("Okänd objekttyp i cmdChangePresentation()");
                     io.WriteLine("(detta ska inte inträffa)");
 				    return;

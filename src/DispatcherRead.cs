@@ -284,7 +284,7 @@ namespace RalsaTec {
 		/// </summary>
 		public static void cmdCls(SessionData sessiondata) {
 			IUserIO io = sessiondata.userio;
-			if (io.terminalType == 2) {
+			if (io.terminalType == Constants.TERM_VT100) {
 				io.WriteRaw("\x1b[H\x1b[2J");
 			} else {
 				// Raw newlines, so the screenful does not stop at the more prompt.
@@ -303,7 +303,7 @@ namespace RalsaTec {
 			string ezid = sessiondata.user.ezid;
 
 			if (param != "") {
-				ezid = sessiondata.parser.ParseName(param, 1);
+				ezid = sessiondata.parser.ParseName(param, Parser.MATCH_USERNAME);
 				if (ezid == "nomatch") {
 					io.WriteLine("Okänt namn");
 					return;
@@ -360,7 +360,7 @@ namespace RalsaTec {
 			int docnum = 0;
 
 			if (param != "") {
-				ezid = sessiondata.parser.ParseName(param, 5);
+				ezid = sessiondata.parser.ParseName(param, Parser.MATCH_BOTH);
 				if (ezid == "nomatch") {
 					io.WriteLine("Okänt namn");
 					return;

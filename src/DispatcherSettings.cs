@@ -91,7 +91,8 @@ namespace RalsaTec
 		{
 			IUserIO io = sessiondata.userio;
 			User user = sessiondata.user;
-			int[] categories = { 6, 7, 2, 3, 4, 5, 1 };
+			int[] categories = { User.FLAG_CATEGORY_READ, User.FLAG_CATEGORY_WRITE, User.FLAG_CATEGORY_PRIVACY,
+				User.FLAG_CATEGORY_MESSAGES, User.FLAG_CATEGORY_PROMPT, User.FLAG_CATEGORY_MEMBERSHIP, User.FLAG_CATEGORY_MISC };
 			string[] names = { "Läsa", "Skriva", "Personlig integritet", "Meddelanden", "Prompten", "Medlemsskap", "Diverse" };
 
 			for (int c = 0; c < categories.Length; c++)
@@ -104,9 +105,9 @@ namespace RalsaTec
 				}
 				al.Sort(new Dispatcher.cmpSortList());
 
-				Term.setColor(sessiondata, (int) user.colors.get((int)Colors.NAME_COLOR));
+				Term.setColor(sessiondata, user.colors.get((int)Colors.NAME_COLOR));
 				io.WriteLine(names[c]);
-				Term.setColor(sessiondata, (int) user.colors.get((int)Colors.LINE_NAME_COLOR));
+				Term.setColor(sessiondata, user.colors.get((int)Colors.LINE_NAME_COLOR));
 
 				for (int i = 0; i < al.Count; i++)
 				{

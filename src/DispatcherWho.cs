@@ -198,8 +198,8 @@ namespace RalsaTec
 					case "säg": if(entry.arg == "*") out_str = "pratar med flera"; else if(entry.arg == sessiondata.user.ezid) out_str = "pratar med dig"; else out_str = "pratar med " + Db.NameFromId(sessiondata, entry.arg); break;
 					case "-": out_str = "-"; break;
 					case "sök": out_str = "använder sökfunktionen"; break;
-					// Flag 14 adds the raw action name to the text for unknown actions.
-					default: if( sessiondata.user.Flag(14) ) {
+					// f_debug adds the raw action name to the text for unknown actions.
+					default: if( sessiondata.user.Flag(User.f_debug) ) {
 									 out_str = "gör något onämnbart (debug: '" + entry.action + "')";
 								 } else {
 									 out_str = "gör något onämnbart";
@@ -225,7 +225,7 @@ namespace RalsaTec
 				// skipped, the "alone" message below is printed instead.
 				if( first_it ) {
 					first_it = false;
-					Term.setColor(sessiondata, sessiondata.user.colors.get(805));
+					Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_NORMAL));
 					if( long_name ) {
 						sessiondata.userio.WriteLine("Inlog  Idle  Namn                    Aktivitet");
 						sessiondata.userio.WriteLine("-----  ----  ----                    ---------");
@@ -245,19 +245,19 @@ namespace RalsaTec
 				}
 
 
-				Term.setColor(sessiondata, sessiondata.user.colors.get(801));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_TIME));
 				sessiondata.userio.Write("{0} ", Util.TimeDiffToString(entry.loggedon));
-				Term.setColor(sessiondata, sessiondata.user.colors.get(802));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_IDLE));
 				sessiondata.userio.Write("{0}  ", Util.TimeDiffToString(idletime));
-				Term.setColor(sessiondata, sessiondata.user.colors.get(803));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_NAME));
 				sessiondata.userio.Write(entry.username);
-				Term.setColor(sessiondata, sessiondata.user.colors.get(804));
-				// The activity text is shown only when flag 18 is set. The line is ended either
-				// way.
-				if( sessiondata.user.Flag( 18 ) ) {
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_ACTIVITY));
+				// The activity text is shown only when f_activity_updates is set. The line is ended
+				// either way.
+				if( sessiondata.user.Flag( User.f_activity_updates ) ) {
 					sessiondata.userio.Write(" {0}", out_str);
 				}
-				Term.setColor(sessiondata, sessiondata.user.colors.get(100));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_TEXT));
 				sessiondata.userio.NewLine();
 				
 				// A user break stops the listing, but the summary is still printed for the rows
@@ -267,7 +267,7 @@ namespace RalsaTec
 				}
 			}
 
-			Term.setColor(sessiondata, sessiondata.user.colors.get(805));
+			Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_WHO_NORMAL));
 			// first_it still being true means no row was printed, whether the list was empty or
 			// every entry was skipped.
 			if( first_it ) {
@@ -435,7 +435,7 @@ namespace RalsaTec
 					case "säg": if (entry.arg == sessiondata.user.ezid) out_str = "pratar med dig"; else out_str = "pratar med " + Db.NameFromId(sessiondata, entry.arg); break;
 					case "-": out_str = "-"; break;
 					case "sök": out_str = "använder sökfunktionen"; break;
-					default: if (sessiondata.user.Flag(14)) {
+					default: if (sessiondata.user.Flag(User.f_debug)) {
 							out_str = "gör något onämnbart (debug: '" + entry.action + "')";
 						}
 						else {
@@ -474,13 +474,13 @@ namespace RalsaTec
 					idletime = entry.idle;
 				}
 
-				// The login time and idle time use the default colour. Only the name gets colour
-				// 101.
+				// The login time and idle time use the default colour. Only the name gets
+				// COLOR_NORMAL_HILIGHT.
 				sessiondata.userio.Write("{0} {1}  ", Util.TimeDiffToString(entry.loggedon), Util.TimeDiffToString(idletime));
-				Term.setColor(sessiondata, sessiondata.user.colors.get(101));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_HILIGHT));
 				sessiondata.userio.Write(entry.username);
-				Term.setColor(sessiondata, sessiondata.user.colors.get(100));
-				if (sessiondata.user.Flag(18)) {
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_TEXT));
+				if (sessiondata.user.Flag(User.f_activity_updates)) {
 					sessiondata.userio.WriteLine(" {0}", out_str);
 				}
 				else {
@@ -654,7 +654,7 @@ namespace RalsaTec
 					case "säg": if(entry.arg == sessiondata.user.ezid) out_str = "pratar med dig"; else out_str = "pratar med " + Db.NameFromId(sessiondata, entry.arg); break;
 					case "-": out_str = "-"; break;
 					case "sök": out_str = "använder sökfunktionen"; break;
-					default: if( sessiondata.user.Flag(14) ) {
+					default: if( sessiondata.user.Flag(User.f_debug) ) {
 									 out_str = "gör något onämnbart (debug: '" + entry.action + "')";
 								 } else {
 									 out_str = "gör något onämnbart";
@@ -691,10 +691,10 @@ namespace RalsaTec
 				}
 
 				sessiondata.userio.Write("{0} {1}  ", Util.TimeDiffToString(entry.loggedon), Util.TimeDiffToString(idletime));
-				Term.setColor(sessiondata, sessiondata.user.colors.get(101));
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_HILIGHT));
 				sessiondata.userio.Write(entry.username);
-				Term.setColor(sessiondata, sessiondata.user.colors.get(100));
-				if( sessiondata.user.Flag( 18 ) ) {
+				Term.setColor(sessiondata, sessiondata.user.colors.get(Colorscheme.COLOR_NORMAL_TEXT));
+				if( sessiondata.user.Flag( User.f_activity_updates ) ) {
 					sessiondata.userio.WriteLine(" {0}", out_str);
 				} else {
 					sessiondata.userio.NewLine();
@@ -732,7 +732,7 @@ namespace RalsaTec
 		    string cname;
 
 		    // Translate conference name to ezid
-		    switch(cname = parser.ParseName(cmd_params, 4) ) {
+		    switch(cname = parser.ParseName(cmd_params, Parser.MATCH_CONFERENCENAME) ) {
 		    case "nomatch":
 					sessiondata.userio.WriteLine("Okänt mötesnamn.");
 					return;
@@ -826,10 +826,10 @@ namespace RalsaTec
 			sessiondata.userio.WriteLine("Skriv in eller klistra in URLen nedan och tryck sedan enter så skapas en");
 			sessiondata.userio.WriteLine("RalsaTec Resource Locator (EARL) automatiskt som du kan hänvisa till.");
 			sessiondata.userio.NewLine();
-			sessiondata.userio.WriteLine("URLen får max innehålla {0} tecken.", 512);
+			sessiondata.userio.WriteLine("URLen får max innehålla {0} tecken.", Constants.MAX_URL_LENGTH);
 			sessiondata.userio.NewLine();
 
-			string theURL = sessiondata.userio.GetLine("pl", "URL: ", 512);
+			string theURL = sessiondata.userio.GetLine("pl", "URL: ", Constants.MAX_URL_LENGTH);
 
 			if( theURL == "") {
 				sessiondata.userio.WriteLine("URLen får ej vara tom, avbryter.");
