@@ -178,7 +178,7 @@ namespace RalsaTec
 				io.WriteLine("Kunde inte ladda mötet.");
 				return;
 			}
-			if (!Db.HasPermission(sessiondata, sessiondata.currentconf, ConferencePermissions.a))
+			if (!Db.HasPermission(sessiondata, sessiondata.currentconf, ConferencePermissions.ALL))
 			{
 				io.WriteLine("Du har inte rätt att addera rättigheter för mötet.");
 				return;
@@ -205,16 +205,16 @@ namespace RalsaTec
 			}
 			string ezid = retstr;
 
-			// Granting rights to oneself is stopped when one already has ConferencePermissions.a,
+			// Granting rights to oneself is stopped when one already has ConferencePermissions.ALL,
 			// which is always true here given the check above.
-			if (ezid == sessiondata.user.ezid && Db.HasPermission(sessiondata, sessiondata.currentconf, ConferencePermissions.a))
+			if (ezid == sessiondata.user.ezid && Db.HasPermission(sessiondata, sessiondata.currentconf, ConferencePermissions.ALL))
 			{
 				sessiondata.userio.WriteLine("Du har redan admin-rättigheter, avbryter...");
 				return;
 			}
-			// ConferencePermissions.r is written for the chosen user; UpdateRights returning 0 is
+			// ConferencePermissions.READ_WRITE is written for the chosen user; UpdateRights returning 0 is
 			// taken as success.
-			if (Db.UpdateRights(sessiondata, sessiondata.currentconf, ezid, ConferencePermissions.r) == 0)
+			if (Db.UpdateRights(sessiondata, sessiondata.currentconf, ezid, ConferencePermissions.READ_WRITE) == 0)
 				io.WriteLine("Rättigheter adderade för {0} i {1}.", Db.NameFromId(sessiondata, ezid), Db.NameFromId(sessiondata, sessiondata.currentconf));
 			else
 				io.WriteLine("Kunde inte ge {0} rättigheter i {1}.", Db.NameFromId(sessiondata, ezid), Db.NameFromId(sessiondata, sessiondata.currentconf));
