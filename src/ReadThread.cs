@@ -56,7 +56,7 @@ namespace RalsaTec
 		{
 			size = 0;
 			// Fixed capacity of 8192 chars. run() never writes beyond it.
-			buff = new char[8192];
+			buff = new char[Constants.READTHREAD_BUFFERT_SIZE];
 		}
 
 		public DateTime getLastInput()
@@ -86,7 +86,7 @@ namespace RalsaTec
 					
 					// optimization: when removing a char from a full buffer
 					// pulse to wake up anyone in run() who is waiting to read more data 
-					if (size >= 8192-1)
+					if (size >= Constants.READTHREAD_BUFFERT_SIZE-1)
 						Monitor.Pulse(this);
 
                     // newCharEvent auto-resets after one wait, so it is set again while chars
@@ -122,7 +122,7 @@ namespace RalsaTec
 					{
 						// The buffer is full. Wait releases the lock until getChar pulses after
 						// freeing a slot.
-						if (size >= 8192)
+						if (size >= Constants.READTHREAD_BUFFERT_SIZE)
 						{
 							// wait until there's more room in buffer (read buffer has shrunk)
 							Monitor.Wait(this);
@@ -135,7 +135,7 @@ namespace RalsaTec
 
 					// Never asks for more than the free space. For example, with size 8000 and 500
 					// available, it reads 192.
-					int toread = Math.Min(8192-size, available);
+					int toread = Math.Min(Constants.READTHREAD_BUFFERT_SIZE-size, available);
 					
 					// this will block until the first byte is read
 					// be sure to check the return value to see how many bytes
