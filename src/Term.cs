@@ -74,7 +74,7 @@ namespace RalsaTec
             string x;
             
             lock (syncRoot) {
-                if(!sessiondata.user.Flag(34) || color == -1) {
+                if(!sessiondata.user.Flag(User.f_show_color) || color == -1) {
                     x = "";
                 } else {
                     x = new string(new char[] { (char)ESCAPECHAR, (char)color });
@@ -183,7 +183,7 @@ namespace RalsaTec
                 case 124: 
                     // } 
                 case 125: 
-                    userio.SetCharset(0, true);
+                    userio.SetCharset(Constants.CHARSET_GENERIC, true);
                     userio.WriteLine("Generisk teckentabell detekterad.");
                     quit=true;
                     break;
@@ -200,7 +200,7 @@ namespace RalsaTec
                 case 197: 
                 // å
                 case 229: 
-                    userio.SetCharset(1, true);
+                    userio.SetCharset(Constants.CHARSET_ISO_8859_1, true);
                     userio.WriteLine("ISO-8859-1 teckentabell detekterad.");
                     quit=true;
                     break;
@@ -217,7 +217,7 @@ namespace RalsaTec
                 case 143: 
                 // å
                 case 134: 
-                    userio.SetCharset(2, true);
+                    userio.SetCharset(Constants.CHARSET_CP437, true);
                     userio.WriteLine("IBM CP437 teckentabell detekterad.");
                     quit=true;
                     break;
@@ -234,7 +234,7 @@ namespace RalsaTec
                 case 140: 
                 // Ö
                 case 133:
-                    userio.SetCharset(3, true);
+                    userio.SetCharset(Constants.CHARSET_MAC, true);
                     userio.WriteLine("Machintosh teckentabell detekterad.");
                     quit=true;
                     break;
@@ -244,7 +244,7 @@ namespace RalsaTec
                 case 230:
                 case 216:
                 case 248:
-                    userio.SetCharset(6, true);
+                    userio.SetCharset(Constants.CHARSET_NORWEIGAN_ISO_8859_1, true);
                     userio.WriteLine("Norsk teckentabell detekterad.");
                     quit=true;
                     break;
