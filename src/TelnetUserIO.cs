@@ -851,7 +851,7 @@ namespace RalsaTec
 
 		if (enableMore)
 		{
-			if (sessionData == null || sessionData.user == null || (!sessionData.user.Flag(31)))
+			if (sessionData == null || sessionData.user == null || (!sessionData.user.Flag(User.f_automatic_prompt_update)))
 			{
 				enableMore = false;
 			}
@@ -901,7 +901,7 @@ namespace RalsaTec
 						case 1:
 							sessionData.userio.linecount = 0;
 
-							if ((enableAlt && !sessionData.user.Flag(17)) ||
+							if ((enableAlt && !sessionData.user.Flag(User.f_editormessages)) ||
 								!showMessages)
 							{
 								break;
@@ -1049,7 +1049,7 @@ namespace RalsaTec
 				pos == 0 &&
 				len == 0 &&
 				sessionData != null   &&
-				(sessionData.user.Flag(11)))
+				(sessionData.user.Flag(User.f_space_equals_enter)))
 			{
 				rtn = (DetectedEndOfLineCharacter == 0) ? '\r' : DetectedEndOfLineCharacter;
 			}
