@@ -300,7 +300,7 @@ namespace RalsaTec
 		width       = 80;
 		height      = 24;
 		TerminalType = 1;
-		SetCharset(0, true);
+		SetCharset(Constants.CHARSET_GENERIC, true);
 	}
 
 	// This one used to create original TelnetUserIO -- the one the 
@@ -322,7 +322,7 @@ namespace RalsaTec
 		height      = t.terminalHeight;
 		width       = t.terminalWidth;
 		TerminalType = 1;
-		SetCharset(1, true);
+		SetCharset(Constants.CHARSET_ISO_8859_1, true);
 
 		telnetClient = t;
 		readThread = r;
@@ -365,8 +365,8 @@ namespace RalsaTec
 
 		switch(charset)
 		{
-			case 0: // Swedish 7 bit
-			case 99:
+			case Constants.CHARSET_GENERIC: // Swedish 7 bit
+			case Constants.CHARSET_DETECT:
 				outTab[229] = 125;
 				outTab[197] = 93;
 				outTab[228] = 123;
@@ -397,10 +397,10 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) this.charset = 0;
+				if (!setOnly) this.charset = Constants.CHARSET_GENERIC;
 				break;
 
-			case 2: // IBM PC
+			case Constants.CHARSET_CP437: // IBM PC
 				outTab[229] = 134;
 				outTab[197] = 143;
 				outTab[228] = 132;
@@ -428,10 +428,10 @@ namespace RalsaTec
 				inTab[144] = 201;
 				inTab[130] = 233;
 				inTab[160] = 225;
-				if (!setOnly) this.charset = 2;
+				if (!setOnly) this.charset = Constants.CHARSET_CP437;
 				break;
 
-			case 3: // Macintosh
+			case Constants.CHARSET_MAC: // Macintosh
 				outTab[229] = 140;
 				outTab[197] = 129;
 				outTab[228] = 138;
@@ -445,10 +445,10 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) this.charset = 3;
+				if (!setOnly) this.charset = Constants.CHARSET_MAC;
 				break;
 
-			case 4: // IBM PC, also accepting 7 bit and Macintosh input
+			case Constants.CHARSET_GENERIC_CP437: // IBM PC, also accepting 7 bit and Macintosh input
 				outTab[229] = 134;
 				outTab[197] = 143;
 				outTab[228] = 132;
@@ -500,10 +500,10 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) this.charset = 4;
+				if (!setOnly) this.charset = Constants.CHARSET_GENERIC_CP437;
 				break;
 
-			case 5: // ISO 8859-1, also accepting 7 bit, IBM PC and Macintosh input
+			case Constants.CHARSET_GENERIC_ISO_8859_1: // ISO 8859-1, also accepting 7 bit, IBM PC and Macintosh input
 
 				// 7 bit input
 				inTab[125] = 229;
@@ -528,20 +528,20 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) this.charset = 5;
+				if (!setOnly) this.charset = Constants.CHARSET_GENERIC_ISO_8859_1;
 				break;
 
-			case 6:	// Danish/Norwegian letters read as Swedish
+			case Constants.CHARSET_NORWEIGAN_ISO_8859_1:	// Danish/Norwegian letters read as Swedish
 				inTab[216] = 214;
 				inTab[248] = 246;
 				inTab[198] = 196;
 				inTab[230] = 228;
-				if (!setOnly) this.charset = 6;
+				if (!setOnly) this.charset = Constants.CHARSET_NORWEIGAN_ISO_8859_1;
 				break;
 
-			case 1: // ISO 8859-1, no translation
+			case Constants.CHARSET_ISO_8859_1: // ISO 8859-1, no translation
 			default:
-				if (!setOnly) this.charset = 1;
+				if (!setOnly) this.charset = Constants.CHARSET_ISO_8859_1;
 				break;
 		}
 	}
