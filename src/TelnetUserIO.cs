@@ -299,7 +299,7 @@ namespace RalsaTec
 		// Terminal size
 		width       = 80;
 		height      = 24;
-		TerminalType = 1;
+		TerminalType = Constants.TERM_TTY;
 		SetCharset(Constants.CHARSET_GENERIC, true);
 	}
 
@@ -321,7 +321,7 @@ namespace RalsaTec
 		// Terminal size
 		height      = t.terminalHeight;
 		width       = t.terminalWidth;
-		TerminalType = 1;
+		TerminalType = Constants.TERM_TTY;
 		SetCharset(Constants.CHARSET_ISO_8859_1, true);
 
 		telnetClient = t;
@@ -1089,7 +1089,7 @@ namespace RalsaTec
 									}
 									switch (terminalType)
 									{
-										case 1: // plain terminal
+										case Constants.TERM_TTY: // plain terminal
 											Write(((char)0x08).ToString());
 											for (int index=pos; index<len; index++) 
 											{
@@ -1102,7 +1102,7 @@ namespace RalsaTec
 											}
 											break;
 
-										case 2: // ANSI terminal
+										case Constants.TERM_VT100: // ANSI terminal
 											Write(((char)0x08).ToString());  // '\b'
 											telnetClient.send("\x1b[P");    // Delete character
 											break;
@@ -1321,7 +1321,7 @@ namespace RalsaTec
 							}
 							switch (terminalType)
 							{
-								case 1: // plain terminal
+								case Constants.TERM_TTY: // plain terminal
 									for (int index=pos; index<(len-1); index++) 
 									{
 										GetLineWriteChar(noecho, (char)input[index]);
@@ -1333,7 +1333,7 @@ namespace RalsaTec
 									}
 									break;
 
-								case 2: // ANSI terminal
+								case Constants.TERM_VT100: // ANSI terminal
 									telnetClient.send("\x1b[P");		// Delete character
 									break;
 							}
@@ -1356,7 +1356,7 @@ namespace RalsaTec
 
 							switch(terminalType)
 							{
-								case 1: // plain terminal
+								case Constants.TERM_TTY: // plain terminal
 									for (int index=0; index < (len-word); index++)
 									{
 										GetLineWriteChar(noecho, (char)input[word+index]);
@@ -1371,7 +1371,7 @@ namespace RalsaTec
 									}
 									break;
 
-								case 2: // ANSI terminal
+								case Constants.TERM_VT100: // ANSI terminal
 									for (int index=0; index<backNum; index++)
 										telnetClient.send("\x1b[P");
 									break;
@@ -1422,7 +1422,7 @@ namespace RalsaTec
 
 							switch(terminalType)
 							{
-								case 1: // plain terminal
+								case Constants.TERM_TTY: // plain terminal
 									for (int index=0; index<(len-pos); index++)
 									{
 										GetLineWriteChar(noecho, (char)input[pos+index]);
@@ -1438,7 +1438,7 @@ namespace RalsaTec
 									}
 									break;
 
-								case 2: // ANSI terminal
+								case Constants.TERM_VT100: // ANSI terminal
 									for (int index=0; index<backLen; index++)
 									{
 										telnetClient.send("\x1b[P");
@@ -1487,7 +1487,7 @@ namespace RalsaTec
 							}
 							switch(terminalType)
 							{
-								case 1: // plain terminal
+								case Constants.TERM_TTY: // plain terminal
 									for (int index=pos; index<len; index++) 
 									{
 										Write(" ");
@@ -1498,7 +1498,7 @@ namespace RalsaTec
 									}
 									break;
 
-								case 2: // ANSI terminal
+								case Constants.TERM_VT100: // ANSI terminal
 									telnetClient.send("\x1b[K");
 									break;
 							}
@@ -1548,7 +1548,7 @@ namespace RalsaTec
 										// This will be visual in the line
 										switch (terminalType)
 										{
-											case 1: // plain terminal
+											case Constants.TERM_TTY: // plain terminal
 												GetLineWriteChar(noecho, (char)c);
 												for (int index=pos; index<len; index++) 
 												{
@@ -1560,7 +1560,7 @@ namespace RalsaTec
 												}
 												break;
 
-											case 2: // ANSI terminal
+											case Constants.TERM_VT100: // ANSI terminal
 												telnetClient.send("\x1b[@");	// Insert character
 												GetLineWriteChar(noecho, (char)c);
 												break;
