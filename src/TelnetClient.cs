@@ -894,7 +894,7 @@ public class TelnetClient : ITelnetNotification
 	public char readChar()	// Read a character from the socket
 	{
 		byte[] buff = new byte[1];
-		char c = (char)'\0';
+		char c = '\0';
 		
 		int s=0;
 		

@@ -559,7 +559,7 @@ namespace RalsaTec
 	/// </summary>
 	public char GetChar()
 	{
-		char ch = (char) '\0';
+		char ch = '\0';
 
 		WaitHandle[] handle = new WaitHandle[2];
 		handle[0] = readThread.newCharEvent;
@@ -1783,15 +1783,15 @@ namespace RalsaTec
 		// Cyan = 6
 		// White = 7
 
-		int fgColor    = (int) color & 0x0F;
-		int bgColor    = (int) color >> 4;
+		int fgColor    = color & 0x0F;
+		int bgColor    = color >> 4;
 		int fgCurColor = 0;
 		int bgCurColor = int.MaxValue;
 
 		if (currentColor != -1)
 		{
-			fgCurColor = (int) currentColor & 0x0F;
-			bgCurColor = (int) currentColor >> 4;
+			fgCurColor = currentColor & 0x0F;
+			bgCurColor = currentColor >> 4;
 		}
 
 		StringBuilder ss = new StringBuilder(32);
@@ -1799,7 +1799,7 @@ namespace RalsaTec
 		if (color == Color.BOLD || color == Color.RESET)
 		{
 			ss.Insert(0, "\x1b[");
-			ss.Append(color == Color.BOLD ? (char) '1' : (char) '0');
+			ss.Append(color == Color.BOLD ? '1' : '0');
 			ss.Append('m');
 			currentColor = color;
 			return ss.ToString();
