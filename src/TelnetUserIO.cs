@@ -1856,7 +1856,7 @@ namespace RalsaTec
 	/// <param name="ch">Character</param>
 	public void Write(char ch)
 	{
-		if (ch == 1)
+		if (ch == Term.ESCAPECHAR)
 		{
 			// color byte
 			if (gotColorEscapeCharacter)
@@ -1903,7 +1903,7 @@ namespace RalsaTec
 
 		for (int x = 0; x < s.Length; x++)
 		{
-			if (s[x] == (char) 1 && (!gotColorEscapeCharacter))
+			if (s[x] == Term.ESCAPECHAR && (!gotColorEscapeCharacter))
 			{
 				gotColorEscapeCharacter = true;
 			}
