@@ -79,12 +79,12 @@ namespace RalsaTec
         public void colorsFromCommaSeparatedString(string s)
         {
             table.Clear();
-            string[] x1, x2;
+            string[] pairs, keyAndColor;
             
-            x1 = s.Split(',');
-            foreach (string s2 in x1) {
-                x2 = s2.Split('=');
-                add(Convert.ToInt16(x2[0]),Convert.ToInt16(x2[1]));
+            pairs = s.Split(',');
+            foreach (string pair in pairs) {
+                keyAndColor = pair.Split('=');
+                add(Convert.ToInt16(keyAndColor[0]),Convert.ToInt16(keyAndColor[1]));
             }
         }
         
