@@ -1218,7 +1218,7 @@ namespace RalsaTec
 							}
 							break;
 
-						case Keys.ALT_CONTROL_F:
+						case Keys.ALT_CONTROL_H:
 							// Move cursor left within the line 
 							if (pos <= 0)
 							{
@@ -1228,7 +1228,7 @@ namespace RalsaTec
 							pos--;
 							break;
 
-						case Keys.ALT_CONTROL_H:
+						case Keys.ALT_CONTROL_F:
 							// Move cursor right within the line 
 							if (pos >= len)
 							{
@@ -1454,7 +1454,7 @@ namespace RalsaTec
 							len = len - backLen;
 							break;
 
-						case Keys.ALT_DELETETOENDOFLINE:
+						case Keys.ALT_DELETELINE:
 							// Erase the whole line 
 							if (len <= 0)
 							{
@@ -1475,7 +1475,7 @@ namespace RalsaTec
 							len = pos = 0;			
 							break;
 
-						case Keys.ALT_DELETETOENDOFSCREEN:
+						case Keys.ALT_DELETETOENDOFLINE:
 							// Delete from cursor to end of line 
 							if (len <= 0)
 							{
@@ -2035,12 +2035,12 @@ namespace RalsaTec
 		public const int ALT_CURSORRIGHT        = 273;
 		public const int ALT_CURSORLEFT         = 274;
 		public const int ALT_DELETEFORWARD      = 258;
-		public const int ALT_CONTROL_F          = 266;
+		public const int ALT_CONTROL_H          = 266;
 		public const int ALT_CONTROL_B          = 264;
-		public const int ALT_CONTROL_H          = 267;
+		public const int ALT_CONTROL_F          = 267;
 		public const int ALT_CONTROL_E          = 265;
-		public const int ALT_DELETETOENDOFLINE  = 262;
-		public const int ALT_DELETETOENDOFSCREEN= 261;
+		public const int ALT_DELETELINE         = 262;
+		public const int ALT_DELETETOENDOFLINE  = 261;
 	}
 	#endregion
 }
