@@ -1766,7 +1766,7 @@ namespace RalsaTec
 	/// </summary>
 	/// <param name="color">Color byte</param>
 	/// <returns>The ANSI sequence, or "" if nothing changes</returns>
-	private string convertStringToANSI(int color)
+	private string convertColorToANSI(int color)
 	{
 		if (currentColor == color)
 		{
@@ -1877,7 +1877,7 @@ namespace RalsaTec
 		else if (gotColorEscapeCharacter)
 		{
 			int color = (int) ch;
-			string tmp = convertStringToANSI(color);
+			string tmp = convertColorToANSI(color);
 			if (tmp != "")
 			{
 				telnetClient.send(tmp);
@@ -1916,7 +1916,7 @@ namespace RalsaTec
 			else if (gotColorEscapeCharacter)
 			{
 				int color = (int) s[x];
-				string tmp = convertStringToANSI(color);
+				string tmp = convertColorToANSI(color);
 				if (tmp != "")
 				{
 					sb.Append(tmp);
