@@ -12,10 +12,10 @@ namespace RalsaTec
 		public int action;
 		public string sequence;
 
-		public TranslateKeyStruct(int a, string s)
+		public TranslateKeyStruct(int action, string sequence)
 		{
-			action = a;
-			sequence = s;
+			this.action = action;
+			this.sequence = sequence;
 		}
 	}
 
@@ -30,10 +30,10 @@ namespace RalsaTec
 			public int    key;
 			public string description;
 
-			public keyboardDescription(int k, string d)
+			public keyboardDescription(int key, string description)
 			{
-				key = k;
-				description = d;
+				this.key = key;
+				this.description = description;
 			}
 		}
 
