@@ -192,9 +192,7 @@ namespace RalsaTec
 	public int getIdleTimeInSeconds()
 	{
 		DateTime dt = DateTime.Now;
-		int inSeconds = (int) ((dt.Ticks - getLastInput().Ticks) / 10000000);
-
-		return inSeconds;
+		return (int) ((dt.Ticks - getLastInput().Ticks) / 10000000);
 	}
 
 	public HistoryStack getHistoryStack()

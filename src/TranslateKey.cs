@@ -227,8 +227,7 @@ namespace RalsaTec
 			byte[] b = new byte[s.Length];
 			for (int i=0;i<s.Length;i++)
 				b[i] = (byte)s[i];
-			string ret = Convert.ToBase64String(b);
-			return ret;
+			return Convert.ToBase64String(b);
 		}
 
 		public static string decodeBase64(string s)
