@@ -192,9 +192,7 @@ namespace RalsaTec
 	public int getIdleTimeInSeconds()
 	{
 		DateTime dt = DateTime.Now;
-		int inSeconds = (int) ((dt.Ticks - getLastInput().Ticks) / 10000000);
-
-		return inSeconds;
+		return (int) ((dt.Ticks - getLastInput().Ticks) / 10000000);
 	}
 
 	public HistoryStack getHistoryStack()
@@ -299,8 +297,8 @@ namespace RalsaTec
 		// Terminal size
 		width       = 80;
 		height      = 24;
-		TerminalType = 1;
-		SetCharset(0, true);
+		TerminalType = Constants.TERM_TTY;
+		SetCharset(Constants.CHARSET_GENERIC, true);
 	}
 
 	// This one used to create original TelnetUserIO -- the one the 
@@ -321,8 +319,8 @@ namespace RalsaTec
 		// Terminal size
 		height      = t.terminalHeight;
 		width       = t.terminalWidth;
-		TerminalType = 1;
-		SetCharset(1, true);
+		TerminalType = Constants.TERM_TTY;
+		SetCharset(Constants.CHARSET_ISO_8859_1, true);
 
 		telnetClient = t;
 		readThread = r;
@@ -365,8 +363,8 @@ namespace RalsaTec
 
 		switch(charset)
 		{
-			case 0: // Swedish 7 bit
-			case 99:
+			case Constants.CHARSET_GENERIC: // Swedish 7 bit
+			case Constants.CHARSET_DETECT:
 				outTab[229] = 125;
 				outTab[197] = 93;
 				outTab[228] = 123;
@@ -397,10 +395,10 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) this.charset = 0;
+				if (!setOnly) this.charset = Constants.CHARSET_GENERIC;
 				break;
 
-			case 2: // IBM PC
+			case Constants.CHARSET_CP437: // IBM PC
 				outTab[229] = 134;
 				outTab[197] = 143;
 				outTab[228] = 132;
@@ -428,10 +426,10 @@ namespace RalsaTec
 				inTab[144] = 201;
 				inTab[130] = 233;
 				inTab[160] = 225;
-				if (!setOnly) this.charset = 2;
+				if (!setOnly) this.charset = Constants.CHARSET_CP437;
 				break;
 
-			case 3: // Macintosh
+			case Constants.CHARSET_MAC: // Macintosh
 				outTab[229] = 140;
 				outTab[197] = 129;
 				outTab[228] = 138;
@@ -445,10 +443,10 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) this.charset = 3;
+				if (!setOnly) this.charset = Constants.CHARSET_MAC;
 				break;
 
-			case 4: // IBM PC, also accepting 7 bit and Macintosh input
+			case Constants.CHARSET_GENERIC_CP437: // IBM PC, also accepting 7 bit and Macintosh input
 				outTab[229] = 134;
 				outTab[197] = 143;
 				outTab[228] = 132;
@@ -500,10 +498,10 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) this.charset = 4;
+				if (!setOnly) this.charset = Constants.CHARSET_GENERIC_CP437;
 				break;
 
-			case 5: // ISO 8859-1, also accepting 7 bit, IBM PC and Macintosh input
+			case Constants.CHARSET_GENERIC_ISO_8859_1: // ISO 8859-1, also accepting 7 bit, IBM PC and Macintosh input
 
 				// 7 bit input
 				inTab[125] = 229;
@@ -528,20 +526,20 @@ namespace RalsaTec
 				inTab[128] = 196;
 				inTab[154] = 246;
 				inTab[133] = 214;
-				if (!setOnly) this.charset = 5;
+				if (!setOnly) this.charset = Constants.CHARSET_GENERIC_ISO_8859_1;
 				break;
 
-			case 6:	// Danish/Norwegian letters read as Swedish
+			case Constants.CHARSET_NORWEIGAN_ISO_8859_1:	// Danish/Norwegian letters read as Swedish
 				inTab[216] = 214;
 				inTab[248] = 246;
 				inTab[198] = 196;
 				inTab[230] = 228;
-				if (!setOnly) this.charset = 6;
+				if (!setOnly) this.charset = Constants.CHARSET_NORWEIGAN_ISO_8859_1;
 				break;
 
-			case 1: // ISO 8859-1, no translation
+			case Constants.CHARSET_ISO_8859_1: // ISO 8859-1, no translation
 			default:
-				if (!setOnly) this.charset = 1;
+				if (!setOnly) this.charset = Constants.CHARSET_ISO_8859_1;
 				break;
 		}
 	}
@@ -559,7 +557,7 @@ namespace RalsaTec
 	/// </summary>
 	public char GetChar()
 	{
-		char ch = (char) '\0';
+		char ch = '\0';
 
 		WaitHandle[] handle = new WaitHandle[2];
 		handle[0] = readThread.newCharEvent;
@@ -851,7 +849,7 @@ namespace RalsaTec
 
 		if (enableMore)
 		{
-			if (sessionData == null || sessionData.user == null || (!sessionData.user.Flag(31)))
+			if (sessionData == null || sessionData.user == null || (!sessionData.user.Flag(User.f_automatic_prompt_update)))
 			{
 				enableMore = false;
 			}
@@ -901,7 +899,7 @@ namespace RalsaTec
 						case 1:
 							sessionData.userio.linecount = 0;
 
-							if ((enableAlt && !sessionData.user.Flag(17)) ||
+							if ((enableAlt && !sessionData.user.Flag(User.f_editormessages)) ||
 								!showMessages)
 							{
 								break;
@@ -1049,7 +1047,7 @@ namespace RalsaTec
 				pos == 0 &&
 				len == 0 &&
 				sessionData != null   &&
-				(sessionData.user.Flag(11)))
+				(sessionData.user.Flag(User.f_space_equals_enter)))
 			{
 				rtn = (DetectedEndOfLineCharacter == 0) ? '\r' : DetectedEndOfLineCharacter;
 			}
@@ -1089,7 +1087,7 @@ namespace RalsaTec
 									}
 									switch (terminalType)
 									{
-										case 1: // plain terminal
+										case Constants.TERM_TTY: // plain terminal
 											Write(((char)0x08).ToString());
 											for (int index=pos; index<len; index++) 
 											{
@@ -1102,7 +1100,7 @@ namespace RalsaTec
 											}
 											break;
 
-										case 2: // ANSI terminal
+										case Constants.TERM_VT100: // ANSI terminal
 											Write(((char)0x08).ToString());  // '\b'
 											telnetClient.send("\x1b[P");    // Delete character
 											break;
@@ -1218,7 +1216,7 @@ namespace RalsaTec
 							}
 							break;
 
-						case Keys.ALT_CONTROL_F:
+						case Keys.ALT_CONTROL_H:
 							// Move cursor left within the line 
 							if (pos <= 0)
 							{
@@ -1228,7 +1226,7 @@ namespace RalsaTec
 							pos--;
 							break;
 
-						case Keys.ALT_CONTROL_H:
+						case Keys.ALT_CONTROL_F:
 							// Move cursor right within the line 
 							if (pos >= len)
 							{
@@ -1321,7 +1319,7 @@ namespace RalsaTec
 							}
 							switch (terminalType)
 							{
-								case 1: // plain terminal
+								case Constants.TERM_TTY: // plain terminal
 									for (int index=pos; index<(len-1); index++) 
 									{
 										GetLineWriteChar(noecho, (char)input[index]);
@@ -1333,7 +1331,7 @@ namespace RalsaTec
 									}
 									break;
 
-								case 2: // ANSI terminal
+								case Constants.TERM_VT100: // ANSI terminal
 									telnetClient.send("\x1b[P");		// Delete character
 									break;
 							}
@@ -1356,7 +1354,7 @@ namespace RalsaTec
 
 							switch(terminalType)
 							{
-								case 1: // plain terminal
+								case Constants.TERM_TTY: // plain terminal
 									for (int index=0; index < (len-word); index++)
 									{
 										GetLineWriteChar(noecho, (char)input[word+index]);
@@ -1371,7 +1369,7 @@ namespace RalsaTec
 									}
 									break;
 
-								case 2: // ANSI terminal
+								case Constants.TERM_VT100: // ANSI terminal
 									for (int index=0; index<backNum; index++)
 										telnetClient.send("\x1b[P");
 									break;
@@ -1422,7 +1420,7 @@ namespace RalsaTec
 
 							switch(terminalType)
 							{
-								case 1: // plain terminal
+								case Constants.TERM_TTY: // plain terminal
 									for (int index=0; index<(len-pos); index++)
 									{
 										GetLineWriteChar(noecho, (char)input[pos+index]);
@@ -1438,7 +1436,7 @@ namespace RalsaTec
 									}
 									break;
 
-								case 2: // ANSI terminal
+								case Constants.TERM_VT100: // ANSI terminal
 									for (int index=0; index<backLen; index++)
 									{
 										telnetClient.send("\x1b[P");
@@ -1454,7 +1452,7 @@ namespace RalsaTec
 							len = len - backLen;
 							break;
 
-						case Keys.ALT_DELETETOENDOFLINE:
+						case Keys.ALT_DELETELINE:
 							// Erase the whole line 
 							if (len <= 0)
 							{
@@ -1475,7 +1473,7 @@ namespace RalsaTec
 							len = pos = 0;			
 							break;
 
-						case Keys.ALT_DELETETOENDOFSCREEN:
+						case Keys.ALT_DELETETOENDOFLINE:
 							// Delete from cursor to end of line 
 							if (len <= 0)
 							{
@@ -1487,7 +1485,7 @@ namespace RalsaTec
 							}
 							switch(terminalType)
 							{
-								case 1: // plain terminal
+								case Constants.TERM_TTY: // plain terminal
 									for (int index=pos; index<len; index++) 
 									{
 										Write(" ");
@@ -1498,7 +1496,7 @@ namespace RalsaTec
 									}
 									break;
 
-								case 2: // ANSI terminal
+								case Constants.TERM_VT100: // ANSI terminal
 									telnetClient.send("\x1b[K");
 									break;
 							}
@@ -1548,7 +1546,7 @@ namespace RalsaTec
 										// This will be visual in the line
 										switch (terminalType)
 										{
-											case 1: // plain terminal
+											case Constants.TERM_TTY: // plain terminal
 												GetLineWriteChar(noecho, (char)c);
 												for (int index=pos; index<len; index++) 
 												{
@@ -1560,7 +1558,7 @@ namespace RalsaTec
 												}
 												break;
 
-											case 2: // ANSI terminal
+											case Constants.TERM_VT100: // ANSI terminal
 												telnetClient.send("\x1b[@");	// Insert character
 												GetLineWriteChar(noecho, (char)c);
 												break;
@@ -1766,7 +1764,7 @@ namespace RalsaTec
 	/// </summary>
 	/// <param name="color">Color byte</param>
 	/// <returns>The ANSI sequence, or "" if nothing changes</returns>
-	private string convertStringToANSI(int color)
+	private string convertColorToANSI(int color)
 	{
 		if (currentColor == color)
 		{
@@ -1783,15 +1781,15 @@ namespace RalsaTec
 		// Cyan = 6
 		// White = 7
 
-		int fgColor    = (int) color & 0x0F;
-		int bgColor    = (int) color >> 4;
+		int fgColor    = color & 0x0F;
+		int bgColor    = color >> 4;
 		int fgCurColor = 0;
 		int bgCurColor = int.MaxValue;
 
 		if (currentColor != -1)
 		{
-			fgCurColor = (int) currentColor & 0x0F;
-			bgCurColor = (int) currentColor >> 4;
+			fgCurColor = currentColor & 0x0F;
+			bgCurColor = currentColor >> 4;
 		}
 
 		StringBuilder ss = new StringBuilder(32);
@@ -1799,7 +1797,7 @@ namespace RalsaTec
 		if (color == Color.BOLD || color == Color.RESET)
 		{
 			ss.Insert(0, "\x1b[");
-			ss.Append(color == Color.BOLD ? (char) '1' : (char) '0');
+			ss.Append(color == Color.BOLD ? '1' : '0');
 			ss.Append('m');
 			currentColor = color;
 			return ss.ToString();
@@ -1856,7 +1854,7 @@ namespace RalsaTec
 	/// <param name="ch">Character</param>
 	public void Write(char ch)
 	{
-		if (ch == 1)
+		if (ch == Term.ESCAPECHAR)
 		{
 			// color byte
 			if (gotColorEscapeCharacter)
@@ -1877,7 +1875,7 @@ namespace RalsaTec
 		else if (gotColorEscapeCharacter)
 		{
 			int color = (int) ch;
-			string tmp = convertStringToANSI(color);
+			string tmp = convertColorToANSI(color);
 			if (tmp != "")
 			{
 				telnetClient.send(tmp);
@@ -1903,7 +1901,7 @@ namespace RalsaTec
 
 		for (int x = 0; x < s.Length; x++)
 		{
-			if (s[x] == (char) 1 && (!gotColorEscapeCharacter))
+			if (s[x] == Term.ESCAPECHAR && (!gotColorEscapeCharacter))
 			{
 				gotColorEscapeCharacter = true;
 			}
@@ -1916,7 +1914,7 @@ namespace RalsaTec
 			else if (gotColorEscapeCharacter)
 			{
 				int color = (int) s[x];
-				string tmp = convertStringToANSI(color);
+				string tmp = convertColorToANSI(color);
 				if (tmp != "")
 				{
 					sb.Append(tmp);
@@ -2035,12 +2033,12 @@ namespace RalsaTec
 		public const int ALT_CURSORRIGHT        = 273;
 		public const int ALT_CURSORLEFT         = 274;
 		public const int ALT_DELETEFORWARD      = 258;
-		public const int ALT_CONTROL_F          = 266;
+		public const int ALT_CONTROL_H          = 266;
 		public const int ALT_CONTROL_B          = 264;
-		public const int ALT_CONTROL_H          = 267;
+		public const int ALT_CONTROL_F          = 267;
 		public const int ALT_CONTROL_E          = 265;
-		public const int ALT_DELETETOENDOFLINE  = 262;
-		public const int ALT_DELETETOENDOFSCREEN= 261;
+		public const int ALT_DELETELINE         = 262;
+		public const int ALT_DELETETOENDOFLINE  = 261;
 	}
 	#endregion
 }

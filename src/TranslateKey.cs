@@ -12,10 +12,10 @@ namespace RalsaTec
 		public int action;
 		public string sequence;
 
-		public TranslateKeyStruct(int a, string s)
+		public TranslateKeyStruct(int action, string sequence)
 		{
-			action = a;
-			sequence = s;
+			this.action = action;
+			this.sequence = sequence;
 		}
 	}
 
@@ -30,10 +30,10 @@ namespace RalsaTec
 			public int    key;
 			public string description;
 
-			public keyboardDescription(int k, string d)
+			public keyboardDescription(int key, string description)
 			{
-				key = k;
-				description = d;
+				this.key = key;
+				this.description = description;
 			}
 		}
 
@@ -227,8 +227,7 @@ namespace RalsaTec
 			byte[] b = new byte[s.Length];
 			for (int i=0;i<s.Length;i++)
 				b[i] = (byte)s[i];
-			string ret = Convert.ToBase64String(b);
-			return ret;
+			return Convert.ToBase64String(b);
 		}
 
 		public static string decodeBase64(string s)
