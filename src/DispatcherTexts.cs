@@ -285,9 +285,9 @@ namespace RalsaTec {
 				return;
 			}
 
-			// The name is resolved in one pass with do_all and e_o_i_n combined. "ambigous" and
+			// The name is resolved in one pass with MATCH_BOTH and MATCH_SMTPNAME combined. "ambigous" and
 			// "nomatch" are sentinel results, not names.
-			string pn = parser.ParseName(person_name, (int)ParseFlag.do_all | (int)ParseFlag.e_o_i_n);
+			string pn = parser.ParseName(person_name, Parser.MATCH_BOTH | Parser.MATCH_SMTPNAME);
 			switch (pn) {
 				case "ambigous":
 					sessiondata.userio.WriteLine("Flertydigt användarnamn.");
@@ -349,15 +349,15 @@ namespace RalsaTec {
 				return;
 			}
 
-			// The name is tried with do_all first. Only when that finds nothing is it tried again
-			// with e_o_i_n.
-			string pn = parser.ParseName(person_name, (int)ParseFlag.do_all);
+			// The name is tried with MATCH_BOTH first. Only when that finds nothing is it tried
+			// again with MATCH_SMTPNAME.
+			string pn = parser.ParseName(person_name, Parser.MATCH_BOTH);
 			switch (pn) {
 				case "ambigous":
 					sessiondata.userio.WriteLine("Flertydigt användarnamn.");
 					return;
 				case "nomatch":
-					pn = parser.ParseName(person_name, (int)ParseFlag.e_o_i_n);
+					pn = parser.ParseName(person_name, Parser.MATCH_SMTPNAME);
 					if (pn == "ambigous") {
 						sessiondata.userio.WriteLine("Flertydigt användarnamn.");
 						return;
@@ -501,7 +501,7 @@ namespace RalsaTec {
 
 			Parser parser = sessiondata.parser;
 
-			string target = parser.ParseName(target_name, (int)ParseFlag.do_all);
+			string target = parser.ParseName(target_name, Parser.MATCH_BOTH);
 
 			switch (target) {
 				case "ambigous":
@@ -583,7 +583,7 @@ namespace RalsaTec {
 				return;
 			}
 			
-			string p = sessiondata.parser.ParseName(confarg, (int)ParseFlag.do_all);
+			string p = sessiondata.parser.ParseName(confarg, Parser.MATCH_BOTH);
 			switch (p) {
 				case "nomatch":
 					sessiondata.userio.WriteLine("Okänt mötesnamn.");
@@ -628,7 +628,7 @@ namespace RalsaTec {
 			}
 			// The extra MATCH_USERNAME bit is ORed into the parse flags here, unlike in the other
 			// name lookups.
-			p = sessiondata.parser.ParseName(args, (int)ParseFlag.do_all | Parser.MATCH_USERNAME);
+			p = sessiondata.parser.ParseName(args, Parser.MATCH_BOTH | Parser.MATCH_USERNAME);
 			switch (p) {
 				case "nomatch":
 					sessiondata.userio.WriteLine("Okänt mötesnamn.");
@@ -703,7 +703,7 @@ namespace RalsaTec {
 			if (args == "") {
 				args = sessiondata.userio.GetLine("pl", "Flytta till möte: ", Constants.MAX_CONFERENCENAMELEN);
 			}
-			string p = sessiondata.parser.ParseName(args, (int)ParseFlag.do_all);
+			string p = sessiondata.parser.ParseName(args, Parser.MATCH_BOTH);
 			switch (p) {
 				case "nomatch":
 					sessiondata.userio.WriteLine("Okänt mötesnamn.");

@@ -107,11 +107,4 @@ namespace RalsaTec
 		DateTimeSeconds = Util.DATE_FMT_LONG,
 		DateTime = Util.DATE_FMT_LONG_WITHOUT_SECONDS
 	}
-
-	// Flags to Parser.ParseName.
-	public enum ParseFlag
-	{
-		do_all = Parser.MATCH_BOTH,
-		e_o_i_n = Parser.MATCH_SMTPNAME
-	}
 }
