@@ -475,7 +475,7 @@ namespace RalsaTec {
 								break;
 							}
 
-							sessiondata.userio.WriteLine("{0} {1}",con.name.PadRight(50),Util.NiceWriteDate(con.expireDate,3));
+							sessiondata.userio.WriteLine("{0} {1}",con.name.PadRight(50),Util.NiceWriteDate(con.expireDate,Util.DATE_FMT_SMART));
 						}
 					} else if (sysop && commandline == "debug") {
 						userio.NewLine();

@@ -239,9 +239,9 @@ namespace RalsaTec
 								// A positive value is counted as puck and a negative value as
 								// diss. The negative case is printed with its sign flipped.
 								if (fb[i].value > 0)
-									userio.WriteLine("Puckad ({0}) av {1} {2}", fb[i].value, Db.NameFromId(sessiondata, fb[i].ezid), Util.NiceWriteDate(fb[i].date, 2));
+									userio.WriteLine("Puckad ({0}) av {1} {2}", fb[i].value, Db.NameFromId(sessiondata, fb[i].ezid), Util.NiceWriteDate(fb[i].date, Util.DATE_FMT_LONG));
 								else
-									userio.WriteLine("Dissad ({0}) av {1} {2}", 0-fb[i].value, Db.NameFromId(sessiondata, fb[i].ezid), Util.NiceWriteDate(fb[i].date, 2));
+									userio.WriteLine("Dissad ({0}) av {1} {2}", 0-fb[i].value, Db.NameFromId(sessiondata, fb[i].ezid), Util.NiceWriteDate(fb[i].date, Util.DATE_FMT_LONG));
 							}
 						}
 					}
@@ -632,7 +632,7 @@ namespace RalsaTec
 			Parser p = new Parser(sessiondata);
 			// ParseName returns the literal strings "nomatch" or "ambigous" instead of an id.
 			// These must be checked before the result is used as an id.
-			string id = p.ParseName(arg, 13);
+			string id = p.ParseName(arg, Parser.MATCH_BOTH | Parser.MATCH_SMTPNAME);
 			switch (id) {
 				case "nomatch":
 					sessiondata.userio.WriteLine("Okänt mötesnamn.");
@@ -672,7 +672,7 @@ namespace RalsaTec
 			if (arg == "") return;
 
 			Parser p = new Parser(sessiondata);
-			string id = p.ParseName(arg, 13);
+			string id = p.ParseName(arg, Parser.MATCH_BOTH | Parser.MATCH_SMTPNAME);
 			switch (id) {
 				case "nomatch":
 					sessiondata.userio.WriteLine("Okänt mötesnamn.");
@@ -710,7 +710,7 @@ namespace RalsaTec
 			if (arg == "") return;
 
 			Parser p = new Parser(sessiondata);
-			string id = p.ParseName(arg, 13);
+			string id = p.ParseName(arg, Parser.MATCH_BOTH | Parser.MATCH_SMTPNAME);
 			sessiondata.userio.NewLine();
 			switch (id) {
 				case "nomatch":
