@@ -669,7 +669,7 @@ public partial class Dispatcher
 				sessiondata.userio.WriteLine("Du är nu medlem i {0}.", Db.NameFromId(sessiondata, mname));
 			}
 
-			// kolla om anv flag 21 == markera automatiskt
+			// kolla om anv flag f_join_equals_no_unread_texts == markera automatiskt
 
 			if(sessiondata.user.Flag(User.f_join_equals_no_unread_texts)) {
 				// With the f_join_equals_no_unread_texts flag the texts of the newly joined

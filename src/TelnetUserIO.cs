@@ -668,7 +668,7 @@ namespace RalsaTec
 	/// <li>"p" - Prompt</li>
 	/// <li>"s" - Session data, enables messages</li>
 	/// <li>"t" - Trim result and overflow from spaces</li>
-	/// <li>"u" - Enable prompt updates (needs user flag 31)</li>
+	/// <li>"u" - Enable prompt updates (needs user flag f_automatic_prompt_update)</li>
 	/// <li>"w" - No newline on enter; wrap words when the line is full</li>
 	/// <li>"*" - Echo '*' instead of the typed characters</li>
 	/// <li>"#" - No newline on enter</li>
@@ -1041,7 +1041,7 @@ namespace RalsaTec
 			}
 
 			// A space on an empty line works as Enter if the
-			// user has flag 11 set
+			// user has flag f_space_equals_enter set
 			if (!enableAlt && 
 				rtn == 32 &&
 				pos == 0 &&

@@ -66,8 +66,8 @@ namespace RalsaTec
         private Term() {}
 
         /// <summary>
-        /// Returns "" when the user's flag 34 is unset or color is -1, so callers can append the
-        /// result unconditionally.
+        /// Returns "" when the user's f_show_color flag is unset or color is -1, so callers can
+        /// append the result unconditionally.
         /// </summary>
         public static string getColor(SessionData sessiondata, int color)
         {
