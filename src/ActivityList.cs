@@ -1015,7 +1015,7 @@ namespace RalsaTec
 				string datetime;
 				tmpdate = Util.UnixTimeToDateTime(list[i].created);
 				datetime = tmpdate.ToString("d") + " " + tmpdate.ToString("t");
-				string tmp = "";
+				string prefix = "";
 				string m = "";
 				switch(ud.type)
 				{
@@ -1102,44 +1102,44 @@ namespace RalsaTec
 						Db.ClearConferenceCache(sessiondata, ud.text);
 						goto inskrivning;
 					case "*jag":
-						tmp = Db.NameFromId(sessiondata, ud.ezid) + " ";
-						m = wordWrapMessage(sessiondata, tmp, ud.text);
-						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_I);
+						prefix = Db.NameFromId(sessiondata, ud.ezid) + " ";
+						m = wordWrapMessage(sessiondata, prefix, ud.text);
+						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_I);
 						if( ! sessiondata.user.Flag(UserFlags.SEE_YELLS))
 						{
 							continue;
 						}
 						goto inskrivning;
 					case "*min":
-						tmp = Db.NameFromId(sessiondata, ud.ezid);
-						if(tmp.Length > 0 && ! tmp.ToLower().EndsWith("s"))
+						prefix = Db.NameFromId(sessiondata, ud.ezid);
+						if(prefix.Length > 0 && ! prefix.ToLower().EndsWith("s"))
 						{
-							tmp += "s";
+							prefix += "s";
 						}
-						tmp += " ";
-						m = wordWrapMessage(sessiondata, tmp, ud.text);
-						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_MY);
+						prefix += " ";
+						m = wordWrapMessage(sessiondata, prefix, ud.text);
+						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_MY);
 						if( ! sessiondata.user.Flag(UserFlags.SEE_YELLS))
 						{
 							continue;
 						}
 						goto inskrivning;
 					case "#":
-						tmp = Db.NameFromId(sessiondata, ud.ezid) + ": ";
-						m = wordWrapMessage(sessiondata, tmp, ud.text);
+						prefix = Db.NameFromId(sessiondata, ud.ezid) + ": ";
+						m = wordWrapMessage(sessiondata, prefix, ud.text);
 						sessiondata.lastMessageOriginator = ud.ezid;
-						AddToPrivateMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_SAY);
+						AddToPrivateMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_SAY);
 						goto inskrivning;
 					case "*": // yell
-						tmp = Db.NameFromId(sessiondata, ud.ezid) + " skriker: ";
+						prefix = Db.NameFromId(sessiondata, ud.ezid) + " skriker: ";
 						if(sessiondata.user.Flag(UserFlags.SEE_YELLS))
 						{
 							if(ud.text != null)
 							{
 								string remainingText = ud.text;
 								string ut = "";
-								Util.Wordwrap(ref remainingText, out ut, sessiondata.userio.width - tmp.Length - 1);
-								m = tmp + remainingText;
+								Util.Wordwrap(ref remainingText, out ut, sessiondata.userio.width - prefix.Length - 1);
+								m = prefix + remainingText;
 								if(ut.Length > 0)
 								{
 									m += "\r\n";
@@ -1147,8 +1147,8 @@ namespace RalsaTec
 								remainingText = ut;
 								while(remainingText.Length > 0)
 								{
-									Util.Wordwrap(ref remainingText, out ut, sessiondata.userio.width - tmp.Length - 1);
-									m = m  + "".PadLeft(tmp.Length, ' ') + remainingText;
+									Util.Wordwrap(ref remainingText, out ut, sessiondata.userio.width - prefix.Length - 1);
+									m = m  + "".PadLeft(prefix.Length, ' ') + remainingText;
 									if(ut.Length > 0)
 									{
 										m += "\r\n";
@@ -1158,17 +1158,17 @@ namespace RalsaTec
 							}
 							else
 							{
-								m = tmp + "";
+								m = prefix + "";
 							}
 						}
-						AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_YELL);
+						AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_YELL);
 						goto inskrivning;
 					case "@":
 						if(sessiondata.user.Flag(UserFlags.SEE_ANONYMOUS))
 						{
-							tmp = "Anonymt meddelande: ";
-							m = wordWrapMessage(sessiondata, tmp, ud.text);
-							AddToPublicMessageHistory(ud.ezid, tmp + ud.text, datetime, Constants.MESSAGE_TYPE_ANONYMOUS);
+							prefix = "Anonymt meddelande: ";
+							m = wordWrapMessage(sessiondata, prefix, ud.text);
+							AddToPublicMessageHistory(ud.ezid, prefix + ud.text, datetime, Constants.MESSAGE_TYPE_ANONYMOUS);
 							goto inskrivning;
 						}
 						break;
@@ -1220,8 +1220,8 @@ namespace RalsaTec
 								Term.setColor(sessiondata, sessiondata.user.colors.get(UserColors.YELL));
 								sessiondata.userio.Write("{0}: ", Db.NameFromId(sessiondata, ud.ezid));
 								Term.setColor(sessiondata, sessiondata.user.colors.get(UserColors.TELL));
-								tmp = wordWrapMessage(sessiondata, tmp, ud.text, true);
-								sessiondata.userio.Write(tmp);
+								prefix = wordWrapMessage(sessiondata, prefix, ud.text, true);
+								sessiondata.userio.Write(prefix);
 								Term.setColor(sessiondata, sessiondata.user.colors.get(UserColors.YELL));
 								sessiondata.userio.NewLine();
 								break;
