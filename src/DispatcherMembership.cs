@@ -657,12 +657,12 @@ public partial class Dispatcher
 
 			// members is a plain array, so it is regrown by one and the new id appended after a
 			// successful database join, keeping the local list in step with the database.
-			string[] tmp = new string[sessiondata.user.members.Length + 1];
+			string[] members = new string[sessiondata.user.members.Length + 1];
 			for(int i = 0; i < sessiondata.user.members.Length; i++) {
-				tmp[i] = sessiondata.user.members[i];
+				members[i] = sessiondata.user.members[i];
 			}
-			tmp[sessiondata.user.members.Length] = mname;
-			sessiondata.user.members = tmp;
+			members[sessiondata.user.members.Length] = mname;
+			sessiondata.user.members = members;
 			joinc++;
 			
 			if(!quiet || mlist.Count <= 1) {
@@ -839,12 +839,12 @@ public partial class Dispatcher
 
 
 			// matched
-			string[] tmp = new string[sessiondata.user.members.Length - 1];
+			string[] members = new string[sessiondata.user.members.Length - 1];
 			for(int n = 0; n < i; n++) {
-				tmp[n] = sessiondata.user.members[n];
+				members[n] = sessiondata.user.members[n];
 			}
 			for(int n = i; n < sessiondata.user.members.Length - 1; n++) {
-				tmp[n] = sessiondata.user.members[n+1];
+				members[n] = sessiondata.user.members[n+1];
 			}
 
 			// The local list is changed only after the database call has succeeded.
@@ -852,7 +852,7 @@ public partial class Dispatcher
 				sessiondata.userio.WriteLine("Kunde inte utträda ur {0}.", Db.NameFromId(sessiondata, mname));
 				continue;
 			}
-			sessiondata.user.members = tmp;
+			sessiondata.user.members = members;
 
 			leavec++;
 			if(!quiet || mlist.Count <= 1) {
