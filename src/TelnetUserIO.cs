@@ -1875,10 +1875,10 @@ namespace RalsaTec
 		else if (gotColorEscapeCharacter)
 		{
 			int color = (int) ch;
-			string tmp = convertColorToANSI(color);
-			if (tmp != "")
+			string ansi = convertColorToANSI(color);
+			if (ansi != "")
 			{
-				telnetClient.send(tmp);
+				telnetClient.send(ansi);
 			}
 
 			gotColorEscapeCharacter = false;
@@ -1914,10 +1914,10 @@ namespace RalsaTec
 			else if (gotColorEscapeCharacter)
 			{
 				int color = (int) s[x];
-				string tmp = convertColorToANSI(color);
-				if (tmp != "")
+				string ansi = convertColorToANSI(color);
+				if (ansi != "")
 				{
-					sb.Append(tmp);
+					sb.Append(ansi);
 				}
 
 				gotColorEscapeCharacter = false;
