@@ -57,7 +57,7 @@ namespace RalsaTec
 		{
 			string[] args;
 			int i;
-			string tmpalias;
+			string placeholder;
 			
 			// Split on single spaces, so two spaces in a row give an empty word that still takes a
 			// position.
@@ -67,13 +67,13 @@ namespace RalsaTec
 			// unchanged.
 			for(i = 0; i < 8; i++)
 			{
-				tmpalias = "%";
+				placeholder = "%";
 
-				tmpalias += (char) ('1' + i);
+				placeholder += (char) ('1' + i);
 
-				if(alias.IndexOf(tmpalias) >= 0 && args != null && i < args.Length && args[i] != null)
+				if(alias.IndexOf(placeholder) >= 0 && args != null && i < args.Length && args[i] != null)
 				{
-					alias = alias.Replace(tmpalias, args[i]);
+					alias = alias.Replace(placeholder, args[i]);
 				}
 			}
 
