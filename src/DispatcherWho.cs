@@ -77,18 +77,18 @@ namespace RalsaTec
 				do_not_save_sort = true;
 			}
 
-			ActivityEntry[] tmplist = null;
+			ActivityEntry[] entries = null;
 
 			//
 			// Retrieve activity list
 			//
 			if( only_online == true ) {
-				tmplist = Db.GetOnlineUsers(sessiondata, DEBUG);
+				entries = Db.GetOnlineUsers(sessiondata, DEBUG);
 			} else {
-				tmplist = Db.GetActiveUsers(sessiondata, DEBUG);
+				entries = Db.GetActiveUsers(sessiondata, DEBUG);
 			}
 
-			if( tmplist == null ) {
+			if( entries == null ) {
 				sessiondata.userio.WriteLine("Du är alldeles ensam här.");
 				return;
 			}
@@ -131,7 +131,7 @@ namespace RalsaTec
 				sort_order -= 10;
 			}
 
-			for(int i=0; i < tmplist.Length; i++ ) {
+			for(int i=0; i < entries.Length; i++ ) {
 
 				//
 				// Determine what to present for the user
@@ -140,20 +140,20 @@ namespace RalsaTec
 				if( long_name ) {
 					// Padding to 23 characters lines the activity up under the "Aktivitet" header,
 					// whose column starts 23 characters after "Namn".
-					tmplist[i].username = Db.NameFromId(sessiondata, tmplist[i].userid).PadRight(23, ' ');
+					entries[i].username = Db.NameFromId(sessiondata, entries[i].userid).PadRight(23, ' ');
 				} else {
-					tmplist[i].username = Db.NameFromId(sessiondata, tmplist[i].userid);
+					entries[i].username = Db.NameFromId(sessiondata, entries[i].userid);
 				}
 			}
 
 			//
 			// Remove duplicates and sort..
 			//
-			tmplist = Util.removeDuplicateUsersFromActivityList(tmplist);
+			entries = Util.removeDuplicateUsersFromActivityList(entries);
 
 			// ...and sort
 			if( sort_order >= 1 && sort_order <= 5 ) {
-				Util.SortActvityList(ref tmplist, sort_order);
+				Util.SortActvityList(ref entries, sort_order);
 
 				if( long_name ) {
 					// Reset to original.
@@ -164,7 +164,7 @@ namespace RalsaTec
 			int totalCount = 0;
 			int idleCount = 0;
 
-			foreach(ActivityEntry entry in tmplist) {
+			foreach(ActivityEntry entry in entries) {
 				
 				// An entry idle for more than 60 seconds counts as idle. The summary reports the
 				// rest as active.
@@ -305,18 +305,18 @@ namespace RalsaTec
 				do_not_save_sort = true;
 			}
 
-			ActivityEntry[] tmplist = null;
+			ActivityEntry[] entries = null;
 
 			//
 			// Retrieve activity list
 			//
 			if (only_online == true) {
-				tmplist = Db.GetOnlineUsers(sessiondata, true);
+				entries = Db.GetOnlineUsers(sessiondata, true);
 			} else {
-				tmplist = Db.GetActiveUsers(sessiondata, true);
+				entries = Db.GetActiveUsers(sessiondata, true);
 			}
 
-			if (tmplist == null) {
+			if (entries == null) {
 				sessiondata.userio.WriteLine("Du är alldeles ensam här.");
 				return;
 			}
@@ -356,24 +356,24 @@ namespace RalsaTec
 				sort_order -= 10;
 			}
 
-			for (int i = 0; i < tmplist.Length; i++) {
+			for (int i = 0; i < entries.Length; i++) {
 
 				//
 				// Determine what to present for the user
 				//
 
 				if (long_name) {
-					tmplist[i].username = Db.NameFromId(sessiondata, tmplist[i].userid).PadRight(23, ' ');
+					entries[i].username = Db.NameFromId(sessiondata, entries[i].userid).PadRight(23, ' ');
 				} else {
-					tmplist[i].username = Db.NameFromId(sessiondata, tmplist[i].userid);
+					entries[i].username = Db.NameFromId(sessiondata, entries[i].userid);
 				}
 			}
 
 			//
 			// Correct idle time for those who are resting
 			//
-			for (int i = 0; i < tmplist.Length; i++) {
-				ActivityEntry entry = tmplist[i];
+			for (int i = 0; i < entries.Length; i++) {
+				ActivityEntry entry = entries[i];
 
 				if (entry.action == "sover" && entry.arg != "") {
 					// arg has to be a date string that DateTime.Parse accepts. Otherwise a
@@ -382,7 +382,7 @@ namespace RalsaTec
 					int idle = Util.TimeDiffInSeconds(sleeping_to, DateTime.Now);
 					// The idle time is only ever raised, never lowered.
 					if (idle > entry.idle) {
-						tmplist[i].idle = idle;
+						entries[i].idle = idle;
 					}
 				}
 			}
@@ -390,11 +390,11 @@ namespace RalsaTec
 			//
 			// Remove duplicates and sort..
 			//
-			tmplist = Util.removeDuplicateUsersFromActivityList(tmplist);
+			entries = Util.removeDuplicateUsersFromActivityList(entries);
 
 			// ...and sort
 			if (sort_order >= 1 && sort_order <= 5) {
-				Util.SortActvityList(ref tmplist, sort_order);
+				Util.SortActvityList(ref entries, sort_order);
 
 				if (long_name) {
 				    // Reset to original.
@@ -406,7 +406,7 @@ namespace RalsaTec
 			int totalCount = 0;
 			int idleCount = 0;
 
-			foreach (ActivityEntry entry in tmplist) {
+			foreach (ActivityEntry entry in entries) {
 
 				if (entry.idle > 60) idleCount++;
 				totalCount++;
@@ -527,18 +527,18 @@ namespace RalsaTec
 				do_not_save_sort = true;
 			}
 
-			ActivityEntry[] tmplist = null;
+			ActivityEntry[] entries = null;
 
 			//
 			// Retrieve activity list
 			//
 			if( only_online == true ) {
-				tmplist = Db.GetOnlineUsers(sessiondata, true);
+				entries = Db.GetOnlineUsers(sessiondata, true);
 			} else {
-				tmplist = Db.GetActiveUsers(sessiondata, true);
+				entries = Db.GetActiveUsers(sessiondata, true);
 			}
 
-			if( tmplist == null ) {
+			if( entries == null ) {
 				sessiondata.userio.WriteLine("Du är alldeles ensam här.");
 				return;
 			}
@@ -578,31 +578,31 @@ namespace RalsaTec
 				sort_order -= 10;
 			}
 
-			for(int i=0; i < tmplist.Length; i++ ) {
+			for(int i=0; i < entries.Length; i++ ) {
 
 				//
 				// Determine what to present for the user
 				//
 				
 				if( long_name ) {
-					tmplist[i].username = Db.NameFromId(sessiondata, tmplist[i].userid).PadRight(23, ' ');
+					entries[i].username = Db.NameFromId(sessiondata, entries[i].userid).PadRight(23, ' ');
 				} else {
-					tmplist[i].username = Db.NameFromId(sessiondata, tmplist[i].userid);
+					entries[i].username = Db.NameFromId(sessiondata, entries[i].userid);
 				}
 			}
 
 			//
 			// Correct idle time for those who are resting
 			//
-			for(int i = 0; i < tmplist.Length; i++ ) {
-				ActivityEntry entry = tmplist[i];
+			for(int i = 0; i < entries.Length; i++ ) {
+				ActivityEntry entry = entries[i];
 				
 				// An empty arg is skipped, but a null arg still reaches DateTime.Parse.
 				if( entry.action == "sover" && entry.arg != "" ) {
 					DateTime sleeping_to = DateTime.Parse(entry.arg);
 					int idle = Util.TimeDiffInSeconds(sleeping_to, DateTime.Now);
 					if( idle > entry.idle ) {
-						tmplist[i].idle = idle;
+						entries[i].idle = idle;
 					}
 				}
 			}
@@ -610,11 +610,11 @@ namespace RalsaTec
 			//
 			// Remove duplicates and sort..
 			//
-			tmplist = Util.removeDuplicateUsersFromActivityList(tmplist);
+			entries = Util.removeDuplicateUsersFromActivityList(entries);
 
 			// ...and sort
 			if( sort_order >= 1 && sort_order <= 5 ) {
-				Util.SortActvityList(ref tmplist, sort_order);
+				Util.SortActvityList(ref entries, sort_order);
 
 				if( long_name ) {
 					// Reset to original.
@@ -626,7 +626,7 @@ namespace RalsaTec
 			int totalCount = 0;
 			int idleCount = 0;
 
-			foreach(ActivityEntry entry in tmplist) {
+			foreach(ActivityEntry entry in entries) {
 				
 				if( entry.idle > 60 ) idleCount++;
 				totalCount++;
