@@ -133,7 +133,7 @@ namespace RalsaTec
 			IUserIO userio = sessiondata.userio;
 			User user = sessiondata.user;
 			string line;
-			int tmp;
+			int number;
 
 			while (true)
 			{
@@ -186,12 +186,12 @@ namespace RalsaTec
 						userio.WriteLine("Ange 0 för systemets gräns ({0} minuter).", Config.IdleTimeout);
 						while (true)
 						{
-							tmp = Util.StringToInt(userio.GetLine("pil", "Minuter: ", user.idleTimeout.ToString(), 5));
-							if (tmp >= 0 && tmp <= Config.IdleTimeout)
+							number = Util.StringToInt(userio.GetLine("pil", "Minuter: ", user.idleTimeout.ToString(), 5));
+							if (number >= 0 && number <= Config.IdleTimeout)
 								break;
 							userio.WriteLine("Felaktigt värde. Giltigt värde är 0 till {0}.", Config.IdleTimeout);
 						}
-						user.idleTimeout = tmp;
+						user.idleTimeout = number;
 						break;
 
 					case "5":
@@ -199,12 +199,12 @@ namespace RalsaTec
 						userio.WriteLine("Ange 0 för att visa alla.");
 						while (true)
 						{
-							tmp = Util.StringToInt(userio.GetLine("pil", "Minuter: ", user.idleFilter.ToString(), 5));
-							if (tmp >= 0)
+							number = Util.StringToInt(userio.GetLine("pil", "Minuter: ", user.idleFilter.ToString(), 5));
+							if (number >= 0)
 								break;
 							userio.WriteLine("Felaktigt värde. Ange 0 eller ett positivt antal minuter.");
 						}
-						user.idleFilter = tmp;
+						user.idleFilter = number;
 						break;
 
 					case "6":
@@ -214,12 +214,12 @@ namespace RalsaTec
 						userio.NewLine();
 						while (true)
 						{
-							tmp = Util.StringToInt(userio.GetLine("pil", "Sortering: ", user.conferenceSortOrder.ToString(), 1));
-							if (tmp >= 0 && tmp <= 6)
+							number = Util.StringToInt(userio.GetLine("pil", "Sortering: ", user.conferenceSortOrder.ToString(), 1));
+							if (number >= 0 && number <= 6)
 								break;
 							userio.WriteLine("Felaktigt värde. Giltigt värde är 0 till 6.");
 						}
-						user.conferenceSortOrder = tmp;
+						user.conferenceSortOrder = number;
 						break;
 
 					case "7":
@@ -228,24 +228,24 @@ namespace RalsaTec
 						userio.NewLine();
 						while (true)
 						{
-							tmp = Util.StringToInt(userio.GetLine("pil", "Sortering: ", user.activitySortOrder.ToString(), 3));
-							if (tmp >= 0 && tmp <= 999)
+							number = Util.StringToInt(userio.GetLine("pil", "Sortering: ", user.activitySortOrder.ToString(), 3));
+							if (number >= 0 && number <= 999)
 								break;
 							userio.WriteLine("Felaktigt värde. Giltigt värde är 0 till 999.");
 						}
-						user.activitySortOrder = tmp;
+						user.activitySortOrder = number;
 						break;
 
 					case "8":
 						userio.WriteLine("Ange 0 om du vill använda samma bredd som terminalbredden.");
 						while (true)
 						{
-							tmp = Util.StringToInt(userio.GetLine("pil", "Läs- och skrivbredd: ", user.textwidth.ToString(), 3));
-							if ((tmp >= 20 && tmp <= 256) || tmp == 0)
+							number = Util.StringToInt(userio.GetLine("pil", "Läs- och skrivbredd: ", user.textwidth.ToString(), 3));
+							if ((number >= 20 && number <= 256) || number == 0)
 								break;
 							userio.WriteLine("Felaktigt värde. Giltiga värden är 0 eller intervallet 20 till 256.");
 						}
-						user.textwidth = tmp;
+						user.textwidth = number;
 						break;
 
 					case "9":
