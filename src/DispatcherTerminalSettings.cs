@@ -14,8 +14,8 @@ namespace RalsaTec
             bool defaults = sessiondata.parameters.IndexOf("/c") != -1;
 
             string line = "";
-            string tmpline = "";
-            int tmp;
+            string overflow = "";
+            int number;
 
             if (!defaults)
             {
@@ -28,7 +28,7 @@ namespace RalsaTec
                     if (userio.autosize)
                         autoadjust = "ja";
 
-                    line = userio.GetLine("pil", ref tmpline, "Ställ in bredd och höjd automatiskt: ", autoadjust, 5);
+                    line = userio.GetLine("pil", ref overflow, "Ställ in bredd och höjd automatiskt: ", autoadjust, 5);
                     line = line.ToLower().Trim();
                     if (line == "")
                         return;
@@ -59,13 +59,13 @@ namespace RalsaTec
                 {
                     while (true)
                     {
-                        line = userio.GetLine("pil", ref tmpline, "Skärmbredd: ", userio.width.ToString(), 5);
+                        line = userio.GetLine("pil", ref overflow, "Skärmbredd: ", userio.width.ToString(), 5);
 
                         if (line == "")
                             break;
                         try
                         {
-                            tmp = Convert.ToInt32(line);
+                            number = Convert.ToInt32(line);
                         }
                         catch (Exception)
                         {
@@ -74,9 +74,9 @@ namespace RalsaTec
                             break;
                         }
 
-                        if (tmp >= 20)
+                        if (number >= 20)
                         {
-                            userio.width = tmp;
+                            userio.width = number;
                             break;
                         }
                         else
@@ -87,13 +87,13 @@ namespace RalsaTec
 
                     while (true)
                     {
-                        line = userio.GetLine("pil", ref tmpline, "Skärmhöjd: ", userio.height.ToString(), 3);
+                        line = userio.GetLine("pil", ref overflow, "Skärmhöjd: ", userio.height.ToString(), 3);
 
                         if (line == "")
                             break;
                         try
                         {
-                            tmp = Convert.ToInt32(line);
+                            number = Convert.ToInt32(line);
                         }
                         catch
                         {
@@ -104,13 +104,13 @@ namespace RalsaTec
 
                         // A height of 0 is accepted as a separate value next to 5 and above. For
                         // example 0 and 24 are stored, while 3 asks again.
-                        if (tmp < 5 && tmp != 0)
+                        if (number < 5 && number != 0)
                         {
                             userio.WriteLine("Skärmhöjden måste vara 0 eller minst 5.");
                         }
                         else
                         {
-                            userio.height = tmp;
+                            userio.height = number;
                             break;
                         }
                     }
@@ -123,13 +123,13 @@ namespace RalsaTec
                     userio.WriteLine("Ange 0 om du vill använda samma bredd som skärmbredden.");
                     userio.NewLine();
 
-                    line = userio.GetLine("pil", ref tmpline, "läs- och skrivbredd: ", sessiondata.user.textwidth.ToString(), 3);
+                    line = userio.GetLine("pil", ref overflow, "läs- och skrivbredd: ", sessiondata.user.textwidth.ToString(), 3);
                     if (line == "")
                         break;
 
                     try
                     {
-                        tmp = Convert.ToInt32(line);
+                        number = Convert.ToInt32(line);
                     }
                     catch
                     {
@@ -138,19 +138,19 @@ namespace RalsaTec
 
                     // The text width must be strictly less than the screen width. With a width of
                     // 80, the largest text width accepted is 79, and 80 is rejected.
-                    if (tmp >= userio.width)
+                    if (number >= userio.width)
                     {
                         userio.NewLine();
                         userio.WriteLine("Bredden får inte överstiga terminalbredden ({0})", userio.width);
                     }
-                    else if (tmp < 20 && tmp != 0)
+                    else if (number < 20 && number != 0)
                     {
                         userio.NewLine();
                         userio.WriteLine("Läsbredden måste vara 0 eller minst 20 tecken.");
                     }
                     else
                     {
-                        sessiondata.user.textwidth = tmp;
+                        sessiondata.user.textwidth = number;
                         break;
                     }
                 }
@@ -158,7 +158,7 @@ namespace RalsaTec
                 userio.NewLine();
                 // Unlike the other prompts, an empty answer here is stored as is, so Enter with
                 // nothing typed sets an empty prompt rather than keeping the old one.
-                line = userio.GetLine("pil", ref tmpline, "Prompt: ", sessiondata.user.prompt, 10);
+                line = userio.GetLine("pil", ref overflow, "Prompt: ", sessiondata.user.prompt, 10);
 
                 userio.WriteLine("Din prompt ändras till \"{0}\"", line);
                 sessiondata.user.prompt = line;
@@ -184,7 +184,7 @@ namespace RalsaTec
                 if (userio.charset == Constants.CHARSET_DETECT)
                     userio.charset = 0;
 
-                line = userio.GetLine("pil", ref tmpline, "Teckenuppsättning: ", userio.charset.ToString(), 3);
+                line = userio.GetLine("pil", ref overflow, "Teckenuppsättning: ", userio.charset.ToString(), 3);
                 if (line == "")
                 {
                     // The shown 0 is stored as 99 again.
@@ -195,21 +195,21 @@ namespace RalsaTec
 
                 try
                 {
-                    tmp = Convert.ToInt32(line);
+                    number = Convert.ToInt32(line);
                 }
                 catch
                 {
                     continue;
                 }
 
-                if (tmp < 0 || tmp > 5)
+                if (number < 0 || number > 5)
                 {
                     userio.NewLine();
                     userio.WriteLine("Felaktigt val, giltigt intervall är 0 till 5.");
                 }
                 else
                 {
-                    switch (tmp)
+                    switch (number)
                     {
                         case 0:
                             // Choice 0 is stored as 99. Other choices are stored as their own
@@ -233,12 +233,12 @@ namespace RalsaTec
                             break;
                         // This is never reached, because values outside 0 to 5 are rejected above.
                         default:
-                            userio.WriteLine("Error: Felaktig teckenuppsättning = '{0}'", tmp);
+                            userio.WriteLine("Error: Felaktig teckenuppsättning = '{0}'", number);
                             continue;
                     }
                     // With "ask at login" (0), no charset is applied now. Only an explicit choice
                     // is passed to SetCharset.
-                    if (tmp != 0)
+                    if (number != 0)
                         userio.SetCharset(userio.charset, false);
                     break;
                 }
@@ -264,27 +264,27 @@ namespace RalsaTec
                 if (userio.terminalType < Constants.TERM_TTY || userio.terminalType > Constants.TERM_VT100)
                     userio.terminalType = Constants.TERM_TTY;
 
-                line = userio.GetLine("pil", ref tmpline, "Terminaltyp: ", userio.terminalType.ToString(), 3);
+                line = userio.GetLine("pil", ref overflow, "Terminaltyp: ", userio.terminalType.ToString(), 3);
                 if (line == "")
                     break;
 
                 try
                 {
-                    tmp = Convert.ToInt32(line);
+                    number = Convert.ToInt32(line);
                 }
                 catch
                 {
                     continue;
                 }
 
-                if (tmp < 1 || tmp > 2)
+                if (number < 1 || number > 2)
                 {
                     userio.NewLine();
                     userio.WriteLine("Felaktigt val, giltigt intervall är 1 till 2.");
                 }
                 else
                 {
-                    switch (tmp)
+                    switch (number)
                     {
                         case 1:
                             userio.terminalType = Constants.TERM_TTY;
@@ -297,7 +297,7 @@ namespace RalsaTec
                         // This is never reached, because the range check above allows only 1 and
                         // 2.
                         default:
-                            userio.WriteLine("Error: Felaktig terminaltyp = '{0}'", tmp);
+                            userio.WriteLine("Error: Felaktig terminaltyp = '{0}'", number);
                             continue;
                     }
                 }
@@ -309,7 +309,7 @@ namespace RalsaTec
         {
             IUserIO userio = sessiondata.userio;
             string line = "";
-            int tmp;
+            int number;
             bool done = false;
 
             // The menu repeats after each change. Only an empty answer at the "Välj 1-5" prompt
@@ -364,23 +364,23 @@ namespace RalsaTec
                                 userio.width.ToString(), 3);
                             try
                             {
-                                tmp = Convert.ToInt32(line);
+                                number = Convert.ToInt32(line);
                             }
                             catch (Exception)
                             {
                                 // -1 marks input that is not a number. It fails every range check
                                 // below, so the user is asked again and there is no way out of the
                                 // loop without a valid value.
-                                tmp = -1;
+                                number = -1;
                             }
                             // Width is limited to 20 to 256 here. The old dispatcher has no upper
                             // limit.
-                            if (tmp >= 20 && tmp <= 256)
+                            if (number >= 20 && number <= 256)
                                 break;
                             userio.WriteLine(
                                 "Felaktigt värde. Giltigt värde är 20 till 256.");
                         }
-                        userio.width = tmp;
+                        userio.width = number;
 
                         while (true)
                         {
@@ -388,20 +388,20 @@ namespace RalsaTec
                                 userio.height.ToString(), 3);
                             try
                             {
-                                tmp = Convert.ToInt32(line);
+                                number = Convert.ToInt32(line);
                             }
                             catch (Exception)
                             {
-                                tmp = -1;
+                                number = -1;
                             }
                             // Height 0 is allowed here, as in the old dispatcher, but the upper
                             // limit is 256.
-                            if (tmp >= 0 && tmp <= 256)
+                            if (number >= 0 && number <= 256)
                                 break;
                             userio.WriteLine(
                                 "Felaktigt värde. Giltigt värde är 0 till 256.");
                         }
-                        userio.height = tmp;
+                        userio.height = number;
                         break;
 
                     case "2":
@@ -416,19 +416,19 @@ namespace RalsaTec
                                 sessiondata.user.textwidth.ToString(), 3);
                             try
                             {
-                                tmp = Convert.ToInt32(line);
+                                number = Convert.ToInt32(line);
                             }
                             catch (Exception)
                             {
-                                tmp = -1;
+                                number = -1;
                             }
                             // Unlike the old dispatcher, the text width is not checked against the
                             // terminal width, only against 0 or 20 to 256.
-                            if ((tmp >= 20 && tmp <= 256) || tmp == 0)
+                            if ((number >= 20 && number <= 256) || number == 0)
                                 break;
                             userio.WriteLine("Felaktig värde. Giltigtiga värden är 0 eller intervallet 20 till 256.");
                         }
-                        sessiondata.user.textwidth = tmp;
+                        sessiondata.user.textwidth = number;
                         break;
 
                     case "3":
@@ -456,14 +456,14 @@ namespace RalsaTec
                                 userio.charset.ToString(), 3);
                             try
                             {
-                                tmp = Convert.ToInt32(line);
+                                number = Convert.ToInt32(line);
                             }
                             catch (Exception)
                             {
-                                tmp = -1;
+                                number = -1;
                             }
 
-                            switch (tmp)
+                            switch (number)
                             {
                                 case 0:
                                     userio.charset = Constants.CHARSET_DETECT;
@@ -489,7 +489,7 @@ namespace RalsaTec
                             }
                             // The range check comes after the switch, so an invalid value leaves
                             // the charset unchanged and the user is asked again.
-                            if (tmp >= 0 && tmp <= 6)
+                            if (number >= 0 && number <= 6)
                                 break;
                             userio.WriteLine("Felaktig värde. Giltigt värde är 0 till 6.");
                         }
@@ -522,17 +522,17 @@ namespace RalsaTec
                                 userio.terminalType.ToString(), 3);
                             try
                             {
-                                tmp = Convert.ToInt32(line);
+                                number = Convert.ToInt32(line);
                             }
                             catch (Exception)
                             {
-                                tmp = -1;
+                                number = -1;
                             }
-                            if (tmp >= 1 && tmp <= 2)
+                            if (number >= 1 && number <= 2)
                                 break;
                             userio.WriteLine("Felaktigt värde. Giltiga värden är 1 eller 2.");
                         }
-                        switch (tmp)
+                        switch (number)
                         {
                             case 1:
                                 userio.terminalType = Constants.TERM_TTY;
