@@ -91,7 +91,7 @@ public class Cache {
   public void Add(object obj, object tag, object prop) {
     int smallest = -1;
     int i;
-    DateTime temp;
+    DateTime earliest;
     int ismall;
     lock (this) {
       for(i=0; i<size; i++) {
@@ -102,12 +102,12 @@ public class Cache {
       }
       
       if(smallest == -1) {
-	temp = expires[0];
+	earliest = expires[0];
 	smallest = 0;
 
 	for(ismall =1; ismall<size; ismall++) {
-	  if(expires[ismall] < temp) {
-	    temp = expires[ismall];
+	  if(expires[ismall] < earliest) {
+	    earliest = expires[ismall];
 	    smallest = ismall;
 	  }
 	}
@@ -153,7 +153,7 @@ public class DocumentCache : Cache {
     int i;
     Document doc;
     int j;
-    Reply tmp;
+    Reply reply;
     lock (this) {
       for(i=0; i<size; i++) {
 	if(tags[i] != null) {
@@ -163,11 +163,11 @@ public class DocumentCache : Cache {
 	  for(j=0; j<doc.header.replies.Count; j++) {
 	    if(((Reply)doc.header.replies[j]).docnum == docnum) {
 	      /* Reply with the right docnum */
-	      tmp.docnum = docnum;
-	      tmp.id = ((Reply)doc.header.replies[j]).id;
-	      tmp.replyConf = ((Reply)doc.header.replies[j]).replyConf;
-	      tmp.dbread = true;
-	      doc.header.replies[j] = tmp;
+	      reply.docnum = docnum;
+	      reply.id = ((Reply)doc.header.replies[j]).id;
+	      reply.replyConf = ((Reply)doc.header.replies[j]).replyConf;
+	      reply.dbread = true;
+	      doc.header.replies[j] = reply;
 	    }
 	  }
 	}
