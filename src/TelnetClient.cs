@@ -896,12 +896,12 @@ public class TelnetClient : ITelnetNotification
 		byte[] buff = new byte[1];
 		char c = '\0';
 		
-		int s=0;
+		int received=0;
 		
 		try
 		{
-			s		= clientSocket.Receive(buff,1,SocketFlags.None);
-			if (s <= 0)
+			received	= clientSocket.Receive(buff,1,SocketFlags.None);
+			if (received <= 0)
 			{
 				throw (new Exception("Socket disconnected"));
 			}
