@@ -71,28 +71,28 @@ namespace RalsaTec
         /// </summary>
         public static string getColor(SessionData sessiondata, int color)
         {
-            string x;
+            string code;
             
             lock (syncRoot) {
                 if(!sessiondata.user.Flag(User.f_show_color) || color == -1) {
-                    x = "";
+                    code = "";
                 } else {
-                    x = new string(new char[] { (char)ESCAPECHAR, (char)color });
+                    code = new string(new char[] { (char)ESCAPECHAR, (char)color });
                 }
             }
             
-            return x;
+            return code;
         }
 
         public static int getCurrentColor(SessionData sessiondata)
         {
-            int x;
+            int color;
             
             lock (syncRoot) {
-                x = sessiondata.userio.getCurrentColor();
+                color = sessiondata.userio.getCurrentColor();
             }
                 
-            return x;
+            return color;
         }
 
         public static void setColor(SessionData sessiondata, int color)
@@ -118,7 +118,7 @@ namespace RalsaTec
             StringBuilder sb;
             bool doskip;
             int i;
-            string x;
+            string stripped;
             
             lock (syncRoot) {
                 sb = new StringBuilder();
@@ -134,10 +134,10 @@ namespace RalsaTec
                         sb.Append(s[i]);
                     }
                 }
-                x = sb.ToString();
+                stripped = sb.ToString();
             }
             
-            return x;
+            return stripped;
         }
 
         /// <summary>
