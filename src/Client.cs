@@ -391,20 +391,20 @@ namespace RalsaTec {
 						for (int i = 0; i < 100; i++) {
 							Tree t = new Tree();
 
-							ArrayList a = new ArrayList();
+							ArrayList placed = new ArrayList();
 							foreach (ConferenceInfo con in clist) {
 								if (con.parent == sessiondata.rootobject.ezid) {
 									t.Add(null,con.name,con.ezid);
-									a.Add(con.ezid);
+									placed.Add(con.ezid);
 								}
 							}
 
-							while (a.Count < clist.Length) {
+							while (placed.Count < clist.Length) {
 								foreach (ConferenceInfo con in clist) {
-									if (!a.Contains(con.ezid)) {
-										if (a.Contains(con.parent)) {
+									if (!placed.Contains(con.ezid)) {
+										if (placed.Contains(con.parent)) {
 											t.Add(Db.NameFromId(sessiondata,con.parent),con.name,con.ezid);
-											a.Add(con.ezid);
+											placed.Add(con.ezid);
 										}
 										if (userio.userbreak) {
 											break;
@@ -440,18 +440,18 @@ namespace RalsaTec {
 						userio.WriteLine((System.DateTime.Now - time).ToString());
 						userio.NewLine();
 
-						string name = (string)t.GetFirst();
-						while (name != null) {
-							string id = Db.NameFromId(sessiondata,name);
-							userio.WriteLine(id + "   " + t.Childcount(id));
+						string id = (string)t.GetFirst();
+						while (id != null) {
+							string name = Db.NameFromId(sessiondata,id);
+							userio.WriteLine(name + "   " + t.Childcount(name));
 							if (userio.userbreak) {
 								break;
 							}
 							Object o = t.GetNext();
 							if (o == null) {
-								name = null;
+								id = null;
 							} else {
-								name = (string)o;
+								id = (string)o;
 							}
 						}
 					} else if (sysop && commandline == "header") {
