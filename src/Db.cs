@@ -131,19 +131,19 @@ namespace RalsaTec
 		/// </summary>
 		public static bool CreateUser(string realname, string loginname, string password)
 		{
-			string s = null;
+			string session = null;
 			try
 			{
-				s = new SessionProxy().create(Config.UserCreationUsername, Config.UserCreationPassword);
+				session = new SessionProxy().create(Config.UserCreationUsername, Config.UserCreationPassword);
 				ObjectProxy op = new ObjectProxy();
-				string[] found = op.find(s, (short)DbTypes.USER, null, loginname, null, null, 0, 0, 0, 0);
+				string[] found = op.find(session, (short)DbTypes.USER, null, loginname, null, null, 0, 0, 0, 0);
 				if (found != null && found.Length > 0)
 				{
 					return false;
 				}
-				string root = op.getRoot(s).ezid;
-				string ezid = op.create(s, (short)DbTypes.USER, realname, loginname, password, (short)Permission.WRITE, root);
-				op.link(s, ezid, ezid, USERLINK_MEMBER, 0);
+				string root = op.getRoot(session).ezid;
+				string ezid = op.create(session, (short)DbTypes.USER, realname, loginname, password, (short)Permission.WRITE, root);
+				op.link(session, ezid, ezid, USERLINK_MEMBER, 0);
 				ClearUsernameCache(null);
 				return true;
 			}
@@ -154,7 +154,7 @@ namespace RalsaTec
 			}
 			finally
 			{
-				CloseConnection(s);
+				CloseConnection(session);
 			}
 		}
 
@@ -306,9 +306,9 @@ namespace RalsaTec
 		/// </summary>
 		private static User LoadUser(SessionData sessiondata, string ezid, out Hashtable props)
 		{
-			string s = sessiondata.sessionId;
+			string session = sessiondata.sessionId;
 			ObjectProxy op = new ObjectProxy();
-			ObjectData od = op.get(s, ezid);
+			ObjectData od = op.get(session, ezid);
 			User user = new User();
 			user.ezid = od.ezid;
 			user.name = od.name;
@@ -320,7 +320,7 @@ namespace RalsaTec
 			user.updated = Util.UnixTimeToDateTime(od.updated);
 
 			props = new Hashtable();
-			XPropertyData[] list = op.getPropertyList(s, ezid);
+			XPropertyData[] list = op.getPropertyList(session, ezid);
 			if (list != null)
 			{
 				foreach (XPropertyData p in list)
@@ -365,7 +365,7 @@ namespace RalsaTec
 				user.filtermanager.Add(v);
 			}
 
-			ObjectLinkData[] links = op.getChildLinkList(s, ezid, USERLINK_MEMBER);
+			ObjectLinkData[] links = op.getChildLinkList(session, ezid, USERLINK_MEMBER);
 			if (links != null)
 			{
 				int[] order = new int[links.Length];
