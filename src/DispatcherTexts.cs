@@ -583,8 +583,8 @@ namespace RalsaTec {
 				return;
 			}
 			
-			string p = sessiondata.parser.ParseName(confarg, Parser.MATCH_BOTH);
-			switch (p) {
+			string confid = sessiondata.parser.ParseName(confarg, Parser.MATCH_BOTH);
+			switch (confid) {
 				case "nomatch":
 					sessiondata.userio.WriteLine("Okänt mötesnamn.");
 					return;
@@ -592,9 +592,9 @@ namespace RalsaTec {
 					sessiondata.userio.WriteLine("Flertydigt mötesnamn.");
 					return;
 			}
-				conf_name = p;
+				conf_name = confid;
 
-				if (!Db.HasWritePermission(sessiondata, p)) {
+				if (!Db.HasWritePermission(sessiondata, confid)) {
 					sessiondata.userio.WriteLine(
 						"Du har inte skrivrättigheter i {0}.",
 						Db.NameFromId(sessiondata, conf_name));
@@ -614,7 +614,7 @@ namespace RalsaTec {
 		public static void cmdMoveTree(SessionData sessiondata) {
 			string conf_name = null;
 			string args = sessiondata.parameters;
-			string p;
+			string confid;
 
 			// Moving a whole thread needs administrator permission in the current conference.
 			if (!Db.HasPermission(sessiondata, sessiondata.currentconf, ConferencePermissions.ALL)) {
@@ -628,8 +628,8 @@ namespace RalsaTec {
 			}
 			// The extra MATCH_USERNAME bit is ORed into the parse flags here, unlike in the other
 			// name lookups.
-			p = sessiondata.parser.ParseName(args, Parser.MATCH_BOTH | Parser.MATCH_USERNAME);
-			switch (p) {
+			confid = sessiondata.parser.ParseName(args, Parser.MATCH_BOTH | Parser.MATCH_USERNAME);
+			switch (confid) {
 				case "nomatch":
 					sessiondata.userio.WriteLine("Okänt mötesnamn.");
 					return;
@@ -637,9 +637,9 @@ namespace RalsaTec {
 					sessiondata.userio.WriteLine("Flertydigt mötesnamn.");
 					return;
 			}
-			conf_name = p;
+			conf_name = confid;
 
-			if (p == sessiondata.currentconf) {
+			if (confid == sessiondata.currentconf) {
 				if (args == "")
 					sessiondata.userio.NewLine();
 				sessiondata.userio.
@@ -703,8 +703,8 @@ namespace RalsaTec {
 			if (args == "") {
 				args = sessiondata.userio.GetLine("pl", "Flytta till möte: ", Constants.MAX_CONFERENCENAMELEN);
 			}
-			string p = sessiondata.parser.ParseName(args, Parser.MATCH_BOTH);
-			switch (p) {
+			string confid = sessiondata.parser.ParseName(args, Parser.MATCH_BOTH);
+			switch (confid) {
 				case "nomatch":
 					sessiondata.userio.WriteLine("Okänt mötesnamn.");
 					return;
@@ -712,9 +712,9 @@ namespace RalsaTec {
 					sessiondata.userio.WriteLine("Flertydigt mötesnamn.");
 					return;
 			}
-				conf_name = p;
+				conf_name = confid;
 
-				if (p == sessiondata.currentconf) {
+				if (confid == sessiondata.currentconf) {
 					if (args == "")
 						sessiondata.userio.NewLine();
 					sessiondata.userio.
