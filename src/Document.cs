@@ -1366,13 +1366,13 @@ namespace RalsaTec
 			rcpt = parent.header.author;
 			if (arg != "" && arg != null) {
 				Parser p = new Parser(sessiondata);
-				string s = p.ParseName(arg, Parser.MATCH_USERNAME);
-				switch (s) {
+				string id = p.ParseName(arg, Parser.MATCH_USERNAME);
+				switch (id) {
 					case "nomatch":
 					case "ambigous":
 						break;
 					default:
-						rcpt = s;
+						rcpt = id;
 						break;
 				}
 			}
