@@ -118,15 +118,15 @@ namespace RalsaTec
 				return dt;
 			}
 
-			int t = Util.StringToInt(s);
+			int docnum = Util.StringToInt(s);
 			// -1 from StringToInt is the failure value, so an entered "-1" is rejected as an
 			// invalid number.
-			if(t == -1)
+			if(docnum == -1)
 			{
 				dt.setError(String.Format("Ogiltigt textnummer: '{0}'", s));
 				return dt;
 			}
-			dt.setDocument(t);
+			dt.setDocument(docnum);
 			return dt;
 		}
 
