@@ -602,8 +602,8 @@ namespace RalsaTec
 	public string GetLine(string format, params object[] args)
 	{
 		string overflow = "";
-		int t;
-		return GetLine(format, ref overflow, out t, args);
+		int status;
+		return GetLine(format, ref overflow, out status, args);
 	}
 
 	/// <summary>
@@ -615,12 +615,12 @@ namespace RalsaTec
 	/// <param name="args">Arguments</param>
 	public string GetLine(string format, ref string overflow, params object[] args)
 	{
-		int t;
+		int status;
 		Prompt promptstruct;
 		promptstruct.command = null;
 		promptstruct.name = "";
 
-		return GetLine(format, ref overflow, ref promptstruct, out t, args);
+		return GetLine(format, ref overflow, ref promptstruct, out status, args);
 	}
 
 	/// <summary>
@@ -650,8 +650,8 @@ namespace RalsaTec
 	/// <param name="args">Arguments</param>
 	public string GetLine(string format, ref string overflow, ref Prompt promptstruct, params object[] args)
 	{
-		int t;
-		return GetLine(format, ref overflow, ref promptstruct, out t, args);
+		int status;
+		return GetLine(format, ref overflow, ref promptstruct, out status, args);
 	}
 
 	/// <summary>
