@@ -523,20 +523,20 @@ namespace RalsaTec
                 case Constants.MESSAGE_TYPE_I:
                 default: dent = username.Length + " ".Length; break;
             }
-            string s0 = "";
-            string r;
-            Wordwrap(ref s, out r, width);
-            s0 = s;
-            s = r;
+            string wrapped = "";
+            string remainder;
+            Wordwrap(ref s, out remainder, width);
+            wrapped = s;
+            s = remainder;
             while (s != "")
             {
                 // Lines are joined with "\n" only, with no carriage return.
-                s0 += "\n";
-                Wordwrap(ref s, out r, width - dent);
-                s0 = s0 + "".PadLeft(dent, ' ') + s;
-                s = r;
+                wrapped += "\n";
+                Wordwrap(ref s, out remainder, width - dent);
+                wrapped = wrapped + "".PadLeft(dent, ' ') + s;
+                s = remainder;
             }
-            return s0;
+            return wrapped;
         }
         public static string WordwrapPublicMessagesOld(string username, string s, int width, int type)
         {
@@ -548,21 +548,21 @@ namespace RalsaTec
             {
                 case 1: dent += username.Length + "skriker:".Length + 2; break;
             }
-            string s0 = "";
-            string r;
+            string wrapped = "";
+            string remainder;
 
-            Wordwrap(ref s, out r, width);
+            Wordwrap(ref s, out remainder, width);
 
-            s0 = s;
-            s = r;
+            wrapped = s;
+            s = remainder;
             while (s != "")
             {
-                s0 += "\n";
-                Wordwrap(ref s, out r, width - dent);
-                s0 = s0 + "".PadLeft(dent, ' ') + s;
-                s = r;
+                wrapped += "\n";
+                Wordwrap(ref s, out remainder, width - dent);
+                wrapped = wrapped + "".PadLeft(dent, ' ') + s;
+                s = remainder;
             }
-            return s0;
+            return wrapped;
         }
 
         public static String RemoveParenthesisOld(String s)
