@@ -309,7 +309,7 @@ namespace Backend
 		/// content is a substring, or a LIKE pattern when it holds '%'. Times 0 = open. order &gt;= 0
 		/// ascending by number, &lt; 0 descending.</summary>
 		static List<Doc> Search(string user, string obj, short linktype, short type, string subject, int thread,
-			string creator, string parentcreator, string content, long c0, long c1, long u0, long u1, short order)
+			string creator, string parentcreator, string content, long created0, long created1, long updated0, long updated1, short order)
 		{
 			List<Doc> list = new List<Doc>();
 			foreach (Doc d in Store.Docs.Values)
@@ -332,7 +332,7 @@ namespace Backend
 				if (Store.S(content) != "" && !(content.IndexOf('%') >= 0 ? Store.Like(content, Store.Body(d))
 					: Store.Body(d).IndexOf(content, StringComparison.OrdinalIgnoreCase) >= 0))
 					continue;
-				if ((c0 != 0 && d.Created < c0) || (c1 != 0 && d.Created > c1) || (u0 != 0 && d.Updated < u0) || (u1 != 0 && d.Updated > u1))
+				if ((created0 != 0 && d.Created < created0) || (created1 != 0 && d.Created > created1) || (updated0 != 0 && d.Updated < updated0) || (updated1 != 0 && d.Updated > updated1))
 					continue;
 				list.Add(d);
 			}
