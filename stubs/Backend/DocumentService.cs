@@ -149,7 +149,7 @@ namespace Backend
 			Doc d = new Doc();
 			d.Id = Store.NewDocId();
 			d.Type = type;
-			d.Subject = Store.S(subject);
+			d.Subject = Store.OrEmpty(subject);
 			d.Parent = parent > 0 ? parent : 0;
 			d.Thread = p != null ? p.Thread : d.Id;
 			d.ParentCreator = p != null ? p.Creator : "";
@@ -161,8 +161,8 @@ namespace Backend
 					x.created = d.Created;
 			if (properties != null)
 				foreach (YPropertyData x in properties)
-					if (x != null && Store.S(x.sysname) != "")
-						d.Props[x.sysname] = Store.S(x.value);
+					if (x != null && Store.OrEmpty(x.sysname) != "")
+						d.Props[x.sysname] = Store.OrEmpty(x.value);
 			Store.Docs[d.Id] = d;
 
 			Store.LinkDoc(d, s.User, links);
@@ -172,7 +172,7 @@ namespace Backend
 		/// <summary>Write permission in a receiver, administrator rights for a FAQ link.</summary>
 		static void CheckReceiver(string user, string ezid, short type)
 		{
-			if (Store.S(ezid).IndexOf('@') >= 0)
+			if (Store.OrEmpty(ezid).IndexOf('@') >= 0)
 				return;
 			Obj o = Store.GetObject(ezid);
 			if (o == null)
@@ -187,7 +187,7 @@ namespace Backend
 			Doc d = Existing(document);
 			if (d.Creator != s.User && !Store.IsSysop(s.User))
 				throw new Fault("NOPERMISSION");
-			if (Store.S(value) == "")
+			if (Store.OrEmpty(value) == "")
 				d.Props.Remove(property);
 			else
 				d.Props[property] = value;
@@ -318,7 +318,7 @@ namespace Backend
 					continue;
 				if (obj == "" && Store.ReceiverObjects(d).Count > 0)
 					continue;
-				if (Store.S(obj) != "" && !d.Links.Exists(delegate(DocumentObjectData l)
+				if (Store.OrEmpty(obj) != "" && !d.Links.Exists(delegate(DocumentObjectData l)
 					{
 						return l.ezid == obj && (linktype == -1 ? Store.IsReceiverType(l.type) : l.type == linktype);
 					}))
@@ -327,9 +327,9 @@ namespace Backend
 					continue;
 				if ((thread == -1 && d.Parent != 0) || (thread > 0 && d.Thread != thread))
 					continue;
-				if ((Store.S(creator) != "" && d.Creator != creator) || (Store.S(parentcreator) != "" && d.ParentCreator != parentcreator))
+				if ((Store.OrEmpty(creator) != "" && d.Creator != creator) || (Store.OrEmpty(parentcreator) != "" && d.ParentCreator != parentcreator))
 					continue;
-				if (Store.S(content) != "" && !(content.IndexOf('%') >= 0 ? Store.Like(content, Store.Body(d))
+				if (Store.OrEmpty(content) != "" && !(content.IndexOf('%') >= 0 ? Store.Like(content, Store.Body(d))
 					: Store.Body(d).IndexOf(content, StringComparison.OrdinalIgnoreCase) >= 0))
 					continue;
 				if ((created0 != 0 && d.Created < created0) || (created1 != 0 && d.Created > created1) || (updated0 != 0 && d.Updated < updated0) || (updated1 != 0 && d.Updated > updated1))
@@ -354,7 +354,7 @@ namespace Backend
 			string creator, string parentcreator, string content, long due0, long due1, long created0, long created1, short order)
 		{
 			Session s = Store.GetSession(session);
-			return Remember(s, subject, Search(s.User, Store.S(@object), linktype, type, subject, thread, creator, parentcreator,
+			return Remember(s, subject, Search(s.User, Store.OrEmpty(@object), linktype, type, subject, thread, creator, parentcreator,
 				content, created0, created1, 0, 0, order));
 		}
 
@@ -363,7 +363,7 @@ namespace Backend
 			s.Query = result;
 			s.Cursor = 0;
 			QueryData q = new QueryData();
-			q.querystring = Store.S(subject);
+			q.querystring = Store.OrEmpty(subject);
 			q.hitcount = result.Count;
 			return q;
 		}
@@ -395,7 +395,7 @@ namespace Backend
 			string creator, string parentcreator, string content, long created0, long created1, short order, int limit, int offset)
 		{
 			Session s = Store.GetSession(session);
-			return Page(Search(s.User, Store.S(@object), linktype, type, subject, thread, creator, parentcreator, content,
+			return Page(Search(s.User, Store.OrEmpty(@object), linktype, type, subject, thread, creator, parentcreator, content,
 				created0, created1, 0, 0, order), limit, offset);
 		}
 

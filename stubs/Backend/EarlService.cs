@@ -12,9 +12,9 @@ namespace Backend
 		public string create(string session, string url, string key)
 		{
 			Session s = Store.GetSession(session);
-			if (Store.S(url) == "")
+			if (Store.OrEmpty(url) == "")
 				throw new Fault("BADURL");
-			if (Store.S(key) == "")
+			if (Store.OrEmpty(key) == "")
 				do
 					key = Store.NewEarlKey();
 				while (Store.Earls.ContainsKey(key));
@@ -66,7 +66,7 @@ namespace Backend
 
 		static Earl Find(string earl)
 		{
-			earl = Store.S(earl);
+			earl = Store.OrEmpty(earl);
 			foreach (Earl e in Store.Earls.Values)
 				if (e.Key == earl || e.Data.earl == earl)
 					return e;

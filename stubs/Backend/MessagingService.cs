@@ -42,8 +42,8 @@ namespace Backend
 		public void set(string key, string type, string text)
 		{
 			Listener l = Get(key);
-			l.Type = Store.S(type);
-			l.Text = Store.S(text);
+			l.Type = Store.OrEmpty(type);
+			l.Text = Store.OrEmpty(text);
 			l.Updated = Store.Now();
 		}
 

@@ -79,10 +79,10 @@ namespace Backend
 			Store.GetSession(session);
 			List<string> list = new List<string>();
 			foreach (Obj o in ByType(type))
-				if ((Store.S(name) == "" || string.Equals(o.Name, name, StringComparison.OrdinalIgnoreCase))
-					&& (Store.S(sysname) == "" || string.Equals(o.Sysname, sysname, StringComparison.OrdinalIgnoreCase))
-					&& (Store.S(parent) == "" || o.Parent == parent)
-					&& (Store.S(creator) == "" || o.Creator == creator)
+				if ((Store.OrEmpty(name) == "" || string.Equals(o.Name, name, StringComparison.OrdinalIgnoreCase))
+					&& (Store.OrEmpty(sysname) == "" || string.Equals(o.Sysname, sysname, StringComparison.OrdinalIgnoreCase))
+					&& (Store.OrEmpty(parent) == "" || o.Parent == parent)
+					&& (Store.OrEmpty(creator) == "" || o.Creator == creator)
 					&& (created0 == 0 || o.Created >= created0) && (created1 == 0 || o.Created <= created1)
 					&& (updated0 == 0 || o.Updated >= updated0) && (updated1 == 0 || o.Updated <= updated1))
 					list.Add(o.Ezid);
@@ -117,15 +117,15 @@ namespace Backend
 			Obj o = Editable(session, @object);
 			if (properties != null)
 				foreach (XPropertyData p in properties)
-					if (p != null && Store.S(p.sysname) != "")
-						o.Props[p.sysname] = Store.S(p.value);
+					if (p != null && Store.OrEmpty(p.sysname) != "")
+						o.Props[p.sysname] = Store.OrEmpty(p.value);
 			Store.Changed(o);
 		}
 
 		public void setProperty(string session, string @object, string property, string value)
 		{
 			Obj o = Editable(session, @object);
-			o.Props[property] = Store.S(value);
+			o.Props[property] = Store.OrEmpty(value);
 			Store.Changed(o);
 		}
 
@@ -174,11 +174,11 @@ namespace Backend
 				throw new Fault("BADTYPE");
 			if (type == Store.USER)
 				Store.Require(s.User, Store.GetObject(Store.RootEzid), Store.ADMIN);
-			if (Store.S(parent) == "")
+			if (Store.OrEmpty(parent) == "")
 				parent = Store.RootEzid;
 			Store.MustGetObject(parent);
 			CheckName(null, name);
-			if (type == Store.USER && (Store.S(sysname) == "" || find(session, Store.USER, null, sysname, null, null, 0, 0, 0, 0).Length > 0))
+			if (type == Store.USER && (Store.OrEmpty(sysname) == "" || find(session, Store.USER, null, sysname, null, null, 0, 0, 0, 0).Length > 0))
 				throw new Fault("EXISTS");
 			Obj o = Store.AddObject(null, type, name, sysname, password, permission, parent, s.User);
 			if (type == Store.USER)
@@ -194,7 +194,7 @@ namespace Backend
 		/// <summary>Names of users and conferences are unique, ignoring case.</summary>
 		static void CheckName(Obj self, string name)
 		{
-			if (Store.S(name).Trim() == "")
+			if (Store.OrEmpty(name).Trim() == "")
 				throw new Fault("BADNAME");
 			foreach (Obj o in Store.Objects.Values)
 				if (o != self && (o.Type == Store.USER || o.Type == Store.CONFERENCE)
@@ -244,7 +244,7 @@ namespace Backend
 		public void setParent(string session, string @object, string parent)
 		{
 			Obj o = Editable(session, @object);
-			if (Store.S(parent) == "")
+			if (Store.OrEmpty(parent) == "")
 				parent = Store.RootEzid;
 			for (Obj p = Store.MustGetObject(parent); p != null; p = Store.GetObject(p.Parent))
 				if (p == o)
@@ -261,7 +261,7 @@ namespace Backend
 			Obj o = Store.MustGetObject(@object);
 			if (o.Type != Store.USER || (!Store.IsSysop(s.User) && (o.Ezid != s.User || o.Password != old)))
 				throw new Fault(o.Ezid == s.User ? "BADPASSWORD" : "NOPERMISSION");
-			if (Store.S(password) == "")
+			if (Store.OrEmpty(password) == "")
 				throw new Fault("BADPASSWORD");
 			o.Password = password;
 		}
@@ -393,11 +393,11 @@ namespace Backend
 			f.id = Store.NewFilterId();
 			f.ezid = @object;
 			f.type = type;
-			f.object1 = Store.S(object1);
-			f.subject = Store.S(subject);
+			f.object1 = Store.OrEmpty(object1);
+			f.subject = Store.OrEmpty(subject);
 			f.thread = thread;
-			f.creator = Store.S(creator);
-			f.parentcreator = Store.S(parentcreator);
+			f.creator = Store.OrEmpty(creator);
+			f.parentcreator = Store.OrEmpty(parentcreator);
 			f.created = Store.Now();
 			Store.Filters.Add(f);
 			return f.id;
@@ -504,7 +504,7 @@ namespace Backend
 		public static List<int> Ids(string csv)
 		{
 			List<int> list = new List<int>();
-			foreach (string x in Store.S(csv).Split(','))
+			foreach (string x in Store.OrEmpty(csv).Split(','))
 			{
 				int n;
 				if (int.TryParse(x.Trim(), out n))

@@ -18,7 +18,7 @@ namespace Backend
 			string restrict, bool safeSearch, string lr, string ie, string oe)
 		{
 			DateTime began = DateTime.Now;
-			string[] terms = Store.S(q).ToLower().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] terms = Store.OrEmpty(q).ToLower().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 			List<Doc> hits = new List<Doc>();
 			Dictionary<Doc, int> score = new Dictionary<Doc, int>();
 			foreach (Doc d in PublicTexts())
@@ -55,7 +55,7 @@ namespace Backend
 			r.estimatedTotalResultsCount = hits.Count;
 			r.estimateIsExact = true;
 			r.resultElements = elements.ToArray();
-			r.searchQuery = Store.S(q);
+			r.searchQuery = Store.OrEmpty(q);
 			r.startIndex = elements.Count > 0 ? start + 1 : 0;
 			r.endIndex = elements.Count > 0 ? start + elements.Count : 0;
 			r.searchTips = "";
@@ -113,7 +113,7 @@ namespace Backend
 
 		static string Escape(string s)
 		{
-			return Store.S(s).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+			return Store.OrEmpty(s).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 		}
 
 		static string Bold(string html, string[] terms)
@@ -134,7 +134,7 @@ namespace Backend
 					vocabulary[m.Value] = vocabulary.ContainsKey(m.Value) ? vocabulary[m.Value] + 1 : 1;
 
 			bool changed = false;
-			string result = Regex.Replace(Store.S(phrase), @"\p{L}+", delegate(Match m)
+			string result = Regex.Replace(Store.OrEmpty(phrase), @"\p{L}+", delegate(Match m)
 			{
 				string word = m.Value.ToLower();
 				if (vocabulary.ContainsKey(word))

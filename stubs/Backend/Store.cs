@@ -159,7 +159,7 @@ namespace Backend
 			return Guid.NewGuid().ToString("N");
 		}
 
-		public static string S(string s)
+		public static string OrEmpty(string s)
 		{
 			return s == null ? "" : s;
 		}
@@ -544,18 +544,18 @@ namespace Backend
 			{
 				if (f.ezid != user)
 					continue;
-				if (S(f.object1) != "")
+				if (OrEmpty(f.object1) != "")
 				{
 					if (!IsIn(d, f.object1))
 						continue;
 				}
 				else if (ezid == user)
 					continue;
-				if (S(f.creator) != "" && d.Creator != f.creator)
+				if (OrEmpty(f.creator) != "" && d.Creator != f.creator)
 					continue;
-				if (S(f.parentcreator) != "" && d.ParentCreator != f.parentcreator)
+				if (OrEmpty(f.parentcreator) != "" && d.ParentCreator != f.parentcreator)
 					continue;
-				if (S(f.subject) != "" && !SubjectMatch(f.subject, d.Subject))
+				if (OrEmpty(f.subject) != "" && !SubjectMatch(f.subject, d.Subject))
 					continue;
 				if (f.thread != 0 && d.Thread != f.thread)
 					continue;
@@ -570,9 +570,9 @@ namespace Backend
 		/// else exact; all ignore case. Empty matches everything.</summary>
 		public static bool SubjectMatch(string pattern, string subject)
 		{
-			if (S(pattern) == "")
+			if (OrEmpty(pattern) == "")
 				return true;
-			subject = S(subject);
+			subject = OrEmpty(subject);
 			string p = pattern.Substring(1);
 			switch (pattern[0])
 			{
@@ -599,7 +599,7 @@ namespace Backend
 			foreach (char c in pattern)
 				re.Append(c == '%' ? ".*" : c == '_' ? "." : Regex.Escape(c.ToString()));
 			re.Append("$");
-			return Regex.IsMatch(S(s), re.ToString(), RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			return Regex.IsMatch(OrEmpty(s), re.ToString(), RegexOptions.IgnoreCase | RegexOptions.Singleline);
 		}
 
 		public static string Body(Doc d)
