@@ -191,8 +191,7 @@ namespace RalsaTec
 
 	public int getIdleTimeInSeconds()
 	{
-		DateTime dt = DateTime.Now;
-		return (int) ((dt.Ticks - getLastInput().Ticks) / 10000000);
+		return (int) ((DateTime.Now.Ticks - getLastInput().Ticks) / 10000000);
 	}
 
 	public HistoryStack getHistoryStack()
