@@ -838,8 +838,8 @@ namespace RalsaTec {
 				return;
 			}
 			// Replies come from a stack, so the reply pushed most recently is read first.
-			int i = (int)sessiondata.replystack.Pop();
-			sessiondata.parameters = i.ToString();
+			int docnum = (int)sessiondata.replystack.Pop();
+			sessiondata.parameters = docnum.ToString();
 			cmdRead(sessiondata);
 		} //cmdNextReply
 
