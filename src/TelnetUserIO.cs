@@ -191,8 +191,7 @@ namespace RalsaTec
 
 	public int getIdleTimeInSeconds()
 	{
-		DateTime dt = DateTime.Now;
-		return (int) ((dt.Ticks - getLastInput().Ticks) / 10000000);
+		return (int) ((DateTime.Now.Ticks - getLastInput().Ticks) / 10000000);
 	}
 
 	public HistoryStack getHistoryStack()
@@ -602,8 +601,8 @@ namespace RalsaTec
 	public string GetLine(string format, params object[] args)
 	{
 		string overflow = "";
-		int t;
-		return GetLine(format, ref overflow, out t, args);
+		int status;
+		return GetLine(format, ref overflow, out status, args);
 	}
 
 	/// <summary>
@@ -615,12 +614,12 @@ namespace RalsaTec
 	/// <param name="args">Arguments</param>
 	public string GetLine(string format, ref string overflow, params object[] args)
 	{
-		int t;
+		int status;
 		Prompt promptstruct;
 		promptstruct.command = null;
 		promptstruct.name = "";
 
-		return GetLine(format, ref overflow, ref promptstruct, out t, args);
+		return GetLine(format, ref overflow, ref promptstruct, out status, args);
 	}
 
 	/// <summary>
@@ -650,8 +649,8 @@ namespace RalsaTec
 	/// <param name="args">Arguments</param>
 	public string GetLine(string format, ref string overflow, ref Prompt promptstruct, params object[] args)
 	{
-		int t;
-		return GetLine(format, ref overflow, ref promptstruct, out t, args);
+		int status;
+		return GetLine(format, ref overflow, ref promptstruct, out status, args);
 	}
 
 	/// <summary>
@@ -1875,10 +1874,10 @@ namespace RalsaTec
 		else if (gotColorEscapeCharacter)
 		{
 			int color = (int) ch;
-			string tmp = convertColorToANSI(color);
-			if (tmp != "")
+			string ansi = convertColorToANSI(color);
+			if (ansi != "")
 			{
-				telnetClient.send(tmp);
+				telnetClient.send(ansi);
 			}
 
 			gotColorEscapeCharacter = false;
@@ -1914,10 +1913,10 @@ namespace RalsaTec
 			else if (gotColorEscapeCharacter)
 			{
 				int color = (int) s[x];
-				string tmp = convertColorToANSI(color);
-				if (tmp != "")
+				string ansi = convertColorToANSI(color);
+				if (ansi != "")
 				{
-					sb.Append(tmp);
+					sb.Append(ansi);
 				}
 
 				gotColorEscapeCharacter = false;
